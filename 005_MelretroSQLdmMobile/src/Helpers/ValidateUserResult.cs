@@ -1,0 +1,13 @@
+namespace Melretro.SQLdm.Mobile.Helpers
+{
+    /// <summary>
+    /// Success is 0, so a default ValidateUserResult reads as success; set failures explicitly.
+    /// </summary>
+    public enum ValidateUserResult
+    {
+        Success,
+        TestConnectionFailed,
+        NoNewsServiceAccount,
+        NewsServiceAccountDisabled
+    }
+}
