@@ -1,0 +1,34 @@
+using System.Windows.Automation.Peers;
+
+namespace Infragistics.Controls.Timelines.AutomationPeers
+{
+    /// <summary>
+    /// Exposes a <see cref="NumericTimeAxis"/> to UI automation.
+    /// </summary>
+    public class NumericTimeAxisAutomationPeer : FrameworkElementAutomationPeer
+    {
+        /// <summary>
+        /// Initializes a new instance of the NumericTimeAxisAutomationPeer class.
+        /// </summary>
+        public NumericTimeAxisAutomationPeer(NumericTimeAxis owner)
+            : base(owner)
+        {
+        }
+
+        /// <summary>
+        /// Returns the name of the owner's class.
+        /// </summary>
+        protected override string GetClassNameCore()
+        {
+            return "NumericTimeAxis";
+        }
+
+        /// <summary>
+        /// The axis is a custom control.
+        /// </summary>
+        protected override AutomationControlType GetAutomationControlTypeCore()
+        {
+            return AutomationControlType.Custom;
+        }
+    }
+}

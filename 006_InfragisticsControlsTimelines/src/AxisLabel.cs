@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+
+namespace Infragistics.Controls.Timelines
+{
+    /// <summary>
+    /// A label of an <see cref="AxisPane"/>: its content is the formatted value, and the
+    /// <see cref="LabelsPanel"/> centres it on <see cref="LabelValue"/>.
+    /// </summary>
+    public class AxisLabel : ContentControl
+    {
+        /// <summary>
+        /// The axis value the label is centred on.
+        /// </summary>
+        internal double LabelValue { get; set; }
+    }
+}
