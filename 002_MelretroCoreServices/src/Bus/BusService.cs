@@ -222,7 +222,7 @@ namespace Melretro.CoreServices.Bus
                     }
 
                     // Database is online. Open a connection, get its version.
-                    using (SqlConnection connection = RepositoryManager.OpenConnection(TimeSpan.FromSeconds(15)))
+                    using (Npgsql.NpgsqlConnection connection = RepositoryManager.OpenConnection(TimeSpan.FromSeconds(15)))
                     {
                         string version = RepositoryManager.f_GetRepositoryVersion();
                         LogX.Debug("GetServiceStatus.f_GetRepositoryVersion = " + version);

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Melretro.Newsfeed.Core;
 using Melretro.Newsfeed.Core.Configuration;
 using Melretro.Newsfeed.PlatformManager.Dialogs;
-using Microsoft.ExceptionMessageBox;
 
 namespace Melretro.Newsfeed.PlatformManager.Pages
 {
@@ -167,7 +166,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
 
             // Without a compatible repository there is nothing to load, so the fields are cleared
             // and stay read-only.
-            if(ApplicationModel.Default.PulseRepository == null || ApplicationModel.Default.PulseRepositoryStatus != Melretro.Newsfeed.PlatformManager.RepositoryStatus.Compatible)
+            if(ApplicationModel.Default.PulseRepository == null || ApplicationModel.Default.PulseRepositoryStatus != Melretro.Newsfeed.Core.DataModel.ComponentStatus.Good)
             {
                 _machineTextBox.Text = null;
                 _portEditor.Value = null;

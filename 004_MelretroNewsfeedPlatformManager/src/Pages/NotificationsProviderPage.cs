@@ -156,7 +156,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
 
             // Without an available repository there is nothing to load, so the fields are reset to
             // defaults and locked.
-            if (ApplicationModel.Default.PulseRepository == null || ApplicationModel.Default.PulseRepositoryStatus != PulseRepositoryStatus.Available)
+            if (ApplicationModel.Default.PulseRepository == null || ApplicationModel.Default.PulseRepositoryStatus != ComponentStatus.Good)
             {
                 _serverTextBox.Text = null;
                 _serverPortEditor.Value = 25;

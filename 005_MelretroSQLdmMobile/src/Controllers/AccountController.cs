@@ -70,7 +70,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                         ValidateUserResult result = 
                             UIProcess.ValidateUser(model);
 
-                        if (result == ValidateUserResult.Successful) 
+                        if (result == ValidateUserResult.Success) 
                         {
                             FormsAuthentication.SetAuthCookie(model.Name, model.RememberMe);
 

@@ -8,6 +8,7 @@ using System.Linq;
 using Melretro.Newsfeed.Shared.DataModel;
 using System.Threading.Tasks;
 using Elmah;
+using ViewType = Melretro.SQLdm.Mobile.Models.ViewType;
 
 namespace Melretro.SQLdm.Mobile.Controllers
 {
@@ -158,7 +159,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
 
         public PartialViewResult AppDashboardAjax(int id, ApplicationDashboardFilter appDashFilter, int page, string appDashSearch)
         {
-            Url.RequestContext.RouteData.Values["tab"] = WallActiveTab.AppDash;
+            Url.RequestContext.RouteData.Values["tab"] = WallActiveTab.Dashboard;
 
             UpdateBreadCrumb("Feed", actionName: "Feed");
 
@@ -201,7 +202,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 return null;
             }
 
-            Url.RequestContext.RouteData.Values["tab"] = WallActiveTab.AppDash;
+            Url.RequestContext.RouteData.Values["tab"] = WallActiveTab.Dashboard;
 
             // appId and assetId are removed so the breadcrumb built from these route values does
             // not carry this asset's ids.
@@ -215,7 +216,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 // Start Background Task to Pull Metrics Samples for Cache Updates
                 Task.Factory.StartNew(() => {
                     try {
-                        UIProcess.GetAssetMetricSamples(appId, assetId, HttpContext.Cache);
+                        UIProcess.GetAssetMetricSamples(appId, assetId, HttpContext.Cache, Properties.Settings.Default.AssetMetricDefaultIntervalMinutes);
                     }
                     catch
                     {

@@ -7,6 +7,8 @@ using Melretro.Newsfeed.Shared;
 using Melretro.SQLdm.Mobile.Helpers;
 using Melretro.SQLdm.Mobile.Models;
 using Melretro.Newsfeed.Shared.DataModel;
+using Utility = Melretro.SQLdm.Mobile.Helpers.Utility;
+using ViewType = Melretro.SQLdm.Mobile.Models.ViewType;
 
 namespace Melretro.SQLdm.Mobile.Controllers
 {

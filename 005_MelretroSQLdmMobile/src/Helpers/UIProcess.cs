@@ -20,8 +20,7 @@ using Melretro.Newsfeed.Shared.Interface;
 using Melretro.Newsfeed.Shared.Security;
 using Melretro.SQLdm.Mobile.Models;
 using Melretro.SQLdm.Mobile.Properties;
-using Microsoft.Data.Schema.ScriptDom;
-using Microsoft.Data.Schema.ScriptDom.Sql;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Broker = Melretro.Newsfeed.Core.Remoting.Broker;
 using Utility = Melretro.Newsfeed.Core.Utility.Utility;
 
@@ -205,6 +204,31 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             return result;
         }        
+
+        /// <summary>
+        /// Signs up a new user whose account at the authentication provider is the SQLdm user id and
+        /// logs the user on. The e-mail address and the profile name must not be in use.
+        /// </summary>
+        /// <param name="model">The model.</param>
+        internal static void SignUpUser(SignupModel model)
+        {
+            if (GetDirectoryObjectId(model.Name).HasValue)
+            {
+                throw new UIProcessException(UIProcessExceptionType.EmailAddressAlreadyInUse, "The email address is already registered.");
+            }
+            if (GetDirectoryObject(model.ShortName) != null)
+            {
+                throw new UIProcessException(UIProcessExceptionType.ProfileNameAlreadyInUse, "Profile name is already in use.");
+            }
+
+            IPulseRemotingService service = GetServiceReference<IPulseRemotingService>();
+            byte[] password = Encrypt(ApplicationType.NewsService, model.SQLdmPassword);
+            User user = new User { Name = model.Name, ShortName = model.ShortName, FirstName = model.FirstName, LastName = model.LastName, Title = model.Title, MobilePhone = model.MobilePhone, WorkPhone = model.WorkPhone };
+            service.SignUpUser(user, model.SQLdmUserId, password);
+
+            SessionHandler.CurrentUserName = model.Name;
+            SessionHandler.CurrentPrincipal = service.AuthenticateUser(model.Name, password);
+        }
         #endregion
 
         #region Image
@@ -971,7 +995,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 // Statuses
                 List<AssetStatusInfo> assets = applicationAssetStatusInfos
                                                 .Where(a => a.Alias.IndexOf((String.IsNullOrWhiteSpace(appDashSearch) ? a.Alias : appDashSearch), StringComparison.OrdinalIgnoreCase) >= 0)
-                                                .OrderByDescending(a => appDashFilter == ApplicationDashboardFilter.AlphabeticalAsc ? a.GroupingStatus : null)
+                                                .OrderByDescending(a => appDashFilter == ApplicationDashboardFilter.Status ? a.GroupingStatus : null)
                                                 .ThenBy(a => a.Alias)
                                                 .Skip((page - 1) * Settings.Default.ApplicationDashboardPageSize)
                                                 .Take((page * Settings.Default.ApplicationDashboardPageSize) + 1)
@@ -985,7 +1009,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     assets = assets.Take(Settings.Default.ApplicationDashboardPageSize).ToList();
                 }
 
-                assetStatusGroupings = assets.GroupBy(a => appDashFilter == ApplicationDashboardFilter.AlphabeticalAsc ? a.GroupingStatus : null)
+                assetStatusGroupings = assets.GroupBy(a => appDashFilter == ApplicationDashboardFilter.Status ? a.GroupingStatus : null)
                                         .Select(a => new AssetStatusGrouping
                                                     {
                                                         Status = a.Key,

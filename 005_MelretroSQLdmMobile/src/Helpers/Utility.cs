@@ -6,9 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Mvc;
-using System.Windows;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using Melretro.Newsfeed.Core;
 using System.Reflection;
@@ -19,7 +16,6 @@ using MelretroModel = Melretro.Newsfeed.Shared.DataModel;
 using Melretro.SQLdm.Mobile.Models;
 using Melretro.SQLdm.Mobile.Properties;
 using Story = Melretro.Newsfeed.Shared.DataModel.Story;
-using TextAlignment = System.Windows.TextAlignment;
 
 namespace Melretro.SQLdm.Mobile.Helpers
 {
@@ -192,7 +188,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             var panelChart = new Dictionary<ChartGrouping, List<ChartPlaceHolder>>
             {
                 {
-                    ChartGrouping.Top, new List<ChartPlaceHolder> {
+                    ChartGrouping.CPU, new List<ChartPlaceHolder> {
                         new ChartPlaceHolder {
                             Heading = "SQL Server",
                             Metrics = new List<MetricChartMeta> {
@@ -283,7 +279,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     }
                 },
                 {
-                    ChartGrouping.Resources, new List<ChartPlaceHolder> {
+                    ChartGrouping.Memory, new List<ChartPlaceHolder> {
                         new ChartPlaceHolder {
                             Heading = "SQL Server",
                             Metrics = new List<MetricChartMeta> {
@@ -321,7 +317,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     }
                 },
                 { 
-                    ChartGrouping.Memory, new List<ChartPlaceHolder> {
+                    ChartGrouping.Cache, new List<ChartPlaceHolder> {
                          new ChartPlaceHolder {
                             Heading = "Page Life Expectancy",
                             Metrics = new List<MetricChartMeta> {
@@ -375,7 +371,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     }
                 },
                 { 
-                    ChartGrouping.Sessions, new List<ChartPlaceHolder> {
+                    ChartGrouping.Network, new List<ChartPlaceHolder> {
                         new ChartPlaceHolder {
                             Heading = "Response Time",
                             Metrics = new List<MetricChartMeta> {
@@ -406,7 +402,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     }
                 },
                 {
-                    ChartGrouping.Blocking, new List<ChartPlaceHolder> {
+                    ChartGrouping.Sessions, new List<ChartPlaceHolder> {
                         new ChartPlaceHolder {
                             Heading = "Clients",
                             Metrics = new List<MetricChartMeta> {
@@ -508,7 +504,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     }
                 },
                 {
-                    ChartGrouping.System, new List<ChartPlaceHolder> {
+                    ChartGrouping.Databases, new List<ChartPlaceHolder> {
                         new ChartPlaceHolder {
                             ChartType = PanelChartType.List,
                             Width = 150,
@@ -790,7 +786,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
         {
             // filter is the literal string "null", not a null value, so it always appears in the
             // generated URL.
-            return urlHelper.Action("Services", "Services", new { applicationId = appId, assetId, tab, filter = "null", jobsView = jobsView ?? JobsView.Default, page = 1, searchText = String.Empty });
+            return urlHelper.Action("Services", "Services", new { applicationId = appId, assetId, tab, filter = "null", jobsView = jobsView ?? JobsView.All, page = 1, searchText = String.Empty });
         }
 
         private static string GetDatabaseUrl(UrlHelper urlHelper, int appId, int assetId, string dbName)
@@ -986,7 +982,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             switch (chartTitle)
             {
                 case "SQL Server":
-                    return grouping == ChartGrouping.Top ? "usage %" : "MB";
+                    return grouping == ChartGrouping.CPU ? "usage %" : "MB";
                 case "Batches/Trans":
                     return "per second";
                 case "Paging":
@@ -1168,7 +1164,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             }
         }
 
-        public static string GetFileSizeString(decimal? size)
+        public static string GetFileSizeString(this decimal? size)
         {
             if (size == null)
                 return string.Empty;
@@ -1186,8 +1182,6 @@ namespace Melretro.SQLdm.Mobile.Helpers
         /// </summary>
         public static ImageData ConvertTextToImage(string value)
         {
-            FormattedText formattedText = null;
-
             string tempString = string.Empty;
             int specialCharCounter = 0;
             foreach (char c in value.ToCharArray())
@@ -1199,12 +1193,10 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 else
                 {
                     tempString += c;
-                    formattedText = InitFormattedText(tempString);
 
-                    // FormattedText.MinWidth is the width of the widest unbreakable run. When it
-                    // exceeds Width, a run of plain characters no longer fits the 75-unit line, so
-                    // a space is forced in to let the text wrap onto a second line.
-                    if (formattedText.Width < formattedText.MinWidth)
+                    // When the run of plain characters no longer fits the 75-unit line, a space is
+                    // forced in to let the text wrap onto a second line.
+                    if (MeasureWidth(tempString) > 75)
                     {
                         // The insert index is the length of the visible prefix, which equals a
                         // position in value only while no '-' or ' ' has been skipped. Once
@@ -1220,53 +1212,33 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             imageData.ImageType = Melretro.Newsfeed.Shared.DataModel.ImageType.Png;
 
-            formattedText = InitFormattedText(value);
-            DrawingVisual drawingVisual = new DrawingVisual();
-            using (DrawingContext drawingContext = drawingVisual.RenderOpen())
-            {
-                drawingContext.DrawText(formattedText, new Point(0, 0));
-                // Close ends the drawing so the content is committed before rendering; the using
-                // block then disposes the already closed context.
-                drawingContext.Close();
-            }
-
-            // The bitmap is 95 by 32 pixels, with 120 dpi horizontally and 96 dpi vertically. The
-            // 32-pixel height matches MaxTextHeight in InitFormattedText.
-            RenderTargetBitmap bitmap = new RenderTargetBitmap(95, 32, 120, 96, PixelFormats.Pbgra32);
-            bitmap.Render(drawingVisual);
-
-            BitmapEncoder encoder = new PngBitmapEncoder();
+            // The bitmap is 95 by 32 pixels; the text is 11-unit, centred, dark grey sans-serif, at
+            // most two lines, cut with an ellipsis beyond that.
+            using (var bitmap = new System.Drawing.Bitmap(95, 32))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            using (var format = new System.Drawing.StringFormat { Alignment = System.Drawing.StringAlignment.Center, Trimming = System.Drawing.StringTrimming.EllipsisCharacter })
+            using (var brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 84, 84, 84)))
             using (MemoryStream stream = new MemoryStream())
             {
-                encoder.Frames.Add(BitmapFrame.Create(bitmap));
-                encoder.Save(stream);
+                // 120 dpi horizontally and 96 dpi vertically: the 75-unit line fills the 95 pixels.
+                graphics.ScaleTransform(120f / 96f, 1f);
+                graphics.DrawString(value, TextFont, brush, new System.Drawing.RectangleF(0, 0, 75, 32), format);
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
                 imageData.Data = stream.ToArray();
             }
             return imageData;
         }
 
         /// <summary>
-        /// Builds the 11-point, centred, dark grey sans-serif text used both to measure and to draw
-        /// labels. Measuring and drawing must use the same settings, or the wrap check in
-        /// ConvertTextToImage will not match what gets rendered.
+        /// The font labels are measured and drawn with: measuring and drawing must use the same
+        /// settings, or the wrap check in ConvertTextToImage will not match what gets rendered.
         /// </summary>
-        private static FormattedText InitFormattedText(string value)
+        private static readonly System.Drawing.Font TextFont = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 11, System.Drawing.GraphicsUnit.Pixel);
+        private static readonly System.Drawing.Graphics TextMeasure = System.Drawing.Graphics.FromImage(new System.Drawing.Bitmap(1, 1));
+
+        private static float MeasureWidth(string value)
         {
-            return new FormattedText(
-                        value,
-                        new CultureInfo("en-us"),
-                        FlowDirection.LeftToRight,
-                        new Typeface(new FontFamily("sans-serif"), FontStyles.Normal, FontWeights.Normal, new FontStretch()),
-                        11, new SolidColorBrush() { Color = Color.FromArgb(255, 84, 84, 84) }
-                    )
-            {
-                // With at most 32 units of height, an 11-point font fits about two lines. Text
-                // beyond that is cut with an ellipsis instead of spilling outside the 95x32 image.
-                MaxTextHeight = 32,
-                MaxTextWidth = 75,
-                Trimming = System.Windows.TextTrimming.CharacterEllipsis,
-                TextAlignment = TextAlignment.Center
-            };
+            lock (TextMeasure) return TextMeasure.MeasureString(value, TextFont).Width;
         }
 
         public static IEnumerable<SelectListItem> ToSelectList<TEnum>(this TEnum enumObj)

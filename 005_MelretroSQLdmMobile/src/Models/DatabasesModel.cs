@@ -218,17 +218,17 @@ namespace Melretro.SQLdm.Mobile.Models
             get
             {
                 if (!State.HasValue)
-                    return (int)AlertStatus.OK;
+                    return (int)AlertStatus.Normal;
 
                 if (State.Value == 0 || State.Value == 1)
-                    return (int)AlertStatus.OK;
+                    return (int)AlertStatus.Normal;
                 if (State.Value == 2)
-                    return (int)AlertStatus.Information;
+                    return (int)AlertStatus.Informational;
                 if (State.Value == 4)
                     return (int)AlertStatus.Warning;
                 if (State.Value == 8)
                     return (int)AlertStatus.Critical;
-                return (int)AlertStatus.OK;
+                return (int)AlertStatus.Normal;
             }
         }
 

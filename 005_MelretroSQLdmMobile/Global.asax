@@ -1,0 +1,1 @@
+<%@ Application Codebehind="src/Web/Global.asax.cs" Inherits="Web.MvcApplication" Language="C#" %>

@@ -1,0 +1,193 @@
+// Stand-in for System.ServiceModel.ServiceAuthenticationManager, System.ServiceModel.Description.
+// ServiceAuthenticationBehavior and ServiceHostBase.Authentication of .NET's System.ServiceModel, which Mono
+// lacks. The behavior puts a message inspector on every endpoint of the host, which runs the manager's
+// Authenticate on each request as it arrives; a manager returning null (or throwing) rejects the request:
+// the operation is not invoked and the caller gets the status the manager set on the response (401 if it
+// set none, the fault's status for a WebFaultException).
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.IdentityModel.Policy;
+using System.Net;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Web;
+
+namespace System.ServiceModel
+{
+    public class ServiceAuthenticationManager
+    {
+        public virtual ReadOnlyCollection<IAuthorizationPolicy> Authenticate(ReadOnlyCollection<IAuthorizationPolicy> authPolicy, Uri listenUri, ref Message message)
+        {
+            return authPolicy;
+        }
+    }
+
+    public static class ServiceHostBaseAuthentication
+    {
+        extension(ServiceHostBase host)
+        {
+            /// <summary>The host's authentication behavior, added to its description on first use.</summary>
+            public ServiceAuthenticationBehavior Authentication
+            {
+                get
+                {
+                    var behavior = host.Description.Behaviors.Find<ServiceAuthenticationBehavior>();
+                    if (behavior == null)
+                    {
+                        behavior = new ServiceAuthenticationBehavior();
+                        host.Description.Behaviors.Add(behavior);
+                    }
+                    return behavior;
+                }
+            }
+        }
+    }
+}
+
+namespace System.ServiceModel.Description
+{
+    public sealed class ServiceAuthenticationBehavior : IServiceBehavior
+    {
+        public ServiceAuthenticationManager ServiceAuthenticationManager { get; set; }
+
+        public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase,
+            Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+        {
+        }
+
+        public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
+            foreach (ChannelDispatcherBase cdb in serviceHostBase.ChannelDispatchers)
+            {
+                var channelDispatcher = cdb as ChannelDispatcher;
+                if (channelDispatcher == null)
+                    continue;
+                foreach (EndpointDispatcher endpoint in channelDispatcher.Endpoints)
+                    endpoint.DispatchRuntime.MessageInspectors.Add(new AuthenticationInspector(this, endpoint.EndpointAddress.Uri));
+            }
+        }
+
+        public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
+            foreach (var endpoint in serviceDescription.Endpoints)
+                foreach (var operation in endpoint.Contract.Operations)
+                    if (operation.Behaviors.Find<RejectionBehavior>() == null)
+                        operation.Behaviors.Add(new RejectionBehavior());
+        }
+
+        const string RejectionProperty = "ServiceAuthenticationBehavior.Rejection";
+
+        sealed class AuthenticationInspector : IDispatchMessageInspector
+        {
+            readonly ServiceAuthenticationBehavior behavior;
+            readonly Uri listenUri;
+
+            public AuthenticationInspector(ServiceAuthenticationBehavior behavior, Uri listenUri)
+            {
+                this.behavior = behavior;
+                this.listenUri = listenUri;
+            }
+
+            public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+            {
+                var manager = behavior.ServiceAuthenticationManager;
+                if (manager == null)
+                    return null;
+                ReadOnlyCollection<IAuthorizationPolicy> policies;
+                try
+                {
+                    policies = manager.Authenticate(new ReadOnlyCollection<IAuthorizationPolicy>(new IAuthorizationPolicy[0]), listenUri, ref request);
+                }
+                catch (Exception ex)
+                {
+                    request.Properties[RejectionProperty] = ex;
+                    return null;
+                }
+                if (policies == null)
+                {
+                    var response = WebOperationContext.Current.OutgoingResponse;
+                    var status = response.StatusCode == HttpStatusCode.OK ? HttpStatusCode.Unauthorized : response.StatusCode;
+                    request.Properties[RejectionProperty] = new WebFaultException<string>(response.StatusDescription ?? status.ToString(), status);
+                    return null;
+                }
+                request.Properties["AuthorizationPolicies"] = policies;
+                return null;
+            }
+
+            public void BeforeSendReply(ref Message reply, object correlationState)
+            {
+            }
+        }
+
+        /// <summary>Runs an operation only when authentication let its request through.</summary>
+        sealed class RejectionBehavior : IOperationBehavior
+        {
+            public void AddBindingParameters(OperationDescription operationDescription, BindingParameterCollection bindingParameters)
+            {
+            }
+
+            public void ApplyClientBehavior(OperationDescription operationDescription, ClientOperation clientOperation)
+            {
+            }
+
+            public void ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
+            {
+                dispatchOperation.Invoker = new RejectingInvoker(dispatchOperation.Invoker);
+            }
+
+            public void Validate(OperationDescription operationDescription)
+            {
+            }
+        }
+
+        sealed class RejectingInvoker : IOperationInvoker
+        {
+            readonly IOperationInvoker inner;
+
+            public RejectingInvoker(IOperationInvoker inner)
+            {
+                this.inner = inner;
+            }
+
+            public bool IsSynchronous
+            {
+                get { return inner.IsSynchronous; }
+            }
+
+            public object[] AllocateInputs()
+            {
+                return inner.AllocateInputs();
+            }
+
+            public object Invoke(object instance, object[] inputs, out object[] outputs)
+            {
+                Reject();
+                return inner.Invoke(instance, inputs, out outputs);
+            }
+
+            public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
+            {
+                Reject();
+                return inner.InvokeBegin(instance, inputs, callback, state);
+            }
+
+            public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
+            {
+                return inner.InvokeEnd(instance, out outputs, result);
+            }
+
+            /// <summary>
+            /// Throws the rejection the way the dispatcher reports a failed operation (wrapped in a
+            /// TargetInvocationException), so that the endpoint's error handlers answer the caller.
+            /// </summary>
+            static void Reject()
+            {
+                object rejection;
+                var context = OperationContext.Current;
+                if (context != null && context.IncomingMessageProperties.TryGetValue(RejectionProperty, out rejection))
+                    throw new TargetInvocationException((Exception)rejection);
+            }
+        }
+    }
+}

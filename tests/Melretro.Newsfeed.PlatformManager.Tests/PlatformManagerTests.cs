@@ -1,0 +1,215 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Infragistics.Win.Misc;
+using Infragistics.Win.UltraWinEditors;
+using Melretro.Newsfeed.Core.Configuration;
+using Melretro.Newsfeed.Core.Database;
+using Melretro.Newsfeed.Core.DataModel;
+using Melretro.Newsfeed.PlatformManager.Dialogs;
+using Melretro.Newsfeed.Shared.DataModel;
+using Xunit;
+
+namespace Melretro.Newsfeed.PlatformManager.Tests
+{
+    public class PlatformManagerTests : IClassFixture<PlatformFixture>
+    {
+        private readonly PlatformFixture _pm;
+        private static ApplicationController Controller => ApplicationController.Default;
+        private static ApplicationModel Model => ApplicationModel.Default;
+
+        public PlatformManagerTests(PlatformFixture fixture) { _pm = fixture; }
+
+        private void ConfigureRepository()
+        {
+            _pm.Ui(() => Controller.SetPulseRepositoryConnection(new PulseConnectionString { DataSource = "127.0.0.1", InitialCatalog = "NewsfeedRepository" }));
+            _pm.WaitFor(() => Model.PulseRepositoryStatus == ComponentStatus.Good, "a good repository");
+        }
+
+        private void EditState(Action<PlatformConfiguration> edit)
+        {
+            var file = Path.Combine(_pm.StateDirectory, "configuration.xml");
+            var serializer = new XmlSerializer(typeof(PlatformConfiguration));
+            PlatformConfiguration state;
+            using (var stream = File.OpenRead(file)) state = (PlatformConfiguration)serializer.Deserialize(stream);
+            edit(state);
+            using (var stream = File.Create(file)) serializer.Serialize(stream, state);
+        }
+
+        [Fact]
+        public void M1_MainFormShowsEachComponentStatusAndTheCounts()
+        {
+            var provider = new TcpListener(IPAddress.Loopback, 15120);
+            provider.Start();
+            try
+            {
+                ConfigureRepository();
+                _pm.Ui(() =>
+                {
+                    Controller.SetPulseAuthenticationProvider(new Uri("tcp://127.0.0.1:15120/"), false);
+                    Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "555" }, false);
+                    Controller.SetPulseNotificationInfo(new SmtpConfiguration { SmtpServer = "127.0.0.1", SmtpServerPort = 25, LoginTimeout = 90 }, false);
+                    Controller.UpdateComponentStatus();
+                });
+                string[] labels = { "_repositoryStatus", "_authenticationStatus", "_adminInfoStatus", "_notificationStatus" };
+                _pm.WaitFor(() => Array.TrueForAll(labels, l => _pm.Find<Label>(_pm.Form, l).Text == "Good"), "four good statuses");
+                _pm.WaitFor(() => _pm.Find<Label>(_pm.Form, "_countsLabel").Text == "Applications: 2     Users: 3", "the counts");
+                Assert.Equal("Administrator contact information is complete.", _pm.Ui(() => _pm.Find<Label>(_pm.Form, "_adminInfoMessage").Text));
+            }
+            finally { provider.Stop(); }
+        }
+
+        [Fact]
+        public void RepositoryThatIsNotGood_LeavesTheOtherComponentsUnknown()
+        {
+            ConfigureRepository();
+            EditState(s => s.Registrations[0].RegisteredService = "OTHERHOST");
+            _pm.Ui(() => Controller.UpdateComponentStatus());
+            _pm.WaitFor(() => Model.PulseRepositoryStatus == ComponentStatus.Critical, "a critical repository");
+            Assert.Contains("(OTHERHOST)", Model.PulseRepositoryStatusMessage);
+            AssertOthersUnknown();
+
+            _pm.Ui(() => Controller.SetPulseRepositoryConnection(null));
+            _pm.WaitFor(() => Model.PulseRepositoryStatus == ComponentStatus.Warning, "a repository needing configuration");
+            Assert.Equal("The Newsfeed Repository requires configuration.", Model.PulseRepositoryStatusMessage);
+            AssertOthersUnknown();
+            _pm.WaitFor(() => Model.PulseApplicationCount == 0 && Model.PulseUserCount == 0, "zero counts");
+        }
+
+        private void AssertOthersUnknown()
+        {
+            Assert.Equal(ComponentStatus.Unknown, Model.PulseAuthenticationProviderStatus);
+            Assert.Equal(ComponentStatus.Unknown, Model.PulseAdminInfoStatus);
+            Assert.Equal(ComponentStatus.Unknown, Model.PulseNotificationProviderStatus);
+        }
+
+        [Fact]
+        public void AdminInfoNeedsAllThreeFields_AndTheNotificationServerNeedsAServerName()
+        {
+            ConfigureRepository();
+            _pm.Ui(() => Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "" }));
+            _pm.WaitFor(() => Model.PulseAdminInfoStatus == ComponentStatus.Warning, "an admin info warning");
+            _pm.Ui(() => Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "555" }));
+            _pm.WaitFor(() => Model.PulseAdminInfoStatus == ComponentStatus.Good, "good admin info");
+
+            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "", SmtpServerPort = 25 }));
+            _pm.WaitFor(() => Model.PulseNotificationProviderStatus == ComponentStatus.Warning, "a notification server warning");
+            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "mail", SmtpServerPort = 25 }));
+            _pm.WaitFor(() => Model.PulseNotificationProviderStatus == ComponentStatus.Good, "a good notification server");
+        }
+
+        [Fact]
+        public void M2_AuthenticationProviderPage_TestsAndSaves_AndReportsAClosedPort()
+        {
+            ConfigureRepository();
+            var page = _pm.Form.AuthenticationProviderPage;
+            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.AuthenticationProviderTab));
+            _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
+            var provider = new TcpListener(IPAddress.Loopback, 15121);
+            provider.Start();
+            try
+            {
+                _pm.Ui(() =>
+                {
+                    _pm.Find<UltraTextEditor>(page, "_machineTextBox").Text = "127.0.0.1";
+                    _pm.Find<UltraNumericEditor>(page, "_portEditor").Value = 15121;
+                });
+                _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+                Assert.StartsWith("The Authentication Provider connection test was successful!", _pm.Answer(DialogResult.Yes));
+                Assert.Equal("The Authentication Provider configuration has been saved.", _pm.Answer(DialogResult.OK));
+            }
+            finally { provider.Stop(); }
+            Assert.Equal(new Uri("tcp://127.0.0.1:15121/"), Controller.GetPulseAuthenticationProvider());
+
+            _pm.Ui(() => _pm.Find<UltraNumericEditor>(page, "_portEditor").Value = 15122);
+            _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+            var message = _pm.Answer(DialogResult.OK);
+            Assert.StartsWith("Although the SQLdm Mobile & Newsfeed Service successfully contacted 127.0.0.1,", message);
+            Assert.Contains("port 15122 is being used", message);
+        }
+
+        [Fact]
+        public void M3_NotificationServerPage_SendsATestEmailAndSaves_AndRefusesAnEmptyServer()
+        {
+            ConfigureRepository();
+            var page = _pm.Form.NotificationsProviderPage;
+            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.NotificationServerTab));
+            _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
+            var sink = new SmtpSink(15130);
+            _pm.Ui(() =>
+            {
+                _pm.Find<UltraTextEditor>(page, "_serverTextBox").Text = "127.0.0.1";
+                _pm.Find<UltraNumericEditor>(page, "_serverPortEditor").Value = 15130;
+                _pm.Find<TrackBar>(page, "_timeoutSlider").Value = 120;
+                _pm.Find<UltraTextEditor>(page, "_senderNameTextbox").Text = "Newsfeed";
+                _pm.Find<UltraTextEditor>(page, "_senderEmailTextbox").Text = "newsfeed@example.com";
+            });
+            Assert.Equal(120, _pm.Ui(() => _pm.Find<UltraNumericEditor>(page, "_timeoutEditor").Value));
+            Assert.Equal("2 minutes ", _pm.Ui(() => _pm.Find<Label>(page, "_timeoutLabel").Text));
+
+            _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+            var dialog = _pm.WaitForForm<SmtpTestDialog>();
+            _pm.Ui(() => _pm.Find<UltraTextEditor>(dialog, "_toTextbox").Text = "admin@example.com");
+            _pm.Post(() => _pm.Find<UltraButton>(dialog, "_sendButton").PerformClick());
+            Assert.StartsWith("A test email was successfully sent!", _pm.Answer(DialogResult.Yes));
+            Assert.Equal("The Notification Server configuration has been saved.", _pm.Answer(DialogResult.OK));
+            var mail = sink.Received();
+            Assert.Contains("MAIL FROM:<newsfeed@example.com>", mail);
+            Assert.Contains("RCPT TO:<admin@example.com>", mail);
+            Assert.Contains("Subject: Newsfeed Notification Server Test", mail);
+            Assert.Contains("It worked!", mail);
+
+            var saved = Controller.GetPulseNotificationProvider();
+            Assert.Equal(new object[] { "127.0.0.1", 15130, 120, "newsfeed@example.com" }, new object[] { saved.SmtpServer, saved.SmtpServerPort, saved.LoginTimeout, saved.SenderAddress });
+
+            _pm.Ui(() => _pm.Find<UltraTextEditor>(page, "_serverTextBox").Text = "");
+            _pm.Post(() => _pm.Find<UltraButton>(page, "_saveButton").PerformClick());
+            Assert.Equal("Please specify a server address for the Notification Server.", _pm.Answer(DialogResult.OK));
+            Assert.Equal("127.0.0.1", Controller.GetPulseNotificationProvider().SmtpServer);
+        }
+
+        /// <summary>A one-message SMTP server on 127.0.0.1 that records the conversation.</summary>
+        private sealed class SmtpSink
+        {
+            private readonly StringBuilder _log = new StringBuilder();
+            private readonly Thread _thread;
+
+            public SmtpSink(int port)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+                _thread = new Thread(() =>
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    using (var reader = new StreamReader(client.GetStream()))
+                    using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                    {
+                        writer.WriteLine("220 sink");
+                        bool data = false;
+                        for (string line; (line = reader.ReadLine()) != null;)
+                        {
+                            _log.AppendLine(line);
+                            if (data) { if (line == ".") { data = false; writer.WriteLine("250 queued"); } continue; }
+                            if (line.StartsWith("DATA")) { data = true; writer.WriteLine("354 go on"); }
+                            else if (line.StartsWith("QUIT")) { writer.WriteLine("221 bye"); break; }
+                            else writer.WriteLine("250 ok");
+                        }
+                    }
+                    listener.Stop();
+                }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public string Received()
+            {
+                Assert.True(_thread.Join(30000), "The SMTP conversation did not end.");
+                return _log.ToString();
+            }
+        }
+    }
+}
