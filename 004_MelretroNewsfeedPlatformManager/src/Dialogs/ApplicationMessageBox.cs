@@ -52,6 +52,7 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
                 CancelButton = button;
                 left += 85;
             }
+            ActiveControl = (Control)AcceptButton;
         }
 
         /// <summary>The message shown.</summary>
