@@ -32,6 +32,9 @@ namespace Melretro.Newsfeed.PlatformManager
             RepositoryTab = new TabPage("Repository") { BackColor = Color.White };
             AuthenticationProviderTab = new TabPage("Authentication Provider") { BackColor = Color.White };
             NotificationServerTab = new TabPage("Notification Server") { BackColor = Color.White };
+            AdministratorTab = new TabPage("Administrator") { BackColor = Color.White };
+            GroomingTab = new TabPage("Grooming") { BackColor = Color.White };
+            ApplicationsUsersTab = new TabPage("Applications and Users") { BackColor = Color.White };
 
             _statusPanel = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 3, Padding = new Padding(15), AutoScroll = true };
             _statusPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 190F));
@@ -46,13 +49,20 @@ namespace Melretro.Newsfeed.PlatformManager
             _statusPanel.SetColumnSpan(_countsLabel, 3);
             StatusTab.Controls.Add(_statusPanel);
 
-            RepositoryTab.Controls.Add(new RepositoryPage { Dock = DockStyle.Fill });
+            RepositoryPage = new RepositoryPage { Dock = DockStyle.Fill };
+            RepositoryTab.Controls.Add(RepositoryPage);
             AuthenticationProviderPage = new AuthenticationProviderPage { Dock = DockStyle.Fill };
             AuthenticationProviderTab.Controls.Add(AuthenticationProviderPage);
             NotificationsProviderPage = new NotificationsProviderPage { Dock = DockStyle.Fill };
             NotificationServerTab.Controls.Add(NotificationsProviderPage);
+            AdministratorPage = new AdministratorPage { Dock = DockStyle.Fill };
+            AdministratorTab.Controls.Add(AdministratorPage);
+            GroomingPage = new GroomingPage { Dock = DockStyle.Fill };
+            GroomingTab.Controls.Add(GroomingPage);
+            ApplicationsUsersPage = new ApplicationsUsersPage { Dock = DockStyle.Fill };
+            ApplicationsUsersTab.Controls.Add(ApplicationsUsersPage);
 
-            _tabControl.TabPages.AddRange(new[] { StatusTab, RepositoryTab, AuthenticationProviderTab, NotificationServerTab });
+            _tabControl.TabPages.AddRange(new[] { StatusTab, RepositoryTab, AuthenticationProviderTab, NotificationServerTab, AdministratorTab, GroomingTab, ApplicationsUsersTab });
             Controls.Add(_tabControl);
 
             var model = ApplicationModel.Default;
@@ -74,6 +84,13 @@ namespace Melretro.Newsfeed.PlatformManager
         public TabPage NotificationServerTab { get; private set; }
         public AuthenticationProviderPage AuthenticationProviderPage { get; private set; }
         public NotificationsProviderPage NotificationsProviderPage { get; private set; }
+        public TabPage AdministratorTab { get; private set; }
+        public TabPage GroomingTab { get; private set; }
+        public TabPage ApplicationsUsersTab { get; private set; }
+        public RepositoryPage RepositoryPage { get; private set; }
+        public AdministratorPage AdministratorPage { get; private set; }
+        public GroomingPage GroomingPage { get; private set; }
+        public ApplicationsUsersPage ApplicationsUsersPage { get; private set; }
 
         /// <summary>
         /// Navigates to a given tab page.

@@ -330,9 +330,10 @@ namespace PulsePlatformService
                 "State", typeof(int), "Type", typeof(string), "DataFileSize", typeof(decimal), "DataFilePctUsed", typeof(float),
                 "LogFileSize", typeof(decimal), "LogFilePctUsed", typeof(float), "UserTables", typeof(int),
                 "OldestOpenStart", typeof(DateTime), "LastBackup", typeof(DateTime), "Transactions", typeof(long));
+            // The data file gives percentages; the command answers fractions (0.6 for 60%).
             foreach (var d in server.Databases)
                 table.Rows.Add(d.Name, d.Status, server.Sessions.Count(s => s.Database == d.Name), Value(d.State), d.Type,
-                    Value(d.DataFileSize), Value(d.DataFilePctUsed), Value(d.LogFileSize), Value(d.LogFilePctUsed), Value(d.UserTables),
+                    Value(d.DataFileSize), Value(d.DataFilePctUsed / 100), Value(d.LogFileSize), Value(d.LogFilePctUsed / 100), Value(d.UserTables),
                     d.OldestOpenMinutesAgo == null ? (object)DBNull.Value : Ago(d.OldestOpenMinutesAgo.Value),
                     d.LastBackupMinutesAgo == null ? (object)DBNull.Value : Ago(d.LastBackupMinutesAgo.Value),
                     Value(d.Transactions));

@@ -167,8 +167,27 @@ namespace PulsePlatformService
         {
             NewsfeedState.Update(s =>
             {
-                if (s.Applications.RemoveAll(a => a.Id == id) + s.Users.RemoveAll(u => u.Id == id) == 0)
+                var application = s.Applications.FirstOrDefault(a => a.Id == id);
+                if (application == null && !s.Users.Any(u => u.Id == id))
                     throw new ArgumentException("No application or user has the id " + id + ".");
+                // What refers to the object goes with it (an application's servers too), as the
+                // repository's foreign keys require; a deleted application stays deleted.
+                var ids = new HashSet<int> { id };
+                if (application != null)
+                {
+                    s.DeletedApplications.Add(application.Name);
+                    ids.UnionWith(s.Assets.Where(a => a.ApplicationId == id).Select(a => a.Id));
+                }
+                s.Applications.RemoveAll(a => a.Id == id);
+                s.Users.RemoveAll(u => u.Id == id);
+                s.Assets.RemoveAll(a => ids.Contains(a.Id));
+                var posts = new HashSet<int>(s.Stories.Where(st => ids.Contains(st.FromId) || ids.Contains(st.ToId)).Select(st => st.PostId));
+                s.Stories.RemoveAll(st => posts.Contains(st.PostId));
+                s.Entries.RemoveAll(e => posts.Contains(e.PostId) || ids.Contains(e.FromId));
+                foreach (var links in new[] { s.Favorites, s.Followings, s.Bookmarks, s.StoryFollows })
+                    links.RemoveAll(l => ids.Contains(l.UserId) || ids.Contains(l.ObjectId) || posts.Contains(l.ObjectId));
+                s.Notifications.RemoveAll(n => n.UserId == id);
+                s.NotificationSettings.RemoveAll(n => n.UserId == id);
             });
         }
 

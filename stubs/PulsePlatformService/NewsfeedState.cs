@@ -131,6 +131,8 @@ namespace PulsePlatformService
         public List<NotificationRecord> Notifications { get; set; } = new List<NotificationRecord>();
         /// <summary>The notification e-mail settings users have saved.</summary>
         public List<NotificationConfig> NotificationSettings { get; set; } = new List<NotificationConfig>();
+        /// <summary>Sample applications deleted through the Platform Manager: they are not added again.</summary>
+        public List<string> DeletedApplications { get; set; } = new List<string>();
 
         #region Loading and saving
 
@@ -192,7 +194,7 @@ namespace PulsePlatformService
                 }
 
             // Applications and their servers get directory ids, kept by name across restarts.
-            foreach (var application in data.Applications)
+            foreach (var application in data.Applications.Where(a => !current.DeletedApplications.Contains(a.Name)))
             {
                 var app = current.Applications.FirstOrDefault(a => a.Name == application.Name);
                 if (app == null)

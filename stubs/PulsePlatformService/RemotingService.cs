@@ -170,7 +170,9 @@ namespace PulsePlatformService
         public List<IDirectoryObject> GetDirectory<TFactory>(int? userId, DirectoryObjectType? objectType, string searchPattern, int? page, int? pageSize, out bool more)
             where TFactory : IDirectoryObjectFactory, new()
         {
-            return ReadDirectory(new TFactory(), o => objectType == null || Matches(o, objectType.Value), searchPattern, page, pageSize, out more);
+            // A type outside the enumeration (the clients' -1) asks for every type.
+            bool all = objectType == null || !Enum.IsDefined(typeof(DirectoryObjectType), objectType.Value);
+            return ReadDirectory(new TFactory(), o => all || Matches(o, objectType.Value), searchPattern, page, pageSize, out more);
         }
 
         public List<IDirectoryObject> GetDirectory<TFactory>(int? userId, DirectoryType directoryType, string searchPattern, int? page, int? pageSize, out bool more)

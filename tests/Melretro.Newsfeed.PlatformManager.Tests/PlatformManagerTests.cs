@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Melretro.Newsfeed.PlatformManager.Tests
 {
-    public class PlatformManagerTests : IClassFixture<PlatformFixture>
+    public partial class PlatformManagerTests : IClassFixture<PlatformFixture>
     {
         private readonly PlatformFixture _pm;
         private static ApplicationController Controller => ApplicationController.Default;

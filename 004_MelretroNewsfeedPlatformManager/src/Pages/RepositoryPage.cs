@@ -18,6 +18,8 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         private readonly CheckBox _integratedSecurity = new CheckBox { Name = "_integratedSecurity", Text = "Windows authentication", AutoSize = true };
         private readonly TextBox _userTextBox = new TextBox { Name = "_userTextBox" };
         private readonly TextBox _passwordTextBox = new TextBox { Name = "_passwordTextBox", UseSystemPasswordChar = true };
+        /// <summary>The repository status, with the result of the registration check.</summary>
+        private readonly Label _statusLabel = new Label { Name = "_statusLabel", Size = new Size(600, 45), Location = new Point(15, 290) };
 
         public RepositoryPage()
         {
@@ -38,9 +40,10 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             buttons.Controls.Add(NewButton("_testButton", "Test", TestConnection));
             buttons.Controls.Add(NewButton("_saveButton", "Save", SaveChanges));
             buttons.Controls.Add(NewButton("_removeButton", "Remove Registration", RemoveRegistration));
-            Controls.AddRange(new Control[] { title, fields, buttons });
+            Controls.AddRange(new Control[] { title, fields, buttons, _statusLabel });
 
             ApplicationModel.Default.PulseRepositoryChanged += (s, e) => ShowConnection(ApplicationModel.Default.PulseRepository);
+            ApplicationModel.Default.PulseRepositoryStatusChanged += (s, e) => _statusLabel.Text = ApplicationModel.Default.PulseRepositoryStatusMessage;
         }
 
         private static void AddRow(TableLayoutPanel panel, string label, Control field)
