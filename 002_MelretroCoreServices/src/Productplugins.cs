@@ -117,7 +117,7 @@ namespace Melretro.CoreServices
 
                 Products productinstances = RepositoryHelper.GetIntancesOfProduct( token.Name, token.Version );
 
-                if(productinstances.Count==0)
+                if(productinstances.Count==0 || IsActivated(token))
                 {
                     continue;
                 }
@@ -139,6 +139,18 @@ namespace Melretro.CoreServices
                     }
                 }
             }
+        }
+
+        /// <summary>True when the add-in of this token already runs (it serves its instances already).</summary>
+        private bool IsActivated(AddInToken token)
+        {
+            foreach (IPlugin plugin in _activatedPlugins)
+            {
+                AddInController controller = AddInController.GetAddInController( plugin );
+                if (controller.Token.Name == token.Name && controller.Token.Version == token.Version)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -364,7 +364,7 @@ namespace PulsePlatformService
                 Func<decimal, decimal, object> percent = (part, whole) => whole == 0 ? (object)DBNull.Value : (float)(part * 100 / whole);
                 table.Rows.Add(f.FilegroupName, f.LogicalFileName, f.IsDataFile, DriveOf(f.FilePath), f.FilePath, f.GrowthLabel,
                     f.FreeSpaceOnDisk, f.CurrentSize, f.CurrentUsedSize, free, potentialFree, maximum,
-                    percent(f.CurrentUsedSize, f.CurrentSize), percent(f.CurrentUsedSize, maximum), percent(potentialFree, maximum), percent(free, f.CurrentSize),
+                    percent(f.CurrentUsedSize, maximum), percent(f.CurrentUsedSize, f.CurrentSize), percent(potentialFree, maximum), percent(free, f.CurrentSize),
                     maximum - f.CurrentSize,
                     tempdb ? (object)(f.CurrentUsedSize / 4) : DBNull.Value, tempdb ? (object)(f.CurrentUsedSize / 8) : DBNull.Value,
                     tempdb ? (object)free : DBNull.Value, tempdb ? (object)(f.CurrentUsedSize / 2) : DBNull.Value,

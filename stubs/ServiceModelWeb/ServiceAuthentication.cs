@@ -1,9 +1,16 @@
 // Stand-in for System.ServiceModel.ServiceAuthenticationManager, System.ServiceModel.Description.
 // ServiceAuthenticationBehavior and ServiceHostBase.Authentication of .NET's System.ServiceModel, which Mono
-// lacks. The behavior puts a message inspector on every endpoint of the host, which runs the manager's
-// Authenticate on each request as it arrives; a manager returning null (or throwing) rejects the request:
-// the operation is not invoked and the caller gets the status the manager set on the response (401 if it
-// set none, the fault's status for a WebFaultException).
+// lacks, and for the per-request authorization that Mono's WCF leaves out. The behavior puts a message
+// inspector on every endpoint of the host, which runs the manager's Authenticate on each request as it
+// arrives; a manager returning null (or throwing) rejects the request: the operation is not invoked and the
+// caller gets the status the manager set on the response (401 if it set none, the fault's status for a
+// WebFaultException). A request let through is then authorized as .NET does when the host's Authorization
+// (ServiceAuthorizationBehavior) names a ServiceAuthorizationManager: the policies authentication returned and
+// the host's ExternalAuthorizationPolicies are evaluated into the request's ServiceSecurityContext
+// (OperationContext.ServiceSecurityContext), then the manager's CheckAccess decides; false rejects the request
+// with the status the manager set on the response (403 if it set none). (Authorization runs on the hosts whose
+// Authentication is used, as every host that sets an authorization manager here does.)
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.IdentityModel.Policy;
@@ -11,6 +18,7 @@ using System.Net;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Security;
 using System.ServiceModel.Web;
 
 namespace System.ServiceModel
@@ -77,6 +85,52 @@ namespace System.ServiceModel.Description
         }
 
         const string RejectionProperty = "ServiceAuthenticationBehavior.Rejection";
+        const string PoliciesProperty = "AuthorizationPolicies";
+
+        /// <summary>
+        /// The fault rejecting a request: the status the code set on the response (else the given one), with
+        /// the description it set (else the given message, else the status name) as the body.
+        /// </summary>
+        static Exception Rejection(HttpStatusCode status, string message)
+        {
+            var response = WebOperationContext.Current.OutgoingResponse;
+            if ((int)response.StatusCode >= 400)
+                status = response.StatusCode;
+            string description = response.StatusCode == status && !string.IsNullOrEmpty(response.StatusDescription)
+                ? response.StatusDescription : message ?? status.ToString();
+            return new WebFaultException<string>(description, status);
+        }
+
+        /// <summary>
+        /// Authorizes the current request as .NET's dispatcher does when the host names a ServiceAuthorizationManager.
+        /// </summary>
+        static void Authorize()
+        {
+            var context = OperationContext.Current;
+            var authorization = context.Host.Description.Behaviors.Find<ServiceAuthorizationBehavior>();
+            if (authorization == null || authorization.ServiceAuthorizationManager == null)
+                return;
+            var policies = new List<IAuthorizationPolicy>();
+            object authenticated;
+            if (context.IncomingMessageProperties.TryGetValue(PoliciesProperty, out authenticated))
+                policies.AddRange((ReadOnlyCollection<IAuthorizationPolicy>)authenticated);
+            if (authorization.ExternalAuthorizationPolicies != null)
+                policies.AddRange(authorization.ExternalAuthorizationPolicies);
+            try
+            {
+                var security = context.IncomingMessageProperties.Security ?? new SecurityMessageProperty();
+                // Evaluating the policies builds the security context's AuthorizationContext (claims, "Principal").
+                security.ServiceSecurityContext = new ServiceSecurityContext(policies.AsReadOnly());
+                context.IncomingMessageProperties.Security = security;
+                if (authorization.ServiceAuthorizationManager.CheckAccess(context))
+                    return;
+            }
+            catch (FaultException ex)
+            {
+                throw new TargetInvocationException(ex);
+            }
+            throw new TargetInvocationException(Rejection(HttpStatusCode.Forbidden, "Access is denied."));
+        }
 
         sealed class AuthenticationInspector : IDispatchMessageInspector
         {
@@ -99,19 +153,23 @@ namespace System.ServiceModel.Description
                 {
                     policies = manager.Authenticate(new ReadOnlyCollection<IAuthorizationPolicy>(new IAuthorizationPolicy[0]), listenUri, ref request);
                 }
-                catch (Exception ex)
+                catch (FaultException ex)
                 {
                     request.Properties[RejectionProperty] = ex;
                     return null;
                 }
-                if (policies == null)
+                catch (Exception ex)
                 {
-                    var response = WebOperationContext.Current.OutgoingResponse;
-                    var status = response.StatusCode == HttpStatusCode.OK ? HttpStatusCode.Unauthorized : response.StatusCode;
-                    request.Properties[RejectionProperty] = new WebFaultException<string>(response.StatusDescription ?? status.ToString(), status);
+                    // Credentials that could not be checked (a failed logon, a malformed header) fail authentication.
+                    request.Properties[RejectionProperty] = Rejection(HttpStatusCode.Unauthorized, ex.Message);
                     return null;
                 }
-                request.Properties["AuthorizationPolicies"] = policies;
+                if (policies == null)
+                {
+                    request.Properties[RejectionProperty] = Rejection(HttpStatusCode.Unauthorized, null);
+                    return null;
+                }
+                request.Properties[PoliciesProperty] = policies;
                 return null;
             }
 
@@ -120,7 +178,7 @@ namespace System.ServiceModel.Description
             }
         }
 
-        /// <summary>Runs an operation only when authentication let its request through.</summary>
+        /// <summary>Runs an operation only when authentication and authorization let its request through.</summary>
         sealed class RejectionBehavior : IOperationBehavior
         {
             public void AddBindingParameters(OperationDescription operationDescription, BindingParameterCollection bindingParameters)
@@ -163,12 +221,14 @@ namespace System.ServiceModel.Description
             public object Invoke(object instance, object[] inputs, out object[] outputs)
             {
                 Reject();
+                Authorize();
                 return inner.Invoke(instance, inputs, out outputs);
             }
 
             public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
             {
                 Reject();
+                Authorize();
                 return inner.InvokeBegin(instance, inputs, callback, state);
             }
 

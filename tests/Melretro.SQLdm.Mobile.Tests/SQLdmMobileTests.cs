@@ -22,6 +22,7 @@ namespace Melretro.SQLdm.Mobile.Tests
     public sealed class WebHost : IDisposable
     {
         public const string Endpoint = "tcp://127.0.0.1:15201";
+        public const string Collection = "SQLdm Mobile host";
         private readonly Process script;
         private readonly string state = Path.Combine(Path.GetTempPath(), "sqldm-mobile-tests-" + Guid.NewGuid().ToString("N"));
 
@@ -75,13 +76,20 @@ namespace Melretro.SQLdm.Mobile.Tests
         }
     }
 
+    /// <summary>Every test class of SQLdm Mobile shares the one host (its ports are fixed).</summary>
+    [CollectionDefinition(WebHost.Collection)]
+    public class WebHostCollection : ICollectionFixture<WebHost>
+    {
+    }
+
     /// <summary>A browser: keeps its cookies and shows redirects as they come.</summary>
     public sealed class Browser
     {
         public readonly HttpClient Client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false });
     }
 
-    public class SQLdmMobileTests : IClassFixture<WebHost>
+    [Collection(WebHost.Collection)]
+    public class SQLdmMobileTests
     {
         private readonly WebHost host;
 

@@ -659,7 +659,7 @@ namespace Melretro.CoreServices.Bus
 
         public Product GetProduct(string productName, string version, string instanceName)
         {
-            return RepositoryHelper.GetProduct(productName, version, instanceName);
+            return RepositoryHelper.GetProduct(productName, instanceName, version);
         }
 
         public void SaveZipFile(string fileName, string contentType, Byte[] myBytes)

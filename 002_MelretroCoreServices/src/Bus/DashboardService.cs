@@ -107,6 +107,11 @@ namespace Melretro.CoreServices.Bus
 
     public Widget UpdateWidgetConfiguration(string productID, string widgetID, UpdateWidget widget)
     {
+      int pid, wid;
+      if (Int32.TryParse(productID, out pid) && Int32.TryParse(widgetID, out wid))
+      {
+        return RepositoryHelper.updateWidgetConfiguration(pid, wid, widget);
+      }
       return null;
     }
 

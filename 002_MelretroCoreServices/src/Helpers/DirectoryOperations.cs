@@ -49,8 +49,8 @@ namespace Melretro.CoreServices.Helpers
             }
             
             string folderName = ProductFolderName(fileName);
-            DirectoryCopy(AppDomain.CurrentDomain.BaseDirectory + @"\" + folderName + @"\AddIns", AppDomain.CurrentDomain.BaseDirectory + @"\ProductPlugins\AddIns", true);
-            DirectoryCopy(AppDomain.CurrentDomain.BaseDirectory + @"\" + folderName + @"\Jars", AppDomain.CurrentDomain.BaseDirectory + @"\ProductPlugins\Jars", true);
+            DirectoryCopy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folderName, "AddIns"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "AddIns"), true);
+            DirectoryCopy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folderName, "Jars"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "Jars"), true);
           
         }
 
@@ -169,6 +169,7 @@ namespace Melretro.CoreServices.Helpers
         ///  <param name="recursive"></param>
         public static void DeleteDirectory(string path, bool recursive)
         {
+            path = path.Replace('\\', Path.DirectorySeparatorChar); // callers name Windows paths
             //To Hak the ReadOnly Applied folder
             if (recursive)
             {

@@ -1,13 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using PluginHVA.PipelineSegments;
 
 namespace PluginHVA.AddInSideAdapters
 {
     /// <summary>
     /// Base of an add-in's side of IPlugin: keeps the host's callbacks and the addresses of the product
-    /// instances it serves; the add-in starts and stops its own REST service for an instance.
+    /// instances it serves; the add-in starts and stops its own REST service for an instance. Shutting the
+    /// add-in down (AddInController.Shutdown disposes it) stops the REST services it still runs.
     /// </summary>
-    public abstract class PluginBase : IPlugin
+    public abstract class PluginBase : IPlugin, IDisposable
     {
         private readonly Dictionary<string, string> started = new Dictionary<string, string>();
 
@@ -29,6 +32,12 @@ namespace PluginHVA.AddInSideAdapters
         {
             if (started.Remove(productId))
                 StopService(productId);
+        }
+
+        public void Dispose()
+        {
+            foreach (var productId in started.Keys.ToList())
+                StopREST(productId);
         }
 
         protected abstract void StartService(string productId, string url);

@@ -123,7 +123,10 @@ namespace Melretro.CoreServices.Helpers
             }
         }
 
-        /// <summary>Places the column's widgets in the view's column, in the order given, with their settings.</summary>
+        /// <summary>
+        /// Places the column's widgets in the view's column, in the order given, with their settings (settings equal to
+        /// the widget's own are not kept for the placement, so that a later configuration of the widget applies).
+        /// </summary>
         public static void updateViewConfiguration(string view, Column column)
         {
             using (var db = RepositoryDb.Open(true))
@@ -136,7 +139,8 @@ namespace Melretro.CoreServices.Helpers
                 int position = 0;
                 foreach (var widget in column.Widgets ?? new DashboardWidgets())
                 {
-                    db.Execute("INSERT INTO column_widgets (column_id, widget_id, position, settings) VALUES (@column, @widget, @position, @settings) " +
+                    db.Execute("INSERT INTO column_widgets (column_id, widget_id, position, settings) " +
+                               "VALUES (@column, @widget, @position, NULLIF(@settings, (SELECT settings FROM widgets WHERE id = @widget))) " +
                                "ON CONFLICT (column_id, widget_id) DO UPDATE SET position = EXCLUDED.position, settings = EXCLUDED.settings",
                         "column", column.Id, "widget", widget.Id, "position", position++, "settings", widget.Settings);
                 }
@@ -242,6 +246,33 @@ namespace Melretro.CoreServices.Helpers
                         "settings", widget.Settings, "column", columnId, "widget", widgetId);
                 }
                 db.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Changes the configuration of one of the product's widgets: its name, description, data address and
+        /// settings (null keeps the stored value; settings a user gave a placed widget stay). Returns the
+        /// widget as it now is, or null when the product has no such widget.
+        /// </summary>
+        public static Widget updateWidgetConfiguration(int productId, int widgetId, UpdateWidget widget)
+        {
+            using (var db = RepositoryDb.Open())
+            {
+                return db.First("UPDATE widgets SET name = COALESCE(@name, name), description = COALESCE(@description, description), " +
+                                "data_uri = COALESCE(@uri, data_uri), settings = COALESCE(@settings, settings) WHERE id = @id AND product_id = @product " +
+                                "RETURNING id, name, description, type, data_uri, settings, default_column",
+                    r => new Widget
+                    {
+                        Id = r.Int("id"),
+                        Name = r.Str("name"),
+                        Description = r.Str("description"),
+                        Type = r.Str("type"),
+                        DataURI = r.Str("data_uri"),
+                        Settings = r.Str("settings"),
+                        DefaultColumn = r.Int("default_column")
+                    },
+                    "name", widget.Name, "description", widget.Description, "uri", widget.DataURI, "settings", widget.Settings,
+                    "id", widgetId, "product", productId);
             }
         }
 

@@ -97,7 +97,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                                 {
                                     SessionHandler.BreadCrumbs.Clear();
                                     SessionHandler.BreadCrumbs.Push(new NavigationItem() { Caption = "Home", Url = Url.Action("Index", "Home") });
-                                    return RedirectToAction("MyServers", "Directory", new { appId = 1, assetId = true});
+                                    return RedirectToAction("MyServers", "Directory", new { filter = 1, group = true});
                                 }
                                 else
                                 {

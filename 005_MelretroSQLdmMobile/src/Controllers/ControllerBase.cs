@@ -34,17 +34,20 @@ namespace Melretro.SQLdm.Mobile.Controllers
 
         /// <summary>
         /// After an ajax call changed the page's state, points the page's entry on the trail at the page
-        /// action with the request's current route values, so going back returns to that state.
+        /// action with the request's current route values laid over the entry's own (an ajax call names
+        /// only what it changed), so going back returns to that state.
         /// </summary>
         protected void UpdateBreadCrumb(string action, string controller = null, string actionName = null)
         {
             var crumbs = SessionHandler.BreadCrumbs;
             if (crumbs.Count == 0)
                 return;
-            var values = new RouteValueDictionary(Url.RequestContext.RouteData.Values);
+            var top = crumbs.Peek();
+            var values = new RouteValueDictionary(top.Values ?? new RouteValueDictionary());
+            foreach (var value in Url.RequestContext.RouteData.Values)
+                values[value.Key] = value.Value;
             values["action"] = actionName ?? action;
             values["controller"] = controller ?? values["controller"];
-            var top = crumbs.Peek();
             top.Url = Url.RouteUrl(values);
             top.Values = values;
         }

@@ -37,11 +37,11 @@ namespace Melretro.SQLdm.Mobile.Controllers
             var navItems = new List<NavigationItem>
             {
                 new NavigationItem {Caption = "My Servers" , Image = "~/Images/MyServers_128.png", ImportanceImage = myServersStatus == null ? null : string.Format("~/Images/Status{0}32.png", myServersStatus).Replace("Normal", "OK"), Url = Url.Action("MyServers", "Directory", new {filter = 0, group = false})},
-                new NavigationItem {Caption = "Newsfeed" , Image = "~/Images/NewsFeed2_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, tab = 0, page = 0})},
+                new NavigationItem {Caption = "Newsfeed" , Image = "~/Images/NewsFeed2_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, feed = 0, page = 0})},
                 new NavigationItem {Caption = "Notifications" , Image = "~/Images/Notifications2_128.png", Url = Url.Action("Index", "Notification")},
                 new NavigationItem {Caption = "Run Query" , Image = "~/Images/RunQuery128.png", Url = Url.Action("Index", "RunQuery")},
-                new NavigationItem {Caption = "Profile" , Image = "~/Images/Profile_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, tab = 2, page = 0})},
-                new NavigationItem {Caption = "Bookmarks" , Image = "~/Images/Bookmarks_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, tab = 1, page = 0})},
+                new NavigationItem {Caption = "Profile" , Image = "~/Images/Profile_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, feed = 2, page = 0})},
+                new NavigationItem {Caption = "Bookmarks" , Image = "~/Images/Bookmarks_128.png", Url = Url.Action("Feed", "Feed", new {id = SessionHandler.CurrentUserId, order = 1, feed = 1, page = 0})},
                 new NavigationItem {Caption = "Directory" , Image = "~/Images/Directory_128.png", Url = Url.Action("Index", "Directory", new {type = -1, page = 0, mode = 1})},
                 new NavigationItem {Caption = "Help" , Image = "~/Images/Help_128.png", Url="#"},
             };
@@ -62,7 +62,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                                          Caption = l.ObjectAlias,
                                          Image = string.Format("~/images.ashx?img={0}", l.ObjectImageId),
                                          ImportanceImage = status == null ? null : string.Format("~/Images/Status{0}32.png", status).Replace("Normal", "OK"),
-                                         Url = Url.Action("Feed", "Feed", new {id = l.ObjectId, order = 1, tab = 2, page = 0})
+                                         Url = Url.Action("Feed", "Feed", new {id = l.ObjectId, order = 1, feed = 2, page = 0})
                                      });
                 });
 

@@ -615,7 +615,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             // Passing "${Id}" as a route value makes UrlHelper URL-encode it. UrlDecode below
             // restores the literal ${Id}, so Regex.Replace can substitute the captured Id into
             // every link.
-            var objectUrl = uh.Action("Feed", "Feed", new { an = "${Id}", applicationId = 1, assetId = 2, favoriteType = 0 });
+            var objectUrl = uh.Action("Feed", "Feed", new { id = "${Id}", order = 1, feed = 2 });
             // In REGEXPLACEHOLDERLINK, "${{Name}}" becomes "${Name}" after String.Format, and the
             // regex replacement then fills it with the captured display name.
             objectUrl = String.Format(REGEXPLACEHOLDERLINK, objectUrl);
@@ -640,15 +640,15 @@ namespace Melretro.SQLdm.Mobile.Helpers
                                                   return String.Format(PLACEHOLDERLINK, url, m.Groups["Name"].Value);
                                               });
 
-            objectUrl = uh.Action("Story", "Story", new { id = "${Id}", page = 1 });
+            objectUrl = uh.Action("Story", "Story", new { id = "${Id}", filter = StoryFilter.Comments });
             objectUrl = String.Format(REGEXPLACEHOLDERLINK, objectUrl);
             value = postRegex.Replace(value, HttpUtility.UrlDecode(objectUrl));
 
-            objectUrl = uh.Action("Story", "Story", new { id = "${Id}", page = 1 });
+            objectUrl = uh.Action("Story", "Story", new { id = "${Id}", filter = StoryFilter.Comments });
             objectUrl = String.Format(REGEXPLACEHOLDERLINK, objectUrl);
             value = commentRegex.Replace(value, HttpUtility.UrlDecode(objectUrl));
 
-            objectUrl = uh.Action("Feed", "Feed", new { an = "${Id}", applicationId = 1, assetId = 2, favoriteType = 0, info = 1 });
+            objectUrl = uh.Action("Feed", "Feed", new { id = "${Id}", order = 1, feed = 2, tab = 1 });
             objectUrl = String.Format(REGEXPLACEHOLDERLINK, objectUrl);
             value = infoRegex.Replace(value, HttpUtility.UrlDecode(objectUrl));
 
@@ -757,41 +757,42 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     .Contains(metricType.Value))
                 .Select(g => g.Key)
                 .First();
-            return urlHelper.Action("Resources", "Asset", new { applicationId = appId, assetId, metricGrouping = grouping, metricType, interval = Settings.Default.AssetMetricDefaultIntervalMinutes });
+            return urlHelper.Action("Resources", "Asset", new { appId, assetId, grouping, selectedMetric = metricType, interval = Settings.Default.AssetMetricDefaultIntervalMinutes });
         }
 
         private static string GetSessionsUrl(UrlHelper urlHelper, int appId, int assetId, MetricType metricType)
         {
             return urlHelper.Action("Index", "Sessions", new
             {
-                applicationId = appId,
+                appId,
                 assetId,
+                tab = SessionsActiveTab.Dashboard,
                 grouping = (int)MetricGroupings
                 .Where(g => g.Value
                     .SelectMany(s => s.Metrics)
                     .Contains(metricType))
                 .Select(g => g.Key)
                 .First(),
-                metricType,
+                selectedMetric = metricType,
                 interval = Settings.Default.AssetMetricDefaultIntervalMinutes
             });
         }
 
         private static string GetSessionsListUrl(UrlHelper urlHelper, int appId, int assetId, SessionsFilter type, string searchText = null)
         {
-            return urlHelper.Action("List", "Sessions", new { applicationId = appId, assetId, filter = (int)type, page = 0, searchText });
+            return urlHelper.Action("List", "Sessions", new { appId, assetId, type = (int)type, page = 1, searchText });
         }
 
         private static string GetServicesUrl(UrlHelper urlHelper, int appId, int assetId, ServicesActiveTab tab, JobsView? jobsView)
         {
-            // filter is the literal string "null", not a null value, so it always appears in the
+            // alertStatus is the literal string "null", not a null value, so it always appears in the
             // generated URL.
-            return urlHelper.Action("Services", "Services", new { applicationId = appId, assetId, tab, filter = "null", jobsView = jobsView ?? JobsView.All, page = 1, searchText = String.Empty });
+            return urlHelper.Action("Services", "Services", new { appId, assetId, tab, alertStatus = "null", jobStatus = jobsView ?? JobsView.All, page = 1, searchText = String.Empty });
         }
 
         private static string GetDatabaseUrl(UrlHelper urlHelper, int appId, int assetId, string dbName)
         {
-            return urlHelper.Action("Item", "Databases", new { applicationId = appId, assetId, view = 0, dbName });
+            return urlHelper.Action("Item", "Databases", new { appId, assetId, state = 0, dbName });
         }
 
         public static string ParseToLikeHTML(this IEnumerable<int> currents)
@@ -826,7 +827,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 cntString += String.Format("<a href='{1}' class='ui-link' rel='external'>{0}</a>",
                                            HttpUtility.HtmlEncode(UIProcess.GetObjectName(objid).Alias),
                                            uh.Action("Feed", "Feed",
-                                                     new { an = objid, applicationId = 1, assetId = 2, favoriteType = 0 }));
+                                                     new { id = objid, order = 1, feed = 2 }));
             }
             else if (currentcnt > 1)
             {
@@ -868,7 +869,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 cntString += String.Format("<a href='{1}' class='ui-link' rel='external'>{0}</a>",
                                            HttpUtility.HtmlEncode(UIProcess.GetObjectName(objid).Alias),
                                            uh.Action("Feed", "Feed",
-                                                     new { an = objid, applicationId = 1, assetId = 2, favoriteType = 0 }));
+                                                     new { id = objid, order = 1, feed = 2 }));
             }
             else if (currentcnt > 1)
             {

@@ -90,9 +90,9 @@ namespace Web
             routes.MapRoute("Story", "Story/{action}/{id}/{filter}/{lastId}", new { controller = "Story", action = "Story", lastId = UrlParameter.Optional});
 
             routes.MapRoute("AppDashboardAjax", "Feed/AppDashboardAjax/{id}/{appDashFilter}/{page}/{appDashSearch}", new { controller = "Feed", action = "AppDashboardAjax", appDashFilter = string.Empty});
-            // A default applies only when every later segment also has one. Since {filter} has
-            // none, {feed} must still appear in the URL.
-            routes.MapRoute("Feed", "Feed/Feed/{id}/{order}/{feed}/{filter}/{tab}/{appDashFilter}/{page}/{appDashSearch}", new { controller = "Feed", action = "Feed", feed = WallView.Everyone, tab = WallActiveTab.Dashboard, appDashFilter = ApplicationDashboardFilter.Status, page = 1, appDashSearch = string.Empty });
+            // A default applies only when every later segment also has one. Since {feed} has
+            // none, it must still appear in the URL.
+            routes.MapRoute("Feed", "Feed/Feed/{id}/{order}/{feed}/{filter}/{tab}/{appDashFilter}/{page}/{appDashSearch}", new { controller = "Feed", action = "Feed", filter = WallView.Everyone, tab = WallActiveTab.Dashboard, appDashFilter = ApplicationDashboardFilter.Status, page = 1, appDashSearch = string.Empty });
             routes.MapRoute("GetAssetIdAjax", "Feed/GetAssetIdAjax/{name}", new { controller = "Feed", action = "GetAssetIdAjax" });
             // With filter defaulted and lastId optional, "Feed/FeedAjax/5/1" is a complete URL.
             routes.MapRoute("FeedAjax", "Feed/FeedAjax/{id}/{order}/{filter}/{lastId}", new { controller = "Feed", action = "FeedAjax", filter = WallView.Everyone, lastId = UrlParameter.Optional });

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Npgsql;
+
+namespace Melretro.CoreServices.Tests
+{
+    /// <summary>
+    /// Core Services started as its users start it: the built output copied to a folder of its own, its
+    /// configuration pointed at the given port (and repository port) with the given settings overridden, run by
+    /// mono-service on a fresh database. Dispose stops it, removes the folder and drops the database.
+    /// </summary>
+    public sealed class CoreServicesHost : IDisposable
+    {
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+
+        readonly Process process;
+        public readonly int Port;
+        public readonly string Database;
+        public readonly string Dir;
+
+        public CoreServicesHost(int port, string database, IDictionary<string, string> settings = null, int repositoryPort = 5432)
+        {
+            Port = port;
+            Database = database;
+            DropDatabase(database);
+            Dir = Path.Combine(Path.GetTempPath(), database + "_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            string built = Path.Combine(Root, "002_MelretroCoreServices", "bin",
+                new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48");
+            foreach (var file in Directory.GetFiles(built))
+                File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
+
+            var all = new Dictionary<string, string>(settings ?? new Dictionary<string, string>());
+            all["ServicePort"] = port.ToString();
+            if (!all.ContainsKey("WebApplicationRestartPort"))
+                all["WebApplicationRestartPort"] = (port + 1).ToString();
+            string config = Path.Combine(Dir, "Melretro.CoreServices.exe.config");
+            string text = File.ReadAllText(config).Replace("Port=5432", "Port=" + repositoryPort);
+            foreach (var setting in all)
+                text = Regex.Replace(text, "(<setting name=\"" + setting.Key + "\" serializeAs=\"String\">\\s*)<value(?: />|>[^<]*</value>)",
+                    m => m.Groups[1].Value + "<value>" + WebUtility.HtmlEncode(setting.Value) + "</value>");
+            File.WriteAllText(config, text);
+
+            var info = new ProcessStartInfo("mono-service",
+                string.Format("--no-daemon -l:{0}/service.lock -d:{0} Melretro.CoreServices.exe DATABASE:{1}", Dir, database))
+            {
+                UseShellExecute = false,
+                WorkingDirectory = Dir,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            process = Process.Start(info);
+            process.OutputDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            WaitUntilStarted();
+        }
+
+        public string BaseUrl
+        {
+            get { return "http://127.0.0.1:" + Port; }
+        }
+
+        public string Log
+        {
+            get
+            {
+                string file = Path.Combine(Dir, "Logs", "Melretro.CoreServices.log");
+                using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (var reader = new StreamReader(stream))
+                    return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>Waits until the hosts answer (with any status) and the initial users are registered.</summary>
+        void WaitUntilStarted()
+        {
+            var until = DateTime.UtcNow.AddSeconds(90);
+            while (true)
+            {
+                if (process.HasExited)
+                    throw new InvalidOperationException("Core Services exited with code " + process.ExitCode);
+                try
+                {
+                    Send("GET", "/Version");
+                    if (Log.Contains("Registered the core product"))
+                        return;
+                }
+                catch (Exception) when (DateTime.UtcNow < until)
+                {
+                }
+                if (DateTime.UtcNow >= until)
+                    throw new TimeoutException("Core Services did not start: " + Log);
+                Thread.Sleep(500);
+            }
+        }
+
+        /// <summary>Sends a request and returns the reply's status and body (error statuses included).</summary>
+        public (HttpStatusCode Status, string Body) Send(string method, string path, string body = null,
+            string authorization = null, string contentType = "application/json")
+        {
+            var request = WebRequest.CreateHttp(BaseUrl + path);
+            request.Method = method;
+            request.Timeout = 30000;
+            if (authorization != null)
+                request.Headers[HttpRequestHeader.Authorization] = authorization;
+            if (body != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(body);
+                request.ContentType = contentType;
+                using (var stream = request.GetRequestStream())
+                    stream.Write(bytes, 0, bytes.Length);
+            }
+            else if (method != "GET")
+                request.ContentLength = 0;
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                response = (HttpWebResponse)ex.Response;
+            }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return (response.StatusCode, reader.ReadToEnd());
+        }
+
+        /// <summary>A GET that must succeed; returns the body.</summary>
+        public string Get(string path, string authorization = null)
+        {
+            var reply = Send("GET", path, null, authorization);
+            if (reply.Status != HttpStatusCode.OK)
+                throw new WebException(path + ": " + (int)reply.Status + " " + reply.Body);
+            return reply.Body;
+        }
+
+        public static void DropDatabase(string database)
+        {
+            NpgsqlConnection.ClearAllPools();
+            using (var admin = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres;Pooling=false"))
+            {
+                admin.Open();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS \"" + database + "\" WITH (FORCE)", admin).ExecuteNonQuery();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit(10000);
+            process.Dispose();
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+            DropDatabase(Database);
+        }
+    }
+}
