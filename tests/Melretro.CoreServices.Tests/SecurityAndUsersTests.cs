@@ -78,7 +78,9 @@ namespace Melretro.CoreServices.Tests
 
         public void Dispose()
         {
+            System.IO.File.AppendAllText("/tmp/h12/dispose.txt", "dispose " + DateTime.Now + "\n");
             Host.Dispose();
+            System.IO.File.AppendAllText("/tmp/h12/dispose.txt", "host disposed\n");
             Run("userdel", AdminName);
             Run("userdel", PlainName);
         }

@@ -127,7 +127,7 @@ namespace Melretro.SQLdm.Mobile.Tests
             var found = Get(bobBrowser, "/Directory/FilterAjax/-1/1/Browse/" + ann.ShortName);
             Assert.Contains("/Item/FollowAjax/" + ann.Id + "\"", found);
             Assert.Contains("Nothing found.", Get(bobBrowser, "/Directory/FilterAjax/1/1/Browse/" + ann.ShortName));
-            Assert.Contains(">SQLdm", Get(bobBrowser, "/Directory/Index/1/1/Browse"));
+            Assert.Matches(">\\s*SQLdm\\s*</a>", Get(bobBrowser, "/Directory/Index/1/1/Browse"));
 
             // Following a person brings their posts into the newsfeed.
             Post(annBrowser, ann.Id, "News from Ann");
