@@ -225,17 +225,15 @@ namespace PulsePlatformService
             return new Regex(expression, RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
 
-        public ImageData GetImage(int objectId, ref bool more)
-        {
-            // Directory objects of this platform have no pictures of their own.
-            more = false;
-            return null;
-        }
+        /// <summary>A transparent 1x1 PNG: directory objects of this platform have no pictures of their own.</summary>
+        const string BlankPicture = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII=";
+
+        public ImageData GetImage(int objectId, ref bool more) => GetImageId(0, ref more);
 
         public ImageData GetImageId(int imageId, ref bool more)
         {
             more = false;
-            return null;
+            return new ImageData { ImageId = imageId, ImageType = ImageType.Png, Data = Convert.FromBase64String(BlankPicture) };
         }
 
         public List<ApplicationAsset> GetApplicationAssets(int userId, int? applicationId)

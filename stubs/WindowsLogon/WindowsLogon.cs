@@ -2,7 +2,7 @@
 // service this machine doesn't have. An account of this machine (domain: this machine's name, its
 // Environment.UserDomainName, "." or none) logs on when the password matches its /etc/shadow entry
 // (checked with crypt(3)). The token is the account's uid, which is what Mono's WindowsIdentity takes as a
-// token on Linux.
+// token on Linux. A failed logon leaves ERROR_LOGON_FAILURE as the last Win32 error, as advapi32 does.
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,25 @@ namespace WindowsLogon
         [DllImport("libcrypt.so.1", EntryPoint = "crypt")]
         static extern IntPtr crypt(string key, string salt);
 
+        [DllImport("libc", EntryPoint = "__errno_location")]
+        static extern IntPtr errno_location();
+
+        // Mono keeps errno as the last Win32 error after a call marked SetLastError.
+        [DllImport("libc", EntryPoint = "getpid", SetLastError = true)]
+        static extern int getpid();
+
+        const int ERROR_LOGON_FAILURE = 1326;
+
         public static bool LogonUser(string userName, string domain, string password, int logonType, int logonProvider, out IntPtr token)
+        {
+            if (Logon(userName, domain, password, out token))
+                return true;
+            Marshal.WriteInt32(errno_location(), ERROR_LOGON_FAILURE);
+            getpid();
+            return false;
+        }
+
+        static bool Logon(string userName, string domain, string password, out IntPtr token)
         {
             token = IntPtr.Zero;
             if (string.IsNullOrEmpty(userName) || password == null || !IsThisMachine(domain))

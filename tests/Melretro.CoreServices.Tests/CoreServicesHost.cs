@@ -28,6 +28,12 @@ namespace Melretro.CoreServices.Tests
         {
             Port = port;
             Database = database;
+            using (var probe = new System.Net.Sockets.TcpClient())
+            {
+                try { probe.Connect(IPAddress.Loopback, port); } catch (System.Net.Sockets.SocketException) { }
+                if (probe.Connected)
+                    throw new InvalidOperationException("Port " + port + " is in use (a service left running by an interrupted run?)");
+            }
             DropDatabase(database);
             Dir = Path.Combine(Path.GetTempPath(), database + "_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
@@ -60,6 +66,9 @@ namespace Melretro.CoreServices.Tests
             process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
+            // Should the runner exit without disposing the fixture that holds this host, the service still stops.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Stop();
             WaitUntilStarted();
         }
 
@@ -153,11 +162,22 @@ namespace Melretro.CoreServices.Tests
             }
         }
 
+        void Stop()
+        {
+            try
+            {
+                if (!process.HasExited)
+                    process.Kill();
+                process.WaitForExit(10000);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         public void Dispose()
         {
-            if (!process.HasExited)
-                process.Kill();
-            process.WaitForExit(10000);
+            Stop();
             process.Dispose();
             try { Directory.Delete(Dir, true); } catch (IOException) { }
             DropDatabase(Database);

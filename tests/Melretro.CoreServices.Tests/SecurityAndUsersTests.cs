@@ -33,10 +33,18 @@ namespace Melretro.CoreServices.Tests
             {
                 { "EnableSecurity", "True" }, { "InitialUsers", Admin }, { "SmtpServerPort", SmtpPort.ToString() }
             });
-            AdminId = SecurityAndUsersTests.Id(Call("GET", "/Users?account=" + Uri.EscapeDataString(Admin), Admin).Body);
-            ViewerRole = SecurityAndUsersTests.Id(Call("POST", "/Products/1/Roles", Admin, "[{\"Name\":\"viewer\"}]").Body);
-            PlainId = SecurityAndUsersTests.Id(Call("POST", "/Users", Admin, "{\"Account\":" + Json(Plain) + ",\"UserType\":\"U\"}").Body);
-            Call("POST", "/Permissions", Admin, "{\"UserID\":" + PlainId + ",\"RoleID\":" + ViewerRole + ",\"ProductID\":1}");
+            try
+            {
+                AdminId = SecurityAndUsersTests.Id(Call("GET", "/Users?account=" + Uri.EscapeDataString(Admin), Admin).Body);
+                ViewerRole = SecurityAndUsersTests.Id(Call("POST", "/Products/1/Roles", Admin, "[{\"Name\":\"viewer\"}]").Body);
+                PlainId = SecurityAndUsersTests.Id(Call("POST", "/Users", Admin, "{\"Account\":" + Json(Plain) + ",\"UserType\":\"U\"}").Body);
+                Call("POST", "/Permissions", Admin, "{\"UserID\":" + PlainId + ",\"RoleID\":" + ViewerRole + ",\"ProductID\":1}");
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public static string Basic(string account, string password = null)
@@ -78,9 +86,7 @@ namespace Melretro.CoreServices.Tests
 
         public void Dispose()
         {
-            System.IO.File.AppendAllText("/tmp/h12/dispose.txt", "dispose " + DateTime.Now + "\n");
             Host.Dispose();
-            System.IO.File.AppendAllText("/tmp/h12/dispose.txt", "host disposed\n");
             Run("userdel", AdminName);
             Run("userdel", PlainName);
         }

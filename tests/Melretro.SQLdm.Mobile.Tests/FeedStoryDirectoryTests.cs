@@ -22,6 +22,9 @@ namespace Melretro.SQLdm.Mobile.Tests
             bob = host.AddUser("secret6");
             Assert.Equal("/", WebHost.Post(annBrowser, "/Account/LogIn", ("Name", ann.Name), ("Password", "secret5")).Location);
             Assert.Equal("/", WebHost.Post(bobBrowser, "/Account/LogIn", ("Name", bob.Name), ("Password", "secret6")).Location);
+            // Where log on leads: the home menu starts the pages' back links.
+            Get(annBrowser, "/");
+            Get(bobBrowser, "/");
             var assets = host.Service.GetApplicationAssets(ann.Id, null);
             application = assets[0].AppId;
             production = assets.Find(a => a.AppAssetId == 1).PulseId;
@@ -87,8 +90,9 @@ namespace Melretro.SQLdm.Mobile.Tests
             Assert.DoesNotContain(">Like</a>", Get(annBrowser, page));
             Assert.Contains(">Like</a>", Get(bobBrowser, page));
 
-            Assert.Contains("An answer from Bob", WebHost.Post(bobBrowser, "/Story/CommentAjax/" + story, ("comment", "An answer from Bob")).Body);
-            Assert.Contains("An answer from Bob", Get(annBrowser, "/Story/StoryAjax/" + story + "/Comments"));
+            // Markup is dropped from what is written, and the text is shown as typed.
+            Assert.Contains("An answer from Bob&#39;s", WebHost.Post(bobBrowser, "/Story/CommentAjax/" + story, ("comment", "An answer from <b>Bob</b>'s")).Body);
+            Assert.Contains("An answer from Bob&#39;s", Get(annBrowser, "/Story/StoryAjax/" + story + "/Comments"));
             Assert.Contains(">1 Comment<", Stories(annBrowser, Menu(annBrowser, "Newsfeed")));
 
             // Like and unlike toggle the link, and each is kept as an update of the story.

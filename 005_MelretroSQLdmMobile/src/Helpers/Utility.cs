@@ -1058,7 +1058,8 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
         public static string Sanitize(this string value)
         {
-            return HttpUtility.HtmlEncode(value);
+            // Markup is dropped; the text is stored as typed, as UpdatePlaceholderTags encodes it when shown.
+            return Regex.Replace(value ?? String.Empty, "<[^>]*>", String.Empty);
         }
 
         public static ExceptionMessage Interpret(this Exception exception)
