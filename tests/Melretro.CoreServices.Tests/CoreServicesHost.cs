@@ -183,4 +183,35 @@ namespace Melretro.CoreServices.Tests
             DropDatabase(Database);
         }
     }
+
+    /// <summary>Machine accounts for the tests that sign in with Basic; test classes run in parallel, so each
+    /// command is tried again while another holds the account files' lock (exit code 1 or 10).</summary>
+    public static class LocalAccount
+    {
+        public static void Add(string name, string password)
+        {
+            Run("useradd", "-M -N -s /usr/sbin/nologin " + name);
+            Run("chpasswd", "", name + ":" + password);
+        }
+
+        public static void Remove(string name)
+        {
+            Run("userdel", name);
+        }
+
+        static void Run(string file, string arguments, string input = null)
+        {
+            for (int attempt = 0; attempt < 40; attempt++, Thread.Sleep(250))
+                using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true }))
+                {
+                    if (input != null)
+                        process.StandardInput.WriteLine(input);
+                    process.StandardInput.Close();
+                    process.StandardError.ReadToEnd();
+                    process.WaitForExit();
+                    if (process.ExitCode != 1 && process.ExitCode != 10)
+                        return;
+                }
+        }
+    }
 }

@@ -25,8 +25,7 @@ namespace Melretro.CoreServices.Tests
 
         public DashboardFixture()
         {
-            Run("useradd", "-M -N -s /usr/sbin/nologin " + Account, null);
-            Run("chpasswd", "", Account + ":" + Password);
+            LocalAccount.Add(Account, Password);
             Service = new CoreServicesHost(15392, "melretro_h14_dashboard", new Dictionary<string, string> { { "EnableSecurity", "True" }, { "InitialUsers", User } });
         }
 
@@ -65,27 +64,10 @@ namespace Melretro.CoreServices.Tests
             return new[] { view }.Concat(Sql("INSERT INTO view_columns (view_id, column_number) VALUES (" + view + ", 1), (" + view + ", 2) RETURNING id")).ToArray();
         }
 
-        /// <summary>Runs an account command, again while another test's holds the account files' lock (exit code 1 or 10).</summary>
-        static void Run(string file, string arguments, string input)
-        {
-            for (int attempt = 0; attempt < 40; attempt++)
-            {
-                var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true });
-                if (input != null)
-                    process.StandardInput.WriteLine(input);
-                process.StandardInput.Close();
-                process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 1 && process.ExitCode != 10)
-                    return;
-                Thread.Sleep(250);
-            }
-        }
-
         public void Dispose()
         {
             Service.Dispose();
-            Run("userdel", Account, null);
+            LocalAccount.Remove(Account);
         }
     }
 

@@ -65,8 +65,7 @@ public class TestAddIn : PluginHVA.AddInSideAdapters.PluginBase
 
         public ProductsFixture()
         {
-            Run("useradd", "-M -N -s /usr/sbin/nologin " + Account, null, 9); // 9: the account exists
-            Run("chpasswd", "", Account + ":" + Password);
+            LocalAccount.Add(Account, Password);
             Directory.CreateDirectory(work);
             Service = new CoreServicesHost(15380, "melretro_h13_products", new Dictionary<string, string> { { "EnableSecurity", "True" }, { "InitialUsers", User } });
         }
@@ -93,26 +92,10 @@ public class TestAddIn : PluginHVA.AddInSideAdapters.PluginBase
             }
         }
 
-        /// <summary>Runs an account command, again while another one holds the account files' lock.</summary>
-        static void Run(string command, string arguments, string input = null, int alsoFine = 0)
-        {
-            for (int attempt = 0; attempt < 40; attempt++, System.Threading.Thread.Sleep(250))
-                using (var process = Process.Start(new ProcessStartInfo(command, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true }))
-                {
-                    if (input != null)
-                        process.StandardInput.WriteLine(input);
-                    process.StandardInput.Close();
-                    process.StandardError.ReadToEnd();
-                    process.WaitForExit();
-                    if (process.ExitCode == 0 || process.ExitCode == alsoFine)
-                        return;
-                }
-        }
-
         public void Dispose()
         {
             Service.Dispose();
-            Run("userdel", Account, null, 6); // 6: no such account
+            LocalAccount.Remove(Account);
             try { Directory.Delete(work, true); } catch (IOException) { }
         }
     }

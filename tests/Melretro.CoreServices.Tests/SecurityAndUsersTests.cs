@@ -27,8 +27,8 @@ namespace Melretro.CoreServices.Tests
 
         public SecuredService()
         {
-            AddAccount(AdminName);
-            AddAccount(PlainName);
+            LocalAccount.Add(AdminName, "Pw-" + AdminName.Substring(AdminName.Length - 5));
+            LocalAccount.Add(PlainName, "Pw-" + PlainName.Substring(PlainName.Length - 5));
             Host = new CoreServicesHost(15355, "melretro_h12_security", new Dictionary<string, string>
             {
                 { "EnableSecurity", "True" }, { "InitialUsers", Admin }, { "SmtpServerPort", SmtpPort.ToString() }
@@ -64,31 +64,11 @@ namespace Melretro.CoreServices.Tests
             return Host.Send(method, path, body ?? (method == "GET" || method == "DELETE" ? null : ""), authorization);
         }
 
-        static void AddAccount(string name)
-        {
-            if (Run("id", name) != 0)
-                Run("useradd", "-M " + name);
-            Run("chpasswd", null, name + ":Pw-" + name.Substring(name.Length - 5));
-        }
-
-        static int Run(string file, string args, string input = null)
-        {
-            var info = new ProcessStartInfo(file, args ?? "") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            using (var process = Process.Start(info))
-            {
-                if (input != null)
-                    process.StandardInput.WriteLine(input);
-                process.StandardInput.Close();
-                process.WaitForExit();
-                return process.ExitCode;
-            }
-        }
-
         public void Dispose()
         {
             Host.Dispose();
-            Run("userdel", AdminName);
-            Run("userdel", PlainName);
+            LocalAccount.Remove(AdminName);
+            LocalAccount.Remove(PlainName);
         }
     }
 
