@@ -67,8 +67,8 @@ namespace Infragistics.Controls.Timelines
         {
             this.DefaultStyleKey = typeof(Timeline);
 
-            // The SDK used here cannot compile XAML to BAML, so the theme is loaded from the loose
-            // XAML and the styles reach the timeline and its parts through its resources.
+            // The theme is loaded from the loose XAML and merged into the timeline's resources, so its
+            // styles reach the timeline and its parts by type.
             using (Stream stream = typeof(Timeline).Assembly.GetManifestResourceStream(GenericThemeResourceName))
             {
                 this.Resources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(stream));
@@ -128,14 +128,6 @@ namespace Infragistics.Controls.Timelines
         internal TimelineScene Scene
         {
             get { return _scene; }
-        }
-
-        /// <summary>
-        /// The preview axis of the template.
-        /// </summary>
-        internal PreviewAxis PreviewAxis
-        {
-            get { return _previewAxis; }
         }
 
         /// <summary>

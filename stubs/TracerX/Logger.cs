@@ -24,7 +24,6 @@ namespace TracerX
         Logger(string name) { Name = name; }
 
         public static Logger GetLogger(string name) => loggers.GetOrAdd(name, n => new Logger(n));
-        public static Logger GetLogger(Type type) => GetLogger(type.FullName);
 
         /// <summary>The root logger's console level applies to every logger that sets none of its own.</summary>
         static TraceLevel EffectiveConsoleLevel(Logger logger) =>
@@ -43,7 +42,7 @@ namespace TracerX
 
         public static class FileLogging
         {
-            public static string Directory { get; set; } = Environment.GetEnvironmentVariable("TRACERX_DIR") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs");
+            public static string Directory { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs");
             public static string Name { get; set; } = Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName);
             public static string FullFilePath => Path.Combine(Directory, Name + ".log");
             public static bool IsOpen { get; private set; }
@@ -68,20 +67,15 @@ namespace TracerX
 
         static string Join(object[] parts) => string.Concat(parts.Select(p => p?.ToString() ?? "null"));
 
-        public void Fatal(params object[] parts) => Write(TraceLevel.Fatal, Join(parts));
         public void Error(params object[] parts) => Write(TraceLevel.Error, Join(parts));
-        public void Warn(params object[] parts) => Write(TraceLevel.Warn, Join(parts));
         public void Info(params object[] parts) => Write(TraceLevel.Info, Join(parts));
         public void Debug(params object[] parts) => Write(TraceLevel.Debug, Join(parts));
-        public void Verbose(params object[] parts) => Write(TraceLevel.Verbose, Join(parts));
         public void ErrorFormat(string format, params object[] args) => Write(TraceLevel.Error, string.Format(format, args));
-        public void WarnFormat(string format, params object[] args) => Write(TraceLevel.Warn, string.Format(format, args));
         public void InfoFormat(string format, params object[] args) => Write(TraceLevel.Info, string.Format(format, args));
-        public void DebugFormat(string format, params object[] args) => Write(TraceLevel.Debug, string.Format(format, args));
 
-        public IDisposable ErrorCall(string method = null) => new Call(this, TraceLevel.Error, method);
-        public IDisposable InfoCall(string method = null) => new Call(this, TraceLevel.Info, method);
-        public IDisposable DebugCall(string method = null) => new Call(this, TraceLevel.Debug, method);
+        public IDisposable ErrorCall(string method) => new Call(this, TraceLevel.Error, method);
+        public IDisposable InfoCall(string method) => new Call(this, TraceLevel.Info, method);
+        public IDisposable DebugCall(string method) => new Call(this, TraceLevel.Debug, method);
 
         /// <summary>Logs entering a method when made and leaving it when disposed.</summary>
         sealed class Call : IDisposable
@@ -89,7 +83,7 @@ namespace TracerX
             readonly Logger logger; readonly TraceLevel level; readonly string method;
             public Call(Logger logger, TraceLevel level, string method)
             {
-                this.logger = logger; this.level = level; this.method = method ?? new StackFrame(2).GetMethod()?.Name;
+                this.logger = logger; this.level = level; this.method = method;
                 logger.Write(level, "Entering " + this.method);
             }
             public void Dispose() => logger.Write(level, "Leaving " + method);

@@ -22,13 +22,5 @@ namespace Infragistics.Controls.Timelines.AutomationPeers
         {
             return "NumericTimeAxis";
         }
-
-        /// <summary>
-        /// The axis is a custom control.
-        /// </summary>
-        protected override AutomationControlType GetAutomationControlTypeCore()
-        {
-            return AutomationControlType.Custom;
-        }
     }
 }
