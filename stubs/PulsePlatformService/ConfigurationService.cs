@@ -65,6 +65,15 @@ namespace PulsePlatformService
             return connection.DataSource.Trim().ToLowerInvariant() + "/" + connection.InitialCatalog.Trim();
         }
 
+        /// <summary>The repository's registration, made (as a new, empty repository) when it has none.</summary>
+        static RepositoryRegistration Registration(PlatformConfiguration config, string name)
+        {
+            var repository = config.Registrations.FirstOrDefault(r => r.Repository == name);
+            if (repository == null)
+                config.Registrations.Add(repository = new RepositoryRegistration { Repository = name, RepositoryVersion = RepositoryVersion });
+            return repository;
+        }
+
         static RepositoryRegistration CurrentRepository(PlatformConfiguration config)
         {
             if (config.ConnectionString == null || String.IsNullOrEmpty(config.ConnectionString.DataSource))
@@ -87,13 +96,7 @@ namespace PulsePlatformService
             // The server must at least resolve; an unknown database becomes a new, empty repository.
             string name = RepositoryName(connectionInfo);
             Dns.GetHostAddresses(connectionInfo.DataSource.Trim());
-            return Use(c =>
-            {
-                var repository = c.Registrations.FirstOrDefault(r => r.Repository == name);
-                if (repository == null)
-                    c.Registrations.Add(repository = new RepositoryRegistration { Repository = name, RepositoryVersion = RepositoryVersion });
-                return repository.RepositoryVersion;
-            }, true);
+            return Use(c => Registration(c, name).RepositoryVersion, true);
         }
 
         public PulseConnectionString GetConnectionString() => Use(c => c.ConnectionString, false);
@@ -105,11 +108,7 @@ namespace PulsePlatformService
                 c.ConnectionString = connectionInfo;
                 if (connectionInfo == null || String.IsNullOrEmpty(connectionInfo.DataSource))
                     return;
-                string name = RepositoryName(connectionInfo);
-                var repository = c.Registrations.FirstOrDefault(r => r.Repository == name);
-                if (repository == null)
-                    c.Registrations.Add(repository = new RepositoryRegistration { Repository = name, RepositoryVersion = RepositoryVersion });
-                repository.RegisteredService = ServiceName;
+                Registration(c, RepositoryName(connectionInfo)).RegisteredService = ServiceName;
             });
         }
 

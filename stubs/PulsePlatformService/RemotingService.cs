@@ -95,13 +95,8 @@ namespace PulsePlatformService
             // The administrator set through the configuration service (Platform Manager) comes first.
             AdminInfo info = new ConfigurationService().GetPulseAdminInfo();
             if (info == null || String.IsNullOrEmpty(info.Name) && String.IsNullOrEmpty(info.Email))
-            {
-                var sample = NewsfeedState.Data.Administrator;
-                if (sample == null)
-                    return null;
-                info = new AdminInfo { Name = sample.Name, Email = sample.Email, Phone = sample.Phone };
-            }
-            return new T { Name = info.Name, Email = info.Email, Phone = info.Phone };
+                info = NewsfeedState.Data.Administrator;
+            return info == null ? null : new T { Name = info.Name, Email = info.Email, Phone = info.Phone };
         }
 
         static UserRecord FindUser(NewsfeedState s, string name) =>
@@ -178,9 +173,8 @@ namespace PulsePlatformService
         public List<IDirectoryObject> GetDirectory<TFactory>(int? userId, DirectoryType directoryType, string searchPattern, int? page, int? pageSize, out bool more)
             where TFactory : IDirectoryObjectFactory, new()
         {
-            var type = directoryType == DirectoryType.Users ? DirectoryObjectType.User
-                : directoryType == DirectoryType.Applications ? DirectoryObjectType.Application : DirectoryObjectType.Asset;
-            return ReadDirectory(new TFactory(), o => Matches(o, type), searchPattern, page, pageSize, out more);
+            // Applications is the one section of the directory its clients read as a whole.
+            return ReadDirectory(new TFactory(), o => Matches(o, DirectoryObjectType.Application), searchPattern, page, pageSize, out more);
         }
 
         static List<IDirectoryObject> ReadDirectory(IDirectoryObjectFactory factory, Func<DirectoryObject, bool> filter, string searchPattern, int? page, int? pageSize, out bool more)
@@ -432,8 +426,7 @@ namespace PulsePlatformService
 
         public List<Story> GetMostRecentNews(int userId, int pageSize, int cursorSize, int commentCount, MostRecentFilter filter, ref int[] cursor, ref DateTime asOfDate)
         {
-            DateTime now = DateTime.UtcNow;
-            var ids = NewsfeedState.Use(s =>
+            return FirstPage(userId, s =>
             {
                 var followed = new HashSet<int>(s.Followings.Where(f => f.UserId == userId).Select(f => f.ObjectId));
                 followed.Add(userId);
@@ -441,38 +434,33 @@ namespace PulsePlatformService
                     .Where(st => filter == MostRecentFilter.All
                                  || filter == MostRecentFilter.Application && st.ApplicationId != 0
                                  || filter == MostRecentFilter.Users && KindOf(s, st.FromId) == DirectoryObjectType.User
-                                 || filter == MostRecentFilter.Database && KindOf(s, st.ToId) == DirectoryObjectType.Asset)
-                    .OrderByDescending(st => st.UTCPublished).ThenByDescending(st => st.PostId)
-                    .Select(st => st.PostId).Take(cursorSize).ToArray();
-            }, false);
-            cursor = ids;
-            asOfDate = now;
-            return GetStorySummaries(userId, ids.Take(pageSize).ToArray(), commentCount, new int[0], now);
+                                 || filter == MostRecentFilter.Database && KindOf(s, st.ToId) == DirectoryObjectType.Asset);
+            }, pageSize, cursorSize, commentCount, out cursor, out asOfDate);
         }
 
         public List<Story> GetBookmarkedStories(int userId, int pageSize, int cursorSize, int commentCount, StoryOrder order, ref int[] cursor, ref DateTime asOfDate)
         {
-            DateTime now = DateTime.UtcNow;
-            var ids = NewsfeedState.Use(s =>
-                s.Stories.Where(st => s.Bookmarks.Any(b => b.UserId == userId && b.ObjectId == st.PostId) && InOrder(s, st, order))
-                    .OrderByDescending(st => st.UTCPublished).ThenByDescending(st => st.PostId)
-                    .Select(st => st.PostId).Take(cursorSize).ToArray(), false);
-            cursor = ids;
-            asOfDate = now;
-            return GetStorySummaries(userId, ids.Take(pageSize).ToArray(), commentCount, new int[0], now);
+            return FirstPage(userId, s => s.Stories.Where(st => s.Bookmarks.Any(b => b.UserId == userId && b.ObjectId == st.PostId) && InOrder(s, st, order)),
+                pageSize, cursorSize, commentCount, out cursor, out asOfDate);
         }
 
         public List<Story> GetWall(int userId, int objectId, int pageSize, int cursorSize, int commentCount, StoryOrder order, WallFilter filter, ref int[] cursor, ref DateTime asOfDate)
         {
-            DateTime now = DateTime.UtcNow;
-            var ids = NewsfeedState.Use(s =>
-                s.Stories.Where(st => st.FromId == objectId || filter == WallFilter.Everyone && st.ToId == objectId)
-                    .Where(st => InOrder(s, st, order))
-                    .OrderByDescending(st => st.UTCPublished).ThenByDescending(st => st.PostId)
-                    .Select(st => st.PostId).Take(cursorSize).ToArray(), false);
-            cursor = ids;
-            asOfDate = now;
-            return GetStorySummaries(userId, ids.Take(pageSize).ToArray(), commentCount, new int[0], now);
+            return FirstPage(userId, s => s.Stories.Where(st => st.FromId == objectId || filter == WallFilter.Everyone && st.ToId == objectId)
+                    .Where(st => InOrder(s, st, order)),
+                pageSize, cursorSize, commentCount, out cursor, out asOfDate);
+        }
+
+        /// <summary>
+        /// The first page of a list of stories: cursor gets the ids of up to cursorSize of them, newest
+        /// first, and asOfDate the time of that snapshot.
+        /// </summary>
+        List<Story> FirstPage(int userId, Func<NewsfeedState, IEnumerable<StoryRecord>> stories, int pageSize, int cursorSize, int commentCount, out int[] cursor, out DateTime asOfDate)
+        {
+            asOfDate = DateTime.UtcNow;
+            cursor = NewsfeedState.Use(s => stories(s).OrderByDescending(st => st.UTCPublished).ThenByDescending(st => st.PostId)
+                .Select(st => st.PostId).Take(cursorSize).ToArray(), false);
+            return GetStorySummaries(userId, cursor.Take(pageSize).ToArray(), commentCount, new int[0], asOfDate);
         }
 
         public List<Story> GetTopNews(int userId, int pageSize, int cursorSize, int commentCount, ref int[] cursor)
@@ -824,11 +812,7 @@ namespace PulsePlatformService
         }
 
         /// <summary>The notification server is the one the Platform Manager sets through the configuration service.</summary>
-        public bool IsSmtpConfigured()
-        {
-            var smtp = new ConfigurationService().GetSmtpConfiguration();
-            return smtp != null && !String.IsNullOrWhiteSpace(smtp.SmtpServer);
-        }
+        public bool IsSmtpConfigured() => !String.IsNullOrWhiteSpace(new ConfigurationService().GetSmtpConfiguration().SmtpServer);
 
         #endregion
 

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Melretro.Newsfeed.Shared.DataModel;
 using Newtonsoft.Json;
 
 namespace PulsePlatformService
@@ -23,17 +24,10 @@ namespace PulsePlatformService
         }
 
         /// <summary>The administrator shown until one is set through the configuration service.</summary>
-        public SampleAdmin Administrator { get; set; }
+        public AdminInfo Administrator { get; set; }
         /// <summary>Users the platform starts with (added once, on the first start with an empty state).</summary>
         public List<SampleUser> Users { get; set; } = new List<SampleUser>();
         public List<SampleApplication> Applications { get; set; } = new List<SampleApplication>();
-    }
-
-    public class SampleAdmin
-    {
-        public string Name { get; set; }
-        public string Email { get; set; }
-        public string Phone { get; set; }
     }
 
     public class SampleUser

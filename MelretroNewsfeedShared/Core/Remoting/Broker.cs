@@ -15,7 +15,6 @@ namespace Melretro.Newsfeed.Core.Remoting
     {
         private const int ConnectTimeoutMilliseconds = 5000;
         private static readonly object channelLock = new object();
-        private static bool channelRegistered;
 
         /// <summary>
         /// A proxy for the service T at the endpoint (e.g. "tcp://127.0.0.1:5167"). Throws a
@@ -45,12 +44,9 @@ namespace Melretro.Newsfeed.Core.Remoting
         {
             lock (channelLock)
             {
-                if (channelRegistered)
-                    return;
                 // A client may already have a TCP channel of its own; one is enough.
                 if (ChannelServices.GetChannel("tcp") == null)
                     ChannelServices.RegisterChannel(new TcpClientChannel(), false);
-                channelRegistered = true;
             }
         }
 

@@ -5,8 +5,6 @@ namespace Melretro.Newsfeed.Shared.DataModel
     /// </summary>
     public enum DirectoryType
     {
-        Users,
-        Applications,
-        Assets
+        Applications
     }
 }
