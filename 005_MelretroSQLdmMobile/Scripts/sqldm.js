@@ -3,15 +3,20 @@
 //   data-load="url"      the element's content is the HTML the url answers (a partial view);
 //   data-chart="url"     the element draws the JSON of Asset/PanelSampling or Asset/Sampling as SVG lines;
 //   a[data-message]      a click asks the link's url and shows the text it answers (then reloads the
-//                        page when the link also has data-reload).
+//                        page when the link also has data-reload);
+//   data-ajax="url"      a click calls the url (a form posts its fields to it instead) and puts the
+//                        answer where data-mode says: "self" in place of the element, "html" into
+//                        data-target (the default), "append"/"prepend" at the end/start of data-target,
+//                        "toggle" into data-target and swaps the link with its data-alt-url/data-alt-text,
+//                        "go" then opens data-next.
 (function () {
-    if (window.sqldmFill)
-        return;
-    function get(url, done) {
+    function call(url, body, done) {
         var request = new XMLHttpRequest();
-        request.open("GET", url);
+        request.open(body == null ? "GET" : "POST", url);
+        if (body != null)
+            request.setRequestHeader("Content-Type", "application/x-www-form-urlencoded");
         request.onload = function () { done(request.responseText); };
-        request.send();
+        request.send(body);
     }
 
     function time(value) {
@@ -47,12 +52,12 @@
         Array.prototype.forEach.call(root.querySelectorAll("[data-load]"), function (element) {
             var url = element.getAttribute("data-load");
             element.removeAttribute("data-load");
-            get(url, function (html) { element.innerHTML = html; fill(element); });
+            call(url, null, function (html) { element.innerHTML = html; fill(element); });
         });
         Array.prototype.forEach.call(root.querySelectorAll("[data-chart]"), function (element) {
             var url = element.getAttribute("data-chart");
             element.removeAttribute("data-chart");
-            get(url, function (text) { chart(element, text ? JSON.parse(text) : null); });
+            call(url, null, function (text) { chart(element, text ? JSON.parse(text) : null); });
         });
     }
 
@@ -63,15 +68,66 @@
         e.preventDefault();
         if (link.getAttribute("data-message") && !confirm(link.getAttribute("data-message")))
             return;
-        get(link.href, function (text) {
+        call(link.href, null, function (text) {
             alert(text);
             if (link.hasAttribute("data-reload"))
                 location.reload();
         });
     });
 
-    // Partials put into the page by other scripts are filled too.
-    new MutationObserver(function () { fill(document); }).observe(document.documentElement, { childList: true, subtree: true });
+    // The answer goes where the element's data-mode says; the partials it holds are filled.
+    function place(el, html) {
+        var mode = el.getAttribute("data-mode") || "html";
+        var target = el.getAttribute("data-target") ? document.querySelector(el.getAttribute("data-target")) : el;
+        if (mode === "self") {
+            var parent = el.parentNode;
+            el.insertAdjacentHTML("afterend", html);
+            parent.removeChild(el);
+            fill(parent);
+        }
+        else if (mode === "go")
+            location.href = el.getAttribute("data-next");
+        else {
+            if (mode === "append")
+                target.insertAdjacentHTML("beforeend", html);
+            else if (mode === "prepend")
+                target.insertAdjacentHTML("afterbegin", html);
+            else
+                target.innerHTML = html;
+            if (mode === "toggle") {
+                var url = el.getAttribute("data-ajax"), text = el.textContent;
+                el.setAttribute("data-ajax", el.getAttribute("data-alt-url"));
+                el.setAttribute("data-alt-url", url);
+                el.textContent = el.getAttribute("data-alt-text");
+                el.setAttribute("data-alt-text", text);
+            }
+            fill(target);
+        }
+    }
+
+    document.addEventListener("click", function (e) {
+        var el = e.target.closest && e.target.closest("[data-ajax]:not(form)");
+        if (!el)
+            return;
+        e.preventDefault();
+        call(el.getAttribute("data-ajax"), null, function (html) { place(el, html); });
+    });
+
+    document.addEventListener("submit", function (e) {
+        var form = e.target;
+        if (!form.getAttribute("data-ajax"))
+            return;
+        e.preventDefault();
+        var fields = [];
+        for (var i = 0; i < form.elements.length; i++) {
+            var f = form.elements[i];
+            if (f.name && (f.type !== "checkbox" || f.checked))
+                fields.push(encodeURIComponent(f.name) + "=" + encodeURIComponent(f.value));
+        }
+        call(form.getAttribute("data-ajax"), fields.join("&"), function (html) { place(form, html); });
+        if (form.getAttribute("data-mode") !== "go")
+            form.reset();
+    });
+
     document.addEventListener("DOMContentLoaded", function () { fill(document); });
-    window.sqldmFill = fill;
 })();

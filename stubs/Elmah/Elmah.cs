@@ -1,8 +1,7 @@
 // Stand-in for ELMAH (Error Logging Modules and Handlers for ASP.NET), which no registry here serves.
 // Only the members SQLdm Mobile calls: signalling an error from a request or the application, and the
-// application's error log. Errors are kept in memory and written to standard error (the host's log).
+// application's error log. Errors are written to standard error (the host's log).
 using System;
-using System.Collections.Generic;
 using System.Web;
 
 namespace Elmah
@@ -22,17 +21,15 @@ namespace Elmah
         public string Url { get; }
     }
 
-    /// <summary>The application's error log: one per application, kept in memory.</summary>
+    /// <summary>The application's error log: one per application.</summary>
     public class ErrorLog
     {
         static readonly ErrorLog log = new ErrorLog();
-        readonly List<Error> errors = new List<Error>();
 
         public static ErrorLog GetDefault(HttpContext context) => log;
 
         public void Log(Error error)
         {
-            lock (errors) errors.Add(error);
             Console.Error.WriteLine("{0:u} {1} {2}", error.Time, error.Url, error.Exception);
         }
     }

@@ -1,26 +1,15 @@
 using System.Collections.Generic;
-using System.Dynamic;
 
 namespace Melretro.SQLdm.Mobile.Helpers
 {
-    /// <summary>One row of a query's result set, whose columns read as members.</summary>
-    public class DynamicRecord : DynamicObject
+    /// <summary>One row of a query's result set: its columns' values by name, in the result set's order.</summary>
+    public class DynamicRecord
     {
-        private readonly Dictionary<string, object> values;
-
         public DynamicRecord(Dictionary<string, object> values)
         {
-            this.values = values;
+            Values = values;
         }
 
-        public override IEnumerable<string> GetDynamicMemberNames()
-        {
-            return values.Keys;
-        }
-
-        public override bool TryGetMember(GetMemberBinder binder, out object result)
-        {
-            return values.TryGetValue(binder.Name, out result);
-        }
+        public Dictionary<string, object> Values { get; }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Configuration;
 using System.Linq;
 using System.Xml.Linq;
@@ -26,11 +25,8 @@ namespace Melretro.SQLdm.Mobile.Properties
         public override SettingsPropertyValueCollection GetPropertyValues(SettingsContext context, SettingsPropertyCollection properties)
         {
             // The file is read as XML: under Mono the web host's GetSection fails on this section.
-            var root = System.Web.HttpRuntime.AppDomainAppPath;
-            var file = root != null ? System.IO.Path.Combine(root, "web.config") : AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            var section = System.IO.File.Exists(file)
-                ? XDocument.Load(file).Root.Elements("applicationSettings").Elements((string)context["GroupName"]).FirstOrDefault()
-                : null;
+            var file = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "web.config");
+            var section = XDocument.Load(file).Root.Elements("applicationSettings").Elements((string)context["GroupName"]).FirstOrDefault();
             var values = new SettingsPropertyValueCollection();
             foreach (SettingsProperty property in properties)
             {
