@@ -38,12 +38,6 @@ namespace Melretro.Newsfeed.Plugins
         /// <summary>Raised when a view asks the host application to do something, e.g. show a help topic.</summary>
         public event EventHandler<ApplicationActionEventArgs> ApplicationActionRequested;
 
-        /// <summary>The view last handed to the host, or null.</summary>
-        public Control CurrentView
-        {
-            get { return _currentView; }
-        }
-
         /// <summary>
         /// Points the plug-in at the platform service (a tcp:// address), names the hosting
         /// application as it is registered with the platform, and remembers the account that logged

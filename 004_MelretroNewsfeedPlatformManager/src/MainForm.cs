@@ -28,7 +28,7 @@ namespace Melretro.Newsfeed.PlatformManager
             Font = new Font("Arial", 9F);
 
             _tabControl = new TabControl { Dock = DockStyle.Fill };
-            StatusTab = new TabPage("Status") { BackColor = Color.White };
+            var statusTab = new TabPage("Status") { BackColor = Color.White };
             RepositoryTab = new TabPage("Repository") { BackColor = Color.White };
             AuthenticationProviderTab = new TabPage("Authentication Provider") { BackColor = Color.White };
             NotificationServerTab = new TabPage("Notification Server") { BackColor = Color.White };
@@ -47,7 +47,7 @@ namespace Melretro.Newsfeed.PlatformManager
             _countsLabel = new Label { Name = "_countsLabel", AutoSize = true, Font = new Font("Arial", 10F, FontStyle.Bold), Margin = new Padding(3, 15, 3, 3) };
             _statusPanel.Controls.Add(_countsLabel, 0, 4);
             _statusPanel.SetColumnSpan(_countsLabel, 3);
-            StatusTab.Controls.Add(_statusPanel);
+            statusTab.Controls.Add(_statusPanel);
 
             RepositoryPage = new RepositoryPage { Dock = DockStyle.Fill };
             RepositoryTab.Controls.Add(RepositoryPage);
@@ -62,7 +62,7 @@ namespace Melretro.Newsfeed.PlatformManager
             ApplicationsUsersPage = new ApplicationsUsersPage { Dock = DockStyle.Fill };
             ApplicationsUsersTab.Controls.Add(ApplicationsUsersPage);
 
-            _tabControl.TabPages.AddRange(new[] { StatusTab, RepositoryTab, AuthenticationProviderTab, NotificationServerTab, AdministratorTab, GroomingTab, ApplicationsUsersTab });
+            _tabControl.TabPages.AddRange(new[] { statusTab, RepositoryTab, AuthenticationProviderTab, NotificationServerTab, AdministratorTab, GroomingTab, ApplicationsUsersTab });
             Controls.Add(_tabControl);
 
             var model = ApplicationModel.Default;
@@ -78,7 +78,6 @@ namespace Melretro.Newsfeed.PlatformManager
             ShowCounts();
         }
 
-        public TabPage StatusTab { get; private set; }
         public TabPage RepositoryTab { get; private set; }
         public TabPage AuthenticationProviderTab { get; private set; }
         public TabPage NotificationServerTab { get; private set; }

@@ -6,8 +6,6 @@ namespace Infragistics.Win
 {
     public class BeforeExitEditModeEventArgs : CancelEventArgs
     {
-        public BeforeExitEditModeEventArgs(bool forceExit) { ForceExit = forceExit; }
-        public bool ForceExit { get; }
     }
 
     public delegate void BeforeExitEditModeEventHandler(object sender, BeforeExitEditModeEventArgs e);

@@ -3,18 +3,18 @@ namespace Infragistics.Win
 {
     public enum DefaultableBoolean { Default, True, False }
 
-    public enum GradientStyle { Default, None, Vertical, Horizontal }
+    public enum GradientStyle { Default, Vertical }
 
-    public enum UIElementBorderStyle { Default, None, Solid, HighlightFlat, Rounded1 }
+    public enum UIElementBorderStyle { Default, None, HighlightFlat, Rounded1 }
 
-    public enum UIElementButtonStyle { Default, Flat, WindowsVistaButton }
+    public enum UIElementButtonStyle { Default, WindowsVistaButton }
 
-    public enum ButtonDisplayStyle { Always, Never, OnMouseEnter, WhenFocused }
+    public enum ButtonDisplayStyle { OnMouseEnter, WhenFocused }
 
-    public enum Alpha { Default, Opaque, Transparent, UseAlphaLevel }
+    public enum Alpha { Default, UseAlphaLevel }
 }
 
 namespace Infragistics.Win.UltraWinMaskedEdit
 {
-    public enum MaskMode { Raw, IncludeLiterals, IncludePromptChars, IncludeBoth }
+    public enum MaskMode { Raw }
 }

@@ -62,7 +62,7 @@ namespace Infragistics.Win.Misc
         private bool FilterDrawsFocus()
         {
             if (DrawFilter == null) return false;
-            var drawParams = new UIElementDrawParams { ElementRect = ClientRectangle };
+            var drawParams = new UIElementDrawParams();
             return (DrawFilter.GetPhasesToFilter(ref drawParams) & DrawPhase.AfterDrawFocus) != 0
                 && DrawFilter.DrawElement(DrawPhase.AfterDrawFocus, ref drawParams);
         }

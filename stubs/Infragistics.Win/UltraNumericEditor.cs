@@ -10,26 +10,15 @@ using System.Windows.Forms;
 
 namespace Infragistics.Win.UltraWinEditors
 {
+    /// <summary>Raised when the editor is left holding text that is not a valid number; the focus stays in the editor.</summary>
     public class ValidationErrorEventArgs : EventArgs
     {
-        public ValidationErrorEventArgs(string invalidText, object lastValidValue)
-        {
-            InvalidText = invalidText;
-            LastValidValue = lastValidValue;
-        }
-
-        public string InvalidText { get; }
-        public object LastValidValue { get; }
-        /// <summary>True (the default) keeps the focus in the editor; false restores the last valid value.</summary>
-        public bool RetainFocus { get; set; } = true;
     }
 
-    public abstract class UltraNumericEditorBase : TextBox, ISupportInitialize
+    public abstract class UltraNumericEditorBase : EditorTextBox
     {
         public delegate void ValidationErrorEventHandler(object sender, ValidationErrorEventArgs e);
 
-        private Appearance _appearance;
-        private UIElementBorderStyle _borderStyle;
         private int? _value;
         private bool _settingText;
 
@@ -46,21 +35,6 @@ namespace Infragistics.Win.UltraWinEditors
         public bool SpinWrap { get; set; }
         public UltraWinMaskedEdit.MaskMode MaskDisplayMode { get; set; }
         public string MaskInput { get; set; }
-        public bool UseAppStyling { get; set; } = true;
-        public DefaultableBoolean UseFlatMode { get; set; }
-        public DefaultableBoolean UseOsThemes { get; set; }
-
-        public Appearance Appearance
-        {
-            get { return _appearance; }
-            set { _appearance = value; EditorStyle.Apply(this, value); }
-        }
-
-        public new UIElementBorderStyle BorderStyle
-        {
-            get { return _borderStyle; }
-            set { _borderStyle = value; base.BorderStyle = EditorStyle.ToBorderStyle(value); }
-        }
 
         /// <summary>The number shown, boxed as an int, or DBNull when there is none.</summary>
         public object Value
@@ -131,7 +105,7 @@ namespace Infragistics.Win.UltraWinEditors
 
         protected override void OnValidating(CancelEventArgs e)
         {
-            var exit = new BeforeExitEditModeEventArgs(false);
+            var exit = new BeforeExitEditModeEventArgs();
             BeforeExitEditMode?.Invoke(this, exit);
             if (exit.Cancel)
             {
@@ -142,18 +116,11 @@ namespace Infragistics.Win.UltraWinEditors
             int? number;
             if (!TryParseText(out number))
             {
-                var error = new ValidationErrorEventArgs(Text, Value);
-                ValidationError?.Invoke(this, error);
-                if (error.RetainFocus)
-                    e.Cancel = true;
-                else
-                    Value = error.LastValidValue;
+                ValidationError?.Invoke(this, new ValidationErrorEventArgs());
+                e.Cancel = true;
             }
             base.OnValidating(e);
         }
-
-        public void BeginInit() { }
-        public void EndInit() { }
     }
 
     public class UltraNumericEditor : UltraNumericEditorBase

@@ -22,8 +22,6 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             ConfigureRepository();
         }
 
-        private void Click(Control page, string button) => _pm.Post(() => _pm.Find<Button>(page, button).PerformClick());
-
         [Fact]
         public void M4_RepositoryPage_TestsListsSaves_AndRemovesTheRegistration()
         {

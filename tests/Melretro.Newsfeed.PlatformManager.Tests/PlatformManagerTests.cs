@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinEditors;
 using Melretro.Newsfeed.Core.Configuration;
 using Melretro.Newsfeed.Core.Database;
@@ -24,6 +23,8 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         private static ApplicationModel Model => ApplicationModel.Default;
 
         public PlatformManagerTests(PlatformFixture fixture) { _pm = fixture; }
+
+        private void Click(Control page, string button) => _pm.Post(() => _pm.Find<Button>(page, button).PerformClick());
 
         private void ConfigureRepository()
         {
@@ -119,7 +120,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
                     _pm.Find<UltraTextEditor>(page, "_machineTextBox").Text = "127.0.0.1";
                     _pm.Find<UltraNumericEditor>(page, "_portEditor").Value = 15121;
                 });
-                _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+                Click(page, "_testButton");
                 Assert.StartsWith("The Authentication Provider connection test was successful!", _pm.Answer(DialogResult.Yes));
                 Assert.Equal("The Authentication Provider configuration has been saved.", _pm.Answer(DialogResult.OK));
             }
@@ -127,7 +128,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             Assert.Equal(new Uri("tcp://127.0.0.1:15121/"), Controller.GetPulseAuthenticationProvider());
 
             _pm.Ui(() => _pm.Find<UltraNumericEditor>(page, "_portEditor").Value = 15122);
-            _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+            Click(page, "_testButton");
             var message = _pm.Answer(DialogResult.OK);
             Assert.StartsWith("Although the SQLdm Mobile & Newsfeed Service successfully contacted 127.0.0.1,", message);
             Assert.Contains("port 15122 is being used", message);
@@ -152,10 +153,10 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             Assert.Equal(120, _pm.Ui(() => _pm.Find<UltraNumericEditor>(page, "_timeoutEditor").Value));
             Assert.Equal("2 minutes ", _pm.Ui(() => _pm.Find<Label>(page, "_timeoutLabel").Text));
 
-            _pm.Post(() => _pm.Find<UltraButton>(page, "_testButton").PerformClick());
+            Click(page, "_testButton");
             var dialog = _pm.WaitForForm<SmtpTestDialog>();
             _pm.Ui(() => _pm.Find<UltraTextEditor>(dialog, "_toTextbox").Text = "admin@example.com");
-            _pm.Post(() => _pm.Find<UltraButton>(dialog, "_sendButton").PerformClick());
+            Click(dialog, "_sendButton");
             Assert.StartsWith("A test email was successfully sent!", _pm.Answer(DialogResult.Yes));
             Assert.Equal("The Notification Server configuration has been saved.", _pm.Answer(DialogResult.OK));
             var mail = sink.Received();
@@ -168,7 +169,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             Assert.Equal(new object[] { "127.0.0.1", 15130, 120, "newsfeed@example.com" }, new object[] { saved.SmtpServer, saved.SmtpServerPort, saved.LoginTimeout, saved.SenderAddress });
 
             _pm.Ui(() => _pm.Find<UltraTextEditor>(page, "_serverTextBox").Text = "");
-            _pm.Post(() => _pm.Find<UltraButton>(page, "_saveButton").PerformClick());
+            Click(page, "_saveButton");
             Assert.Equal("Please specify a server address for the Notification Server.", _pm.Answer(DialogResult.OK));
             Assert.Equal("127.0.0.1", Controller.GetPulseNotificationProvider().SmtpServer);
         }

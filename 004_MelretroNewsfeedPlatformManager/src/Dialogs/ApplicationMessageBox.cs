@@ -12,11 +12,10 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
     {
         private const string Caption = "Newsfeed Platform Manager";
 
-        private ApplicationMessageBox(string message, Exception exception, MessageBoxIcon icon, MessageBoxButtons buttons)
+        private ApplicationMessageBox(string message, Exception exception, MessageBoxButtons buttons)
         {
             Message = message;
             Exception = exception;
-            Icon = icon;
 
             Text = Caption;
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -61,38 +60,35 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
         /// <summary>The exception whose details are shown, if any.</summary>
         public Exception Exception { get; private set; }
 
-        /// <summary>The kind of message: information, warning, question or error.</summary>
-        public new MessageBoxIcon Icon { get; private set; }
-
-        private static DialogResult Show(IWin32Window owner, string message, Exception exception, MessageBoxIcon icon, MessageBoxButtons buttons)
+        private static DialogResult Show(IWin32Window owner, string message, Exception exception, MessageBoxButtons buttons)
         {
-            using (var box = new ApplicationMessageBox(message, exception, icon, buttons))
+            using (var box = new ApplicationMessageBox(message, exception, buttons))
                 return owner == null ? box.ShowDialog() : box.ShowDialog(owner);
         }
 
         public static void ShowInfo(IWin32Window owner, string message)
         {
-            Show(owner, message, null, MessageBoxIcon.Information, MessageBoxButtons.OK);
+            Show(owner, message, null, MessageBoxButtons.OK);
         }
 
         public static void ShowWarning(IWin32Window owner, string message)
         {
-            Show(owner, message, null, MessageBoxIcon.Warning, MessageBoxButtons.OK);
+            Show(owner, message, null, MessageBoxButtons.OK);
         }
 
         public static DialogResult ShowQuestion(IWin32Window owner, string message)
         {
-            return Show(owner, message, null, MessageBoxIcon.Question, MessageBoxButtons.YesNo);
+            return Show(owner, message, null, MessageBoxButtons.YesNo);
         }
 
         public static void ShowError(IWin32Window owner, string message)
         {
-            Show(owner, message, null, MessageBoxIcon.Error, MessageBoxButtons.OK);
+            Show(owner, message, null, MessageBoxButtons.OK);
         }
 
         public static void ShowError(IWin32Window owner, string message, Exception exception)
         {
-            Show(owner, message, exception, MessageBoxIcon.Error, MessageBoxButtons.OK);
+            Show(owner, message, exception, MessageBoxButtons.OK);
         }
     }
 }

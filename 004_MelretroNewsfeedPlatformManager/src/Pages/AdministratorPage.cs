@@ -21,26 +21,19 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         public AdministratorPage()
         {
             BackColor = Color.White;
-            var title = new Label { Text = "Administrator Contact", AutoSize = true, Font = new Font("Arial", 20.25F), ForeColor = Color.FromArgb(228, 108, 10), Location = new Point(15, 15) };
+            var title = PageControls.Title("Administrator Contact");
             var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 3, Location = new Point(0, 0), Size = new Size(500, 100) };
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150F));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            AddRow(fields, "Name", _nameTextBox);
-            AddRow(fields, "E-mail address", _emailTextBox);
-            AddRow(fields, "Phone", _phoneTextBox);
+            PageControls.AddRow(fields, "Name", _nameTextBox);
+            PageControls.AddRow(fields, "E-mail address", _emailTextBox);
+            PageControls.AddRow(fields, "Phone", _phoneTextBox);
             var save = new Button { Name = "_saveButton", Text = "Save", AutoSize = true, Location = new Point(153, 110) };
             save.Click += (s, e) => SaveChanges();
             _contentPanel.Controls.AddRange(new Control[] { fields, save });
             Controls.AddRange(new Control[] { title, _contentPanel });
 
             ApplicationModel.Default.PulseRepositoryStatusChanged += (s, e) => Initialize();
-        }
-
-        private static void AddRow(TableLayoutPanel panel, string label, Control field)
-        {
-            field.Dock = DockStyle.Fill;
-            panel.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Right });
-            panel.Controls.Add(field);
         }
 
         private void Initialize()

@@ -20,7 +20,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         public ApplicationsUsersPage()
         {
             BackColor = Color.White;
-            Controls.Add(new Label { Text = "Applications and Users", AutoSize = true, Font = new Font("Arial", 20.25F), ForeColor = Color.FromArgb(228, 108, 10), Location = new Point(15, 15) });
+            Controls.Add(PageControls.Title("Applications and Users"));
             _contentPanel.Controls.Add(new Label { Text = "Applications", AutoSize = true, Location = new Point(15, 10) });
             _contentPanel.Controls.Add(_applicationsList);
             AddButtons("_application", 195, _applicationsList, "application", ApplicationController.Default.EnablePulseApplication, ApplicationController.Default.DisablePulseApplication, ApplicationController.Default.DeletePulseApplication);
@@ -44,17 +44,10 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         private void AddButtons(string prefix, int top, ListView list, string kind, Action<int> enable, Action<int> disable, Action<int> delete)
         {
             var buttons = new FlowLayoutPanel { Location = new Point(15, top), Size = new Size(560, 32) };
-            buttons.Controls.Add(NewButton(prefix + "EnableButton", "Enable", () => Change(list, kind, enable, null)));
-            buttons.Controls.Add(NewButton(prefix + "DisableButton", "Disable", () => Change(list, kind, disable, null)));
-            buttons.Controls.Add(NewButton(prefix + "DeleteButton", "Delete", () => Change(list, kind, delete, String.Format("Delete the selected {0}s from the Newsfeed Repository?", kind))));
+            buttons.Controls.Add(PageControls.NewButton(prefix + "EnableButton", "Enable", () => Change(list, kind, enable, null)));
+            buttons.Controls.Add(PageControls.NewButton(prefix + "DisableButton", "Disable", () => Change(list, kind, disable, null)));
+            buttons.Controls.Add(PageControls.NewButton(prefix + "DeleteButton", "Delete", () => Change(list, kind, delete, String.Format("Delete the selected {0}s from the Newsfeed Repository?", kind))));
             _contentPanel.Controls.Add(buttons);
-        }
-
-        private static Button NewButton(string name, string text, Action action)
-        {
-            var button = new Button { Name = name, Text = text, AutoSize = true };
-            button.Click += (s, e) => action();
-            return button;
         }
 
         private void LoadLists()

@@ -19,7 +19,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         public GroomingPage()
         {
             BackColor = Color.White;
-            var title = new Label { Text = "Repository Grooming", AutoSize = true, Font = new Font("Arial", 20.25F), ForeColor = Color.FromArgb(228, 108, 10), Location = new Point(15, 15) };
+            var title = PageControls.Title("Repository Grooming");
             var label = new Label { Text = "Keep stories and comments for", AutoSize = true, Location = new Point(3, 6) };
             var days = new Label { Text = "days", AutoSize = true, Location = new Point(285, 6) };
             var save = new Button { Name = "_saveButton", Text = "Save", AutoSize = true, Location = new Point(220, 40) };

@@ -24,40 +24,26 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         public RepositoryPage()
         {
             BackColor = Color.White;
-            var title = new Label { Text = "Newsfeed Repository", AutoSize = true, Font = new Font("Arial", 20.25F), ForeColor = Color.FromArgb(228, 108, 10), Location = new Point(15, 15) };
+            var title = PageControls.Title("Newsfeed Repository");
             var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 5, Location = new Point(15, 70), Size = new Size(500, 160) };
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150F));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            AddRow(fields, "Server", _serverTextBox);
-            AddRow(fields, "Database", _databaseComboBox);
-            AddRow(fields, "", _integratedSecurity);
-            AddRow(fields, "User", _userTextBox);
-            AddRow(fields, "Password", _passwordTextBox);
+            PageControls.AddRow(fields, "Server", _serverTextBox);
+            PageControls.AddRow(fields, "Database", _databaseComboBox);
+            PageControls.AddRow(fields, "", _integratedSecurity);
+            PageControls.AddRow(fields, "User", _userTextBox);
+            PageControls.AddRow(fields, "Password", _passwordTextBox);
             _integratedSecurity.CheckedChanged += (s, e) => _userTextBox.Enabled = _passwordTextBox.Enabled = !_integratedSecurity.Checked;
 
             var buttons = new FlowLayoutPanel { Location = new Point(15, 240), Size = new Size(600, 35) };
-            buttons.Controls.Add(NewButton("_listButton", "List Databases", ListDatabases));
-            buttons.Controls.Add(NewButton("_testButton", "Test", TestConnection));
-            buttons.Controls.Add(NewButton("_saveButton", "Save", SaveChanges));
-            buttons.Controls.Add(NewButton("_removeButton", "Remove Registration", RemoveRegistration));
+            buttons.Controls.Add(PageControls.NewButton("_listButton", "List Databases", ListDatabases));
+            buttons.Controls.Add(PageControls.NewButton("_testButton", "Test", TestConnection));
+            buttons.Controls.Add(PageControls.NewButton("_saveButton", "Save", SaveChanges));
+            buttons.Controls.Add(PageControls.NewButton("_removeButton", "Remove Registration", RemoveRegistration));
             Controls.AddRange(new Control[] { title, fields, buttons, _statusLabel });
 
             ApplicationModel.Default.PulseRepositoryChanged += (s, e) => ShowConnection(ApplicationModel.Default.PulseRepository);
             ApplicationModel.Default.PulseRepositoryStatusChanged += (s, e) => _statusLabel.Text = ApplicationModel.Default.PulseRepositoryStatusMessage;
-        }
-
-        private static void AddRow(TableLayoutPanel panel, string label, Control field)
-        {
-            field.Dock = DockStyle.Fill;
-            panel.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Right });
-            panel.Controls.Add(field);
-        }
-
-        private static Button NewButton(string name, string text, Action action)
-        {
-            var button = new Button { Name = name, Text = text, AutoSize = true };
-            button.Click += (s, e) => action();
-            return button;
         }
 
         private void ShowConnection(PulseConnectionString connection)

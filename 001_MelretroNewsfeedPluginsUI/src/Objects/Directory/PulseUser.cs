@@ -9,7 +9,6 @@ namespace Melretro.Newsfeed.Plugins.Objects.Directory
     {
         public PulseUser(User user)
         {
-            Id = user.Id;
             Name = user.Name;
             DisplayName = string.IsNullOrEmpty(user.Alias) ? (user.FirstName + " " + user.LastName).Trim() : user.Alias;
             ProfileName = user.ShortName;
@@ -18,7 +17,6 @@ namespace Melretro.Newsfeed.Plugins.Objects.Directory
             MobilePhone = user.MobilePhone;
         }
 
-        public int Id { get; private set; }
         public string Name { get; private set; }
         public string DisplayName { get; private set; }
         public string ProfileName { get; private set; }
