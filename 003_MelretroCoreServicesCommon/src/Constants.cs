@@ -36,7 +36,7 @@ namespace Melretro.CoreServices.Common
         public static int CoreServicesApplicationID { get; set; }
 
         /// <summary>The host name the REST services listen on.</summary>
-        public static string ServiceHost { get; set; } = "127.0.0.1";
+        private const string ServiceHost = "127.0.0.1";
 
         public static string BaseUrl
         {

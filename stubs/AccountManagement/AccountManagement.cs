@@ -9,18 +9,13 @@ namespace System.DirectoryServices.AccountManagement
     public enum ContextType
     {
         Machine = 0,
-        Domain = 1,
-        ApplicationDirectory = 2
+        Domain = 1
     }
 
     public enum IdentityType
     {
         SamAccountName = 0,
-        Name = 1,
-        UserPrincipalName = 2,
-        DistinguishedName = 3,
-        Sid = 4,
-        Guid = 5
+        Name = 1
     }
 
     public class PrincipalServerDownException : Exception
@@ -40,12 +35,7 @@ namespace System.DirectoryServices.AccountManagement
         {
             if (contextType == ContextType.Domain && !IsThisMachine(name))
                 throw new PrincipalServerDownException(string.Format("The server could not be contacted for domain '{0}'.", name));
-            ContextType = contextType;
-            Name = name ?? Environment.MachineName;
         }
-
-        public ContextType ContextType { get; private set; }
-        public string Name { get; private set; }
 
         internal static bool IsThisMachine(string name)
         {
@@ -65,15 +55,14 @@ namespace System.DirectoryServices.AccountManagement
             return IsThisMachine(identityValue.Substring(0, slash)) ? identityValue.Substring(slash + 1) : null;
         }
 
-        /// <summary>The first field of the line in an /etc account file whose name matches (any case).</summary>
-        internal static string FindAccount(string file, string identityValue)
+        /// <summary>True when the first field of a line in the /etc account file matches the name (any case).</summary>
+        internal static bool HasAccount(string file, string identityValue)
         {
             string name = LocalName(identityValue);
             if (string.IsNullOrEmpty(name) || !File.Exists(file))
-                return null;
+                return false;
             return File.ReadAllLines(file)
-                .Select(line => line.Split(':')[0])
-                .FirstOrDefault(account => string.Equals(account, name, StringComparison.OrdinalIgnoreCase));
+                .Any(line => string.Equals(line.Split(':')[0], name, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Dispose()
@@ -83,17 +72,6 @@ namespace System.DirectoryServices.AccountManagement
 
     public abstract class Principal : IDisposable
     {
-        protected Principal(PrincipalContext context, string name)
-        {
-            Context = context;
-            Name = name;
-            SamAccountName = name;
-        }
-
-        public PrincipalContext Context { get; private set; }
-        public string Name { get; private set; }
-        public string SamAccountName { get; private set; }
-
         public void Dispose()
         {
         }
@@ -101,27 +79,17 @@ namespace System.DirectoryServices.AccountManagement
 
     public class UserPrincipal : Principal
     {
-        UserPrincipal(PrincipalContext context, string name) : base(context, name)
-        {
-        }
-
         public static UserPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
-            string name = PrincipalContext.FindAccount("/etc/passwd", identityValue);
-            return name == null ? null : new UserPrincipal(context, name);
+            return PrincipalContext.HasAccount("/etc/passwd", identityValue) ? new UserPrincipal() : null;
         }
     }
 
     public class GroupPrincipal : Principal
     {
-        GroupPrincipal(PrincipalContext context, string name) : base(context, name)
-        {
-        }
-
         public static GroupPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
-            string name = PrincipalContext.FindAccount("/etc/group", identityValue);
-            return name == null ? null : new GroupPrincipal(context, name);
+            return PrincipalContext.HasAccount("/etc/group", identityValue) ? new GroupPrincipal() : null;
         }
     }
 }

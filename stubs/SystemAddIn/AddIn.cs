@@ -22,8 +22,6 @@ namespace System.AddIn
 
         public string Name { get; private set; }
         public string Version { get; set; }
-        public string Description { get; set; }
-        public string Publisher { get; set; }
     }
 }
 
@@ -31,9 +29,6 @@ namespace System.AddIn.Hosting
 {
     public enum AddInSecurityLevel
     {
-        Internet,
-        Intranet,
-        FullTrust,
         Host
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Melretro.CoreServices.Repository;
 using Npgsql;
 using Xunit;
 

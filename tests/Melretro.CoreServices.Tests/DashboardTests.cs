@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using Melretro.CoreServices.Common.Rest;
 using Newtonsoft.Json;
 using Npgsql;

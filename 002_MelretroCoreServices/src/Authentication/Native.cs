@@ -10,29 +10,17 @@ namespace Melretro.CoreServices.Authentication
     {
         public enum LogonType
         {
-            LOGON32_LOGON_INTERACTIVE = 2,
-            LOGON32_LOGON_NETWORK = 3,
-            LOGON32_LOGON_BATCH = 4,
-            LOGON32_LOGON_SERVICE = 5,
-            LOGON32_LOGON_UNLOCK = 7,
-            LOGON32_LOGON_NETWORK_CLEARTEXT = 8,
-            LOGON32_LOGON_NEW_CREDENTIALS = 9
+            LOGON32_LOGON_NETWORK_CLEARTEXT = 8
         }
 
         public enum LogonProvider
         {
-            LOGON32_PROVIDER_DEFAULT = 0,
-            LOGON32_PROVIDER_WINNT35 = 1,
-            LOGON32_PROVIDER_WINNT40 = 2,
             LOGON32_PROVIDER_WINNT50 = 3
         }
 
         public enum SecurityImpersonationLevel
         {
-            SecurityAnonymous = 0,
-            SecurityIdentification = 1,
-            SecurityImpersonation = 2,
-            SecurityDelegation = 3
+            SecurityImpersonation = 2
         }
 
         public static bool LogonUser(string userName, string domain, string password, int logonType, int logonProvider, out IntPtr token)

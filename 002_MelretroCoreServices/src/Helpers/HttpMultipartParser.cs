@@ -13,15 +13,16 @@ namespace Melretro.CoreServices.Helpers
     /// </summary>
     public class HttpMultipartParser
     {
+        private readonly string filePartName;
+
         public HttpMultipartParser(Stream stream, string filePartName)
         {
             Parameters = new Dictionary<string, string>();
-            FilePartName = filePartName;
+            this.filePartName = filePartName;
             Parse(stream);
         }
 
         public bool Success { get; private set; }
-        public string FilePartName { get; private set; }
         public string Filename { get; private set; }
         public string ContentType { get; private set; }
         public byte[] FileContents { get; private set; }
@@ -75,7 +76,7 @@ namespace Melretro.CoreServices.Helpers
             var filename = Regex.Match(headers, "Content-Disposition:[^\r\n]*?\\bfilename=\"([^\"]*)\"", RegexOptions.IgnoreCase);
             var contentType = Regex.Match(headers, "Content-Type:\\s*([^\r\n]*)", RegexOptions.IgnoreCase);
 
-            if (name.Groups[1].Value == FilePartName && filename.Success)
+            if (name.Groups[1].Value == filePartName && filename.Success)
             {
                 Filename = filename.Groups[1].Value.Length > 0 ? Path.GetFileName(filename.Groups[1].Value.Replace('\\', '/')) : null;
                 ContentType = contentType.Success ? contentType.Groups[1].Value.Trim() : null;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Melretro.CoreServices.Common;
-using Melretro.CoreServices.Repository;
 using Melretro.CoreServices.Repository.Helpers;
 using PluginCommon;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Melretro.CoreServices.Common;
 using Melretro.CoreServices.Properties;
-using Melretro.CoreServices.Repository;
 using Melretro.CoreServices.Repository.Helpers;
 using Melretro.CoreServices.Repository.Repositories.PluginAuthentication;
 using PluginCommon;
