@@ -132,6 +132,13 @@ namespace System.ServiceModel.Description
             throw new TargetInvocationException(Rejection(HttpStatusCode.Forbidden, "Access is denied."));
         }
 
+        /// <summary>Rejects the current request as authentication or authorization decide (RejectingInvoker's checks).</summary>
+        internal static void CheckAccess()
+        {
+            RejectingInvoker.Reject();
+            Authorize();
+        }
+
         sealed class AuthenticationInspector : IDispatchMessageInspector
         {
             readonly ServiceAuthenticationBehavior behavior;
@@ -220,15 +227,13 @@ namespace System.ServiceModel.Description
 
             public object Invoke(object instance, object[] inputs, out object[] outputs)
             {
-                Reject();
-                Authorize();
+                CheckAccess();
                 return inner.Invoke(instance, inputs, out outputs);
             }
 
             public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
             {
-                Reject();
-                Authorize();
+                CheckAccess();
                 return inner.InvokeBegin(instance, inputs, callback, state);
             }
 
@@ -241,7 +246,7 @@ namespace System.ServiceModel.Description
             /// Throws the rejection the way the dispatcher reports a failed operation (wrapped in a
             /// TargetInvocationException), so that the endpoint's error handlers answer the caller.
             /// </summary>
-            static void Reject()
+            internal static void Reject()
             {
                 object rejection;
                 var context = OperationContext.Current;

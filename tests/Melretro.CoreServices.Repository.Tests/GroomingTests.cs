@@ -23,7 +23,7 @@ namespace Melretro.CoreServices.Repository.Tests
             RepositoryHelper.CreateAlert(new Alert { ProductId = product.Id, InstanceName = "live", Category = "c", Summary = "cleared" });
             RepositoryHelper.ClearAlertsForAGivenProduct(product.Id);
             RepositoryHelper.CreateAlert(new Alert { ProductId = product.Id, InstanceName = "live", Category = "c", Summary = "open" });
-            Sql("UPDATE instances SET deleted_on = deleted_on - interval '2 days' WHERE id = " + old);
+            Sql("UPDATE instances SET deleted_on = deleted_on - interval '2 days' WHERE id = @p0", old);
             Sql("UPDATE alerts SET deleted_on = deleted_on - interval '2 days' WHERE deleted_on IS NOT NULL");
 
             // The service's loop: the next grooming is due once the period has passed since start.

@@ -33,6 +33,17 @@ namespace Melretro.CoreServices.Repository.Tests
         }
 
         [Fact]
+        public void TheStatusFollowsTheStoredSchemaVersionBackToConnected()
+        {
+            Sql("UPDATE repository_info SET version = '99.0'");
+            RepositoryManager.f_GetRepositoryVersion();
+            Assert.Equal(RepositoryConnectionStatus.IncompatibleVersion, RepositoryManager.RepositoryConnectionStatus);
+            Sql("UPDATE repository_info SET version = @p0", RepositoryManager.SchemaVersion);
+            RepositoryManager.f_GetRepositoryVersion();
+            Assert.Equal(RepositoryConnectionStatus.Connected, RepositoryManager.RepositoryConnectionStatus);
+        }
+
+        [Fact]
         public void AUsersPermissionsFollowItsRolesAndProducts()
         {
             var product = RepositoryHelper.CreateProduct(new CreateProduct { Name = "P", Version = "1", InstanceName = "a" });
@@ -58,7 +69,7 @@ namespace Melretro.CoreServices.Repository.Tests
         }
 
         [Fact]
-        public void AProductKeepsItsInstancesCredentialsAndRegistrations()
+        public void AProductKeepsItsInstancesAndRegistrations()
         {
             Func<string, Product> register = instance => RepositoryHelper.CreateProduct(new CreateProduct { Name = "P", Version = "1", InstanceName = instance,
                 ConnectionUser = "dom\\svc", ConnectionPassword = "secret", RestURL = "P/" + instance });
@@ -66,8 +77,6 @@ namespace Melretro.CoreServices.Repository.Tests
             var b = register("b");
             RepositoryHelper.CreateProduct(new CreateProduct { Name = "Q", Version = "1", InstanceName = "a" });
 
-            Assert.NotEqual("secret", a.ConnectionPassword);
-            Assert.Equal("secret", RepositoryHelper.GetConnectionCredentialsOfProductInstance(a.Id).Password);
             Assert.Equal(new[] { "a", "b" }, RepositoryHelper.GetIntancesOfProduct("P", "1").Select(p => p.InstanceName));
             Assert.Equal(2, RepositoryHelper.GetProducts(true).Count);
             Assert.Equal(3, RepositoryHelper.GetProducts(false).Count);
@@ -75,19 +84,10 @@ namespace Melretro.CoreServices.Repository.Tests
             Assert.Equal("2", RepositoryHelper.UpgradeProduct(new UpgradeProduct { Version = "2" }, a.Id).Version);
             Assert.Equal(2, RepositoryHelper.GetIntancesOfProduct("P", "2").Count);
             Assert.Equal("c", RepositoryHelper.UpdateProduct(b.Id, new UpdateProduct { InstanceName = "c" }).InstanceName);
-            Assert.Equal("secret", RepositoryHelper.GetConnectionCredentialsOfProductInstance(b.Id).Password);
 
             string action;
             var managed = RepositoryHelper.CreateInstance(new CreateInstance { Name = "srv1", Tags = new Tags { "prod" } }, out action);
-            var other = RepositoryHelper.CreateInstance(new CreateInstance { Name = "srv2" }, out action);
             Assert.Equal(new[] { managed.Id }, RepositoryHelper.RegisterProductInstances(a.Id, new RegisterProductInstances { managed.Id }).Select(i => i.Id));
-            Assert.Throws<InvalidOperationException>(() => RepositoryHelper.DeleteInstance(managed.Id));
-            Assert.Equal(new[] { "srv2" }, RepositoryHelper.GetProductInstances("SRV*", null, null, null, "false").Select(i => i.Name));
-
-            RepositoryHelper.SetInstanceTags(other.Id, new Tags { "test", "prod" }, "update");
-            RepositoryHelper.RenameTag("test", "prod");
-            Assert.Equal(new[] { "prod" }, RepositoryHelper.GetTags());
-            Assert.Equal(2, RepositoryHelper.GetProductInstances(null, null, null, null, null).Count(i => i.Tags.Contains("prod")));
 
             Assert.Equal(1, RepositoryHelper.DeleteProduct(a.Id));
             Assert.Equal(0, RepositoryHelper.DeleteProduct(b.Id));

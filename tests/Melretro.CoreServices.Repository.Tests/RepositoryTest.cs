@@ -19,14 +19,21 @@ namespace Melretro.CoreServices.Repository.Tests
             RepositoryManager.Initialize("127.0.0.1", Database, CancellationToken.None, false);
         }
 
-        /// <summary>Runs SQL on the test database and returns the first value.</summary>
-        protected object Sql(string sql, string database = null)
+        /// <summary>Runs SQL on the test database, with the values as @p0, @p1...; returns the first value.</summary>
+        protected object Sql(string sql, params object[] values)
         {
-            var cs = new NpgsqlConnectionStringBuilder { Host = "127.0.0.1", Database = database ?? Database, Pooling = false,
+            return Run(Database, sql, values);
+        }
+
+        static object Run(string database, string sql, object[] values)
+        {
+            var cs = new NpgsqlConnectionStringBuilder { Host = "127.0.0.1", Database = database, Pooling = false,
                 Username = Environment.GetEnvironmentVariable("PGUSER"), Password = Environment.GetEnvironmentVariable("PGPASSWORD") };
             using (var connection = new NpgsqlConnection(cs.ConnectionString))
             using (var command = new NpgsqlCommand(sql, connection))
             {
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("p" + i, values[i]);
                 connection.Open();
                 return command.ExecuteScalar();
             }
@@ -35,7 +42,7 @@ namespace Melretro.CoreServices.Repository.Tests
         public void Dispose()
         {
             NpgsqlConnection.ClearAllPools();
-            Sql("DROP DATABASE IF EXISTS \"" + Database + "\" WITH (FORCE)", "postgres");
+            Run("postgres", "DROP DATABASE IF EXISTS \"" + Database + "\" WITH (FORCE)", new object[0]);
         }
     }
 }

@@ -40,12 +40,14 @@ namespace Melretro.CoreServices.Tests
             return JsonConvert.DeserializeObject<T>(Rest(verb, path, body));
         }
 
-        /// <summary>Runs SQL on the service's repository; the first column of its rows.</summary>
-        public int[] Sql(string sql)
+        /// <summary>Runs SQL on the service's repository, with the values as @p0, @p1...; the first column of its rows.</summary>
+        public int[] Sql(string sql, params object[] values)
         {
             using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + Service.Database))
             using (var command = new NpgsqlCommand(sql, connection))
             {
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("p" + i, values[i]);
                 connection.Open();
                 var ids = new List<int>();
                 using (var reader = command.ExecuteReader())
@@ -59,7 +61,7 @@ namespace Melretro.CoreServices.Tests
         public int[] NewView()
         {
             int view = Sql("INSERT INTO views (name) VALUES ('h14') RETURNING id")[0];
-            return new[] { view }.Concat(Sql("INSERT INTO view_columns (view_id, column_number) VALUES (" + view + ", 1), (" + view + ", 2) RETURNING id")).ToArray();
+            return new[] { view }.Concat(Sql("INSERT INTO view_columns (view_id, column_number) VALUES (@p0, 1), (@p0, 2) RETURNING id", view)).ToArray();
         }
 
         public void Dispose()
@@ -130,7 +132,7 @@ namespace Melretro.CoreServices.Tests
             var reset = fixture.Rest<View>(HttpVerb.GET, "/Views/ResetToDefault/" + view[0]);
             Func<View, string[][]> mine = v => v.Columns.Select(c => c.Widgets.Where(w => w.ProductId == 1 && added.Any(a => a.Id == w.Id)).Select(Show).ToArray()).ToArray();
             Assert.Equal(new[] { new[] { "net  " }, new[] { "io  " } }, mine(reset));
-            Assert.Equal(new[] { 1 }, fixture.Sql("SELECT count(*) FROM column_widgets c JOIN widgets w ON w.id = c.widget_id WHERE w.name = 'secret' AND c.column_id = " + view[1]));
+            Assert.Equal(new[] { 1 }, fixture.Sql("SELECT count(*) FROM column_widgets c JOIN widgets w ON w.id = c.widget_id WHERE w.name = 'secret' AND c.column_id = @p0", view[1]));
             var shown = fixture.Rest<View>(HttpVerb.GET, "/Views/" + view[0]);
             Assert.Equal(mine(reset), mine(shown));
             Assert.DoesNotContain(shown.Columns.SelectMany(c => c.Widgets), w => w.ProductId != 1);

@@ -32,18 +32,22 @@ namespace Melretro.CoreServices.Tests
         const string AddInSource = @"
 using System; using System.Collections.Generic; using System.IO; using System.Net; using PluginCommon;
 [System.AddIn.AddIn(""PRODUCT"", Version = ""VERSION"")]
-public class TestAddIn : PluginHVA.AddInSideAdapters.PluginBase
+public class TestAddIn : PluginHVA.IPlugin, IDisposable
 {
     readonly Dictionary<string, HttpListener> listeners = new Dictionary<string, HttpListener>();
-    protected override void StartService(string productId, string url)
+    PluginHVA.PipelineSegments.HostObject Host;
+    public void Initialize(PluginHVA.PipelineSegments.HostObject host) { Host = host; }
+    public void StartREST(string productId, string url)
     {
+        StopREST(productId);
         var listener = new HttpListener();
         listener.Prefixes.Add(new UriBuilder(url) { Host = ""*"" }.ToString().TrimEnd('/') + ""/"");
         listener.Start();
         listeners[productId] = listener;
         listener.BeginGetContext(Serve, Tuple.Create(listener, productId));
     }
-    protected override void StopService(string productId) { listeners[productId].Close(); listeners.Remove(productId); }
+    public void StopREST(string productId) { HttpListener listener; if (listeners.TryGetValue(productId, out listener)) { listener.Close(); listeners.Remove(productId); } }
+    public void Dispose() { foreach (var productId in new List<string>(listeners.Keys)) StopREST(productId); }
     void Serve(IAsyncResult result)
     {
         var state = (Tuple<HttpListener, string>)result.AsyncState;
@@ -253,7 +257,7 @@ public class TestAddIn : PluginHVA.AddInSideAdapters.PluginBase
             using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + service.Database))
             {
                 db.Open();
-                var stored = (string)new NpgsqlCommand("SELECT connection_password FROM products WHERE id = " + product.Id, db).ExecuteScalar();
+                var stored = (string)new NpgsqlCommand("SELECT connection_password FROM products WHERE id = @id", db) { Parameters = { new NpgsqlParameter("id", product.Id) } }.ExecuteScalar();
                 Assert.NotEqual(ProductsFixture.Password, stored);
             }
             Assert.Equal(ProductsFixture.Password, Get<ConnectionCredentials>("/Products/" + product.Id + "/ConnectionCredentials").Password);

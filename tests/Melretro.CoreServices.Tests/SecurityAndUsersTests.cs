@@ -112,6 +112,26 @@ namespace Melretro.CoreServices.Tests
         }
 
         [Fact]
+        public void AnAdministratorsTokenGrantsTheRightsOfItsBasicSignIn()
+        {
+            Assert.Equal(HttpStatusCode.OK, Call("POST", "/Products/1/Roles", Token(Admin), "[{\"Name\":\"by-token\"}]").Status);
+        }
+
+        [Fact]
+        public void ARequestThatCantBeReadIsAnsweredBadRequestOnceItsCallerIsLetThrough()
+        {
+            foreach (var (method, path, body) in new[] { ("GET", "/Alerts?productId=abc", null), ("PUT", "/Dashboard/Views/DbaDashboardVisibility", "\"high\""),
+                ("POST", "/Users", "{\"Account\":"), ("POST", "/Users", "not json") })
+            {
+                var reply = Call(method, path, Admin, body);
+                Assert.Equal(HttpStatusCode.BadRequest, reply.Status);
+                Assert.Contains("The request could not be read", reply.Body);
+            }
+            Assert.Contains("Answered 400", service.Host.Log);
+            Assert.Equal(HttpStatusCode.Forbidden, Call("POST", "/Users", null, "not json").Status);
+        }
+
+        [Fact]
         public void C3_UsersAreCreatedReadUpdatedGivenPermissionsAndDeleted()
         {
             string daemon = Environment.MachineName + "\\daemon", bin = Environment.MachineName + "\\bin";
@@ -161,7 +181,7 @@ namespace Melretro.CoreServices.Tests
         }
 
         [Fact]
-        public void C9_InvitationIsMailedThroughTheConfiguredSmtpServer()
+        public async Task C9_InvitationIsMailedThroughTheConfiguredSmtpServer()
         {
             var listener = new TcpListener(IPAddress.Loopback, SecuredService.SmtpPort);
             listener.Start();
@@ -171,10 +191,11 @@ namespace Melretro.CoreServices.Tests
                 var reply = Call("POST", "/InviteUser", Admin,
                     "{\"FromAddr\":\"admin@example.com\",\"ToList\":\"new.user@example.com\",\"WebURL\":\"http://dashboard.example.com/\"}");
                 Assert.Equal(HttpStatusCode.OK, reply.Status);
-                Assert.True(received.Wait(30000));
-                Assert.Contains("RCPT TO:<new.user@example.com>", received.Result);
-                Assert.Contains("Subject: Welcome to Melretro CWF", received.Result);
-                Assert.Contains("console at http://dashboard.example.com/.", received.Result);
+                Assert.Same(received, await Task.WhenAny(received, Task.Delay(30000)));
+                string mail = await received;
+                Assert.Contains("RCPT TO:<new.user@example.com>", mail);
+                Assert.Contains("Subject: Welcome to Melretro CWF", mail);
+                Assert.Contains("console at http://dashboard.example.com/.", mail);
             }
             finally
             {
@@ -236,10 +257,6 @@ namespace Melretro.CoreServices.Tests
         {
             Assert.Equal(HttpStatusCode.OK, Call("GET", "/Roles", Plain).Status);
             Assert.Equal(HttpStatusCode.Forbidden, Call("POST", "/Products/1/Roles", Plain, "[{\"Name\":\"x\"}]").Status);
-            // A token carries the user but not the administrator role its user type gives at a Basic sign-in.
-            string token = Token(Admin);
-            Assert.Equal(HttpStatusCode.OK, Call("GET", "/Roles", token).Status);
-            Assert.Equal(HttpStatusCode.Forbidden, Call("POST", "/Products/1/Roles", token, "[{\"Name\":\"x\"}]").Status);
             Assert.DoesNotContain("\"Name\":\"x\"", Call("GET", "/Roles", Admin).Body);
 
             var notAdmin = Call("GET", "/Users/IsDashboardAdministrator", Plain);

@@ -140,7 +140,7 @@ namespace Melretro.CoreServices.Authentication
                 iudaUser = RepositoryHelper.GetUser(iderauserid);
             }
             string account = iudaUser.Account;
-            List<string> roles = new List<string>();
+            List<string> roles = iudaUser.UserType == "M" || iudaUser.UserType == "A" ? new List<string> { "admin" } : new List<string>();
             List<string> groups = new List<string>();
             
             if (!iudaUser.IsEnabled)
@@ -333,7 +333,7 @@ namespace Melretro.CoreServices.Authentication
                 iudaUser = RepositoryHelper.GetUser(iderauserid);
             }
             string account = iudaUser.Account;
-            List<string> roles = new List<string>();
+            List<string> roles = iudaUser.UserType == "M" || iudaUser.UserType == "A" ? new List<string> { "admin" } : new List<string>();
             List<string> groups = new List<string>();
 
             if (!iudaUser.IsEnabled)

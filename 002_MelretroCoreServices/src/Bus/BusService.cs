@@ -406,7 +406,7 @@ namespace Melretro.CoreServices.Bus
         
         public string UpdateJarFile(string jarFile)
         {
-            string jarPath = AppDomain.CurrentDomain.BaseDirectory + @"ProductPlugins\Jars\" + jarFile;
+            string jarPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "Jars", jarFile);
             return jarPath;
         }
 
@@ -555,7 +555,7 @@ namespace Melretro.CoreServices.Bus
                             parser.Parameters["status"],
                             parser.Parameters["resturl"],
                             parser.Parameters["weburl"],
-                            AppDomain.CurrentDomain.BaseDirectory + @"ProductPlugins\Jars\" + parser.Parameters["jarfile"],
+                            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "Jars", parser.Parameters["jarfile"]),
                             parser.Parameters["description"],
                             parser.Parameters["defaultpage"],
                             parser.Parameters["restfile"]);

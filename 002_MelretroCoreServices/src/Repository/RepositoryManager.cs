@@ -163,6 +163,10 @@ namespace Melretro.CoreServices.Repository
                 {
                     _status = RepositoryConnectionStatus.IncompatibleVersion;
                 }
+                else if (_initialized)
+                {
+                    _status = RepositoryConnectionStatus.Connected;
+                }
                 return version;
             }
         }

@@ -55,6 +55,7 @@ namespace Melretro.CoreServices.Common.Diagnostics.Web
                 status = (HttpStatusCode)faultType.GetProperty("StatusCode").GetValue(error, null);
                 detail = faultType.GetProperty("Detail").GetValue(error, null);
                 detailType = faultType.GetGenericArguments()[0];
+                LogX.InfoFormat("Answered {0} ({1}): {2}", (int)status, status, detail);
             }
             else if (error is WebFaultException)
             {

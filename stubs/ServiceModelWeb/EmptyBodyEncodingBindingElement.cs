@@ -1,13 +1,15 @@
-using System;
+// Stand-in for how .NET's web encoder receives requests, where Mono's differs: Mono's throws on a request
+// without a body or Content-Type, or whose body can't be read, while receiving it, outside any operation
+// (which ends the whole service process, or drops the connection without an answer).
 using System.IO;
-using System.ServiceModel.Channels;
+using System.ServiceModel.Dispatcher;
 
-namespace Melretro.CoreServices.Common.Diagnostics.Web
+namespace System.ServiceModel.Channels
 {
     /// <summary>
     /// Wraps a binding's message encoder so that a PUT or POST without a body or without a Content-Type
-    /// (e.g. PUT /TabOrder/Reset) reaches its operation as an empty message. Mono's web encoder throws on
-    /// such a request while receiving it, outside any operation, which ends the whole service process.
+    /// (e.g. PUT /TabOrder/Reset) reaches its operation as an empty message, and one whose body can't be read
+    /// reaches it as an empty message carrying the failure, which RequestErrorFormatter answers with 400.
     /// </summary>
     public class EmptyBodyEncodingBindingElement : MessageEncodingBindingElement
     {
@@ -94,14 +96,26 @@ namespace Melretro.CoreServices.Common.Diagnostics.Web
 
             public override Message ReadMessage(Stream stream, int maxSizeOfHeaders, string contentType)
             {
+                Exception failure = null;
                 int first = stream.ReadByte();
-                if (first < 0)
+                if (first >= 0)
                 {
-                    var message = Message.CreateMessage(MessageVersion.None, (string)null);
-                    message.Properties.Encoder = this;
-                    return message;
+                    try
+                    {
+                        return _inner.ReadMessage(new PrefixedStream((byte)first, stream), maxSizeOfHeaders, contentType);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
                 }
-                return _inner.ReadMessage(new PrefixedStream((byte)first, stream), maxSizeOfHeaders, contentType);
+                var message = Message.CreateMessage(MessageVersion.None, (string)null);
+                message.Properties.Encoder = this;
+                if (failure != null)
+                {
+                    message.Properties[RequestErrorFormatter.ReadFailureProperty] = failure;
+                }
+                return message;
             }
 
             public override Message ReadMessage(ArraySegment<byte> buffer, BufferManager bufferManager, string contentType)
