@@ -63,7 +63,7 @@ namespace Melretro.SQLdm.Mobile.Tests
             Assert.Equal(20, Regex.Matches(first, "class=\"post\"").Count);
             Assert.True(first.IndexOf("Post number 21<") < first.IndexOf("Post number 2<"));
             var second = Get(annBrowser, Attribute(first, "class=\"more\"[^>]*data-ajax=\"([^\"]*)\""));
-            Assert.Equal(1, Regex.Matches(second, "class=\"post\"").Count);
+            Assert.Single(Regex.Matches(second, "class=\"post\""));
             Assert.Contains("Post number 1<", second);
             Assert.DoesNotContain("class=\"more\"", second);
 
@@ -90,9 +90,9 @@ namespace Melretro.SQLdm.Mobile.Tests
             Assert.DoesNotContain(">Like</a>", Get(annBrowser, page));
             Assert.Contains(">Like</a>", Get(bobBrowser, page));
 
-            // Markup is dropped from what is written, and the text is shown as typed.
-            Assert.Contains("An answer from Bob&#39;s", WebHost.Post(bobBrowser, "/Story/CommentAjax/" + story, ("comment", "An answer from <b>Bob</b>'s")).Body);
-            Assert.Contains("An answer from Bob&#39;s", Get(annBrowser, "/Story/StoryAjax/" + story + "/Comments"));
+            // What is written is kept as typed and shown encoded once.
+            Assert.Contains("An answer from &lt;b&gt;Bob&lt;/b&gt;&#39;s", WebHost.Post(bobBrowser, "/Story/CommentAjax/" + story, ("comment", "An answer from <b>Bob</b>'s")).Body);
+            Assert.Contains("An answer from &lt;b&gt;Bob&lt;/b&gt;&#39;s", Get(annBrowser, "/Story/StoryAjax/" + story + "/Comments"));
             Assert.Contains(">1 Comment<", Stories(annBrowser, Menu(annBrowser, "Newsfeed")));
 
             // Like and unlike toggle the link, and each is kept as an update of the story.

@@ -1058,8 +1058,8 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
         public static string Sanitize(this string value)
         {
-            // Markup is dropped; the text is stored as typed, as UpdatePlaceholderTags encodes it when shown.
-            return Regex.Replace(value ?? String.Empty, "<[^>]*>", String.Empty);
+            // The text is stored as typed: UpdatePlaceholderTags encodes it when shown.
+            return value;
         }
 
         public static ExceptionMessage Interpret(this Exception exception)
