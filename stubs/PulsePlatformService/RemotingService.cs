@@ -147,7 +147,7 @@ namespace PulsePlatformService
         }
 
         public IDirectoryObject[] GetDirectoryObject(int[] ids, bool onlyEnabled) =>
-            NewsfeedState.Use(s => (ids ?? new int[0]).Select(id => (IDirectoryObject)Make(s, new DefaultDirectoryObjectFactory(), id, !onlyEnabled))
+            NewsfeedState.Use(s => (ids ?? new int[0]).Select(id => (IDirectoryObject)Make(s, new DefaultDirectoryObjectFactoryEx(), id, !onlyEnabled))
                 .Where(o => o != null).ToArray(), false);
 
         public IDirectoryObjectEx GetDirectoryObjectEx(int id, bool onlyEnabled) =>
