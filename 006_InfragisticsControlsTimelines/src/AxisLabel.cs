@@ -9,6 +9,14 @@ namespace Infragistics.Controls.Timelines
     public class AxisLabel : ContentControl
     {
         /// <summary>
+        /// Initializes a new instance of the AxisLabel class.
+        /// </summary>
+        public AxisLabel()
+        {
+            this.DefaultStyleKey = typeof(AxisLabel);
+        }
+
+        /// <summary>
         /// The axis value the label is centred on.
         /// </summary>
         internal double LabelValue { get; set; }

@@ -22,6 +22,14 @@ namespace Infragistics.Controls.Timelines
     /// </summary>
     public abstract class EventControl : Control
     {
+        /// <summary>
+        /// EventPoint and EventSpan take their styles from the theme.
+        /// </summary>
+        protected EventControl()
+        {
+            this.DefaultStyleKey = this.GetType();
+        }
+
         #region Dependency Properties
 
         /// <summary>

@@ -9,6 +9,14 @@ namespace Infragistics.Controls.Timelines
     public class Mark : Control
     {
         /// <summary>
+        /// Initializes a new instance of the Mark class.
+        /// </summary>
+        public Mark()
+        {
+            this.DefaultStyleKey = typeof(Mark);
+        }
+
+        /// <summary>
         /// The axis value the mark is centred on.
         /// </summary>
         internal double MarkValue { get; set; }

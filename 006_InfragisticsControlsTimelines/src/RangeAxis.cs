@@ -29,6 +29,9 @@ namespace Infragistics.Controls.Timelines
         /// </summary>
         protected RangeAxis()
         {
+            // NumericTimeAxis and PreviewAxis take their styles from the theme.
+            this.DefaultStyleKey = this.GetType();
+
             // Pixel positions and the number of intervals depend on the width, so a resize redraws.
             this.SizeChanged += (sender, e) => this.Refresh();
         }

@@ -63,6 +63,14 @@ namespace Infragistics.Controls.Timelines
     public class Stripe : Control
     {
         /// <summary>
+        /// Initializes a new instance of the Stripe class.
+        /// </summary>
+        public Stripe()
+        {
+            this.DefaultStyleKey = typeof(Stripe);
+        }
+
+        /// <summary>
         /// Identifies the <see cref="Fill"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty FillProperty =

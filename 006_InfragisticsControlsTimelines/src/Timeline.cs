@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -27,10 +26,6 @@ namespace Infragistics.Controls.Timelines
     /// The mouse wheel over the timeline zooms the visible window; dragging the preview's window
     /// pans it.
     /// </summary>
-    /// <remarks>
-    /// The look of the timeline and its parts comes from Themes/generic.xaml, shipped as loose
-    /// XAML in the assembly and merged into the timeline's resources.
-    /// </remarks>
     [TemplatePart(Name = Timeline.SceneElementName, Type = typeof(TimelineScene))]
     [TemplatePart(Name = Timeline.PreviewAxisElementName, Type = typeof(PreviewAxis))]
     public class Timeline : Control
@@ -38,7 +33,6 @@ namespace Infragistics.Controls.Timelines
         #region Constants
         private const string SceneElementName = "SceneElement";
         private const string PreviewAxisElementName = "PreviewAxisElement";
-        private const string GenericThemeResourceName = "Infragistics.Controls.Timelines.Themes.generic.xaml";
 
         /// <summary>
         /// The height of a row of entry titles in the scene.
@@ -66,15 +60,6 @@ namespace Infragistics.Controls.Timelines
         public Timeline()
         {
             this.DefaultStyleKey = typeof(Timeline);
-
-            // The theme is loaded from the loose XAML and merged into the timeline's resources, so its
-            // styles reach the timeline and its parts by type.
-            using (Stream stream = typeof(Timeline).Assembly.GetManifestResourceStream(GenericThemeResourceName))
-            {
-                this.Resources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(stream));
-            }
-
-            this.SetResourceReference(FrameworkElement.StyleProperty, typeof(Timeline));
 
             _entries.CollectionChanged += this.Entries_CollectionChanged;
         }
