@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Input;
 
 using Infragistics.Controls.Charts;
 
@@ -383,55 +382,11 @@ namespace Infragistics.Controls.Timelines
         /// </summary>
         public override void OnApplyTemplate()
         {
-            if (_thumb != null)
-                _thumb.DragDelta -= this.Thumb_DragDelta;
-
             _thumb = this.GetTemplateChild(ThumbElementName) as Thumb;
-
-            if (_thumb != null)
-                _thumb.DragDelta += this.Thumb_DragDelta;
 
             base.OnApplyTemplate();
         }
 
-        /// <summary>
-        /// A click on the axis selects the time under the mouse.
-        /// </summary>
-        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
-        {
-            base.OnMouseLeftButtonDown(e);
-
-            if (e.Handled || !this.IsValid || e.OriginalSource == _thumb)
-                return;
-
-            UIElement pane = (UIElement)this.AxisPane ?? this;
-
-            this.SelectTimeAt(e.GetPosition(pane).X);
-            e.Handled = true;
-        }
-
         #endregion //Overrides
-
-        #region Private Methods
-
-        private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
-        {
-            if (!this.IsValid || this.SelectedTimeValue == double.MinValue)
-                return;
-
-            this.SelectTimeAt(this.GetWindowBasedPosition(this.SelectedTimeValue) + e.HorizontalChange);
-        }
-
-        /// <summary>
-        /// Selects the time at a pixel position, kept within the visible window.
-        /// </summary>
-        private void SelectTimeAt(double position)
-        {
-            double value = this.GetValueFromPosition(position);
-
-            this.SelectedTimeValue = Math.Max(this.WindowMinimum, Math.Min(this.WindowMaximum, value));
-        }
-
-        #endregion //Private Methods
     }
 }
