@@ -4,15 +4,12 @@ namespace Infragistics.Controls.Timelines
 {
     /// <summary>
     /// An event shown on the timeline: an instant at <see cref="Time"/>, or a span when it has a
-    /// <see cref="Duration"/>. Changes are announced, so a bound tooltip stays current and the
-    /// timeline redraws.
+    /// <see cref="Duration"/>. A change of its tooltip is announced, so the bound tooltip of its
+    /// marks stays current.
     /// </summary>
     public class EventEntry : INotifyPropertyChanged
     {
         #region Private Members
-        private double _time;
-        private double _duration;
-        private string _title;
         private object _toolTip;
         #endregion //Private Members
 
@@ -26,29 +23,17 @@ namespace Infragistics.Controls.Timelines
         /// <summary>
         /// Gets/Sets the time of the event, in the units of the axis.
         /// </summary>
-        public double Time
-        {
-            get { return _time; }
-            set { _time = value; this.OnPropertyChanged("Time"); }
-        }
+        public double Time { get; set; }
 
         /// <summary>
         /// Gets/Sets how long the event lasts; 0 for an instant.
         /// </summary>
-        public double Duration
-        {
-            get { return _duration; }
-            set { _duration = value; this.OnPropertyChanged("Duration"); }
-        }
+        public double Duration { get; set; }
 
         /// <summary>
         /// Gets/Sets the title the timeline shows in its details.
         /// </summary>
-        public string Title
-        {
-            get { return _title; }
-            set { _title = value; this.OnPropertyChanged("Title"); }
-        }
+        public string Title { get; set; }
 
         /// <summary>
         /// Gets/Sets the tooltip of the event's marks.
@@ -56,7 +41,15 @@ namespace Infragistics.Controls.Timelines
         public object ToolTip
         {
             get { return _toolTip; }
-            set { _toolTip = value; this.OnPropertyChanged("ToolTip"); }
+            set
+            {
+                _toolTip = value;
+
+                PropertyChangedEventHandler handler = this.PropertyChanged;
+
+                if (handler != null)
+                    handler(this, new PropertyChangedEventArgs("ToolTip"));
+            }
         }
 
         #endregion //Public Members
@@ -65,17 +58,17 @@ namespace Infragistics.Controls.Timelines
 
         internal double TimeValue
         {
-            get { return _time; }
+            get { return this.Time; }
         }
 
         internal double EndTimeValue
         {
-            get { return _time + _duration; }
+            get { return this.Time + this.Duration; }
         }
 
         internal bool IsSpan
         {
-            get { return _duration > 0; }
+            get { return this.Duration > 0; }
         }
 
         /// <summary>
@@ -90,17 +83,9 @@ namespace Infragistics.Controls.Timelines
 
         internal bool HasTitle()
         {
-            return !string.IsNullOrEmpty(_title);
+            return !string.IsNullOrEmpty(this.Title);
         }
 
         #endregion //Internal Members
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            PropertyChangedEventHandler handler = this.PropertyChanged;
-
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -85,21 +84,6 @@ namespace Infragistics.Controls.Timelines
         }
 
         /// <summary>
-        /// Identifies the <see cref="LabelFormat"/> dependency property.
-        /// </summary>
-        public static readonly DependencyProperty LabelFormatProperty =
-            DependencyProperty.Register("LabelFormat", typeof(string), typeof(RangeAxis), new PropertyMetadata("{0}", RangeAxis.OnPropertyChanged));
-
-        /// <summary>
-        /// Gets/Sets the composite format string of the labels, with the value as {0}.
-        /// </summary>
-        public string LabelFormat
-        {
-            get { return (string)this.GetValue(LabelFormatProperty); }
-            set { this.SetValue(LabelFormatProperty, value); }
-        }
-
-        /// <summary>
         /// Identifies the <see cref="LabelStyle"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty LabelStyleProperty =
@@ -148,7 +132,7 @@ namespace Infragistics.Controls.Timelines
         /// Identifies the <see cref="PaneStyle"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty PaneStyleProperty =
-            DependencyProperty.Register("PaneStyle", typeof(Style), typeof(RangeAxis), new PropertyMetadata(null, OnPaneStyleChanged));
+            DependencyProperty.Register("PaneStyle", typeof(Style), typeof(RangeAxis), new PropertyMetadata(null));
 
         /// <summary>
         /// Gets/Sets the style of the <see cref="Mark"/> drawn behind the axis.
@@ -157,15 +141,6 @@ namespace Infragistics.Controls.Timelines
         {
             get { return (Style)this.GetValue(PaneStyleProperty); }
             set { this.SetValue(PaneStyleProperty, value); }
-        }
-
-        private static void OnPaneStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            RangeAxis axis = (RangeAxis)d;
-
-            // Setting the axis again makes the pane take the new style.
-            if (axis.AxisPane != null)
-                axis.AxisPane.Axis = axis;
         }
 
         /// <summary>
@@ -294,14 +269,11 @@ namespace Infragistics.Controls.Timelines
         }
 
         /// <summary>
-        /// Gives a label its text, the value formatted with <see cref="LabelFormat"/>, and the
-        /// <see cref="LabelStyle"/>.
+        /// Gives a label the value as its content, and the <see cref="LabelStyle"/>.
         /// </summary>
-        internal virtual void SetLabelProperties(AxisLabel axisLabel, object labelValue)
+        internal void SetLabelProperties(AxisLabel axisLabel, object labelValue)
         {
-            string format = string.IsNullOrEmpty(this.LabelFormat) ? "{0}" : this.LabelFormat;
-
-            axisLabel.Content = string.Format(CultureInfo.CurrentCulture, format, labelValue);
+            axisLabel.Content = labelValue;
 
             if (this.LabelStyle != null)
                 axisLabel.Style = this.LabelStyle;

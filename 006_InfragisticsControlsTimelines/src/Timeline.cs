@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -47,7 +45,6 @@ namespace Infragistics.Controls.Timelines
 
         #region Private Members
         private readonly ObservableCollection<EventEntry> _entries = new ObservableCollection<EventEntry>();
-        private readonly List<EventEntry> _observedEntries = new List<EventEntry>();
         private TimelineScene _scene;
         private PreviewAxis _previewAxis;
         private bool _initialized;
@@ -61,7 +58,8 @@ namespace Infragistics.Controls.Timelines
         {
             this.DefaultStyleKey = typeof(Timeline);
 
-            _entries.CollectionChanged += this.Entries_CollectionChanged;
+            // The axis's range may come from the entries.
+            _entries.CollectionChanged += (sender, e) => { if (this.Axis != null) this.Axis.Refresh(); };
         }
         #endregion //Constructor
 
@@ -236,16 +234,10 @@ namespace Infragistics.Controls.Timelines
         {
             base.OnApplyTemplate();
 
-            if (_scene != null)
-                _scene.Timeline = null;
-
             _scene = this.GetTemplateChild(SceneElementName) as TimelineScene;
 
             if (_scene != null)
                 _scene.Timeline = this;
-
-            if (_previewAxis != null)
-                _previewAxis.Timeline = null;
 
             _previewAxis = this.GetTemplateChild(PreviewAxisElementName) as PreviewAxis;
 
@@ -317,37 +309,6 @@ namespace Infragistics.Controls.Timelines
                 newAxis.Timeline = timeline;
                 newAxis.Refresh();
             }
-            else if (timeline._scene != null)
-            {
-                timeline._scene.StripesPanel.Children.Clear();
-                timeline.ArrangeDetails();
-                timeline.ArrangePreview();
-            }
-        }
-
-        /// <summary>
-        /// Watches the entries now in the collection for changes, and recalculates the axis, whose
-        /// range may come from them.
-        /// </summary>
-        private void Entries_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            foreach (EventEntry entry in _observedEntries)
-                entry.PropertyChanged -= this.Entry_PropertyChanged;
-
-            _observedEntries.Clear();
-            _observedEntries.AddRange(_entries);
-
-            foreach (EventEntry entry in _observedEntries)
-                entry.PropertyChanged += this.Entry_PropertyChanged;
-
-            if (this.Axis != null)
-                this.Axis.Refresh();
-        }
-
-        private void Entry_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (this.Axis != null)
-                this.Axis.Refresh();
         }
 
         #endregion //Private Methods

@@ -14,13 +14,5 @@ namespace Infragistics.Controls.Timelines.AutomationPeers
             : base(owner)
         {
         }
-
-        /// <summary>
-        /// Returns the name of the owner's class.
-        /// </summary>
-        protected override string GetClassNameCore()
-        {
-            return "NumericTimeAxis";
-        }
     }
 }
