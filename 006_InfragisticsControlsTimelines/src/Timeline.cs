@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -11,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -27,10 +24,6 @@ namespace Infragistics.Controls.Timelines
     /// The mouse wheel over the timeline zooms the visible window; dragging the preview's window
     /// pans it.
     /// </summary>
-    /// <remarks>
-    /// The look of the timeline and its parts comes from Themes/generic.xaml, shipped as loose
-    /// XAML in the assembly and merged into the timeline's resources.
-    /// </remarks>
     [TemplatePart(Name = Timeline.SceneElementName, Type = typeof(TimelineScene))]
     [TemplatePart(Name = Timeline.PreviewAxisElementName, Type = typeof(PreviewAxis))]
     public class Timeline : Control
@@ -38,7 +31,6 @@ namespace Infragistics.Controls.Timelines
         #region Constants
         private const string SceneElementName = "SceneElement";
         private const string PreviewAxisElementName = "PreviewAxisElement";
-        private const string GenericThemeResourceName = "Infragistics.Controls.Timelines.Themes.generic.xaml";
 
         /// <summary>
         /// The height of a row of entry titles in the scene.
@@ -53,7 +45,6 @@ namespace Infragistics.Controls.Timelines
 
         #region Private Members
         private readonly ObservableCollection<EventEntry> _entries = new ObservableCollection<EventEntry>();
-        private readonly List<EventEntry> _observedEntries = new List<EventEntry>();
         private TimelineScene _scene;
         private PreviewAxis _previewAxis;
         private bool _initialized;
@@ -67,16 +58,8 @@ namespace Infragistics.Controls.Timelines
         {
             this.DefaultStyleKey = typeof(Timeline);
 
-            // The theme is loaded from the loose XAML and merged into the timeline's resources, so its
-            // styles reach the timeline and its parts by type.
-            using (Stream stream = typeof(Timeline).Assembly.GetManifestResourceStream(GenericThemeResourceName))
-            {
-                this.Resources.MergedDictionaries.Add((ResourceDictionary)XamlReader.Load(stream));
-            }
-
-            this.SetResourceReference(FrameworkElement.StyleProperty, typeof(Timeline));
-
-            _entries.CollectionChanged += this.Entries_CollectionChanged;
+            // The axis's range may come from the entries.
+            _entries.CollectionChanged += (sender, e) => { if (this.Axis != null) this.Axis.Refresh(); };
         }
         #endregion //Constructor
 
@@ -251,16 +234,10 @@ namespace Infragistics.Controls.Timelines
         {
             base.OnApplyTemplate();
 
-            if (_scene != null)
-                _scene.Timeline = null;
-
             _scene = this.GetTemplateChild(SceneElementName) as TimelineScene;
 
             if (_scene != null)
                 _scene.Timeline = this;
-
-            if (_previewAxis != null)
-                _previewAxis.Timeline = null;
 
             _previewAxis = this.GetTemplateChild(PreviewAxisElementName) as PreviewAxis;
 
@@ -332,37 +309,6 @@ namespace Infragistics.Controls.Timelines
                 newAxis.Timeline = timeline;
                 newAxis.Refresh();
             }
-            else if (timeline._scene != null)
-            {
-                timeline._scene.StripesPanel.Children.Clear();
-                timeline.ArrangeDetails();
-                timeline.ArrangePreview();
-            }
-        }
-
-        /// <summary>
-        /// Watches the entries now in the collection for changes, and recalculates the axis, whose
-        /// range may come from them.
-        /// </summary>
-        private void Entries_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            foreach (EventEntry entry in _observedEntries)
-                entry.PropertyChanged -= this.Entry_PropertyChanged;
-
-            _observedEntries.Clear();
-            _observedEntries.AddRange(_entries);
-
-            foreach (EventEntry entry in _observedEntries)
-                entry.PropertyChanged += this.Entry_PropertyChanged;
-
-            if (this.Axis != null)
-                this.Axis.Refresh();
-        }
-
-        private void Entry_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (this.Axis != null)
-                this.Axis.Refresh();
         }
 
         #endregion //Private Methods
