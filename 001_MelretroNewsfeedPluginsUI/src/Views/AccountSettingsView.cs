@@ -67,7 +67,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
                     _titleLabel.Text = _const_NotificationsHeading;
                     _notificationSettings = new UI.Controls.NotificationSettings(PulseModel.Default.CurrentUser.Id);
                     _notificationSettings.Resize += new EventHandler(SettingsControl_Resize);
-                    _notificationSettings.Dock = DockStyle.Fill;
+                    _notificationSettings.Dock = DockStyle.Top;
                     SettingsControl_Resize(_notificationSettings, new EventArgs());
                     _settingsContainer.Controls.Add(_notificationSettings);
                     break;
