@@ -116,7 +116,7 @@ namespace Melretro.Newsfeed.PlatformManager
             status.ForeColor = value == ComponentStatus.Good ? Color.Green
                 : value == ComponentStatus.Warning ? Color.DarkOrange
                 : value == ComponentStatus.Critical ? Color.Red : Color.Gray;
-            message.Text = text;
+            message.Text = text?.Split('\n')[0];
         }
 
         private void ShowCounts()
