@@ -22,7 +22,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         {
             BackColor = Color.White;
             var title = PageControls.Title("Administrator Contact");
-            var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 3, Location = new Point(0, 0), Size = new Size(500, 100) };
+            var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 3, Location = new Point(0, 0), Size = new Size(500, 0), AutoSize = true };
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150F));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             PageControls.AddRow(fields, "Name", _nameTextBox);

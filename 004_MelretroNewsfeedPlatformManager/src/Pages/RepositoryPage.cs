@@ -25,7 +25,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         {
             BackColor = Color.White;
             var title = PageControls.Title("Newsfeed Repository");
-            var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 5, Location = new Point(15, 70), Size = new Size(500, 160) };
+            var fields = new TableLayoutPanel { ColumnCount = 2, RowCount = 5, Location = new Point(15, 70), Size = new Size(500, 0), AutoSize = true };
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150F));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             PageControls.AddRow(fields, "Server", _serverTextBox);
