@@ -194,7 +194,8 @@ namespace PulsePlatformService
 
         #region Administrator and authentication provider
 
-        public AdminInfo GetPulseAdminInfo() => Use(c => c.AdminInfo, false);
+        /// <summary>The administrator saved here, or until one is, the sample data's.</summary>
+        public AdminInfo GetPulseAdminInfo() => Use(c => c.AdminInfo, false) ?? NewsfeedState.Data.Administrator;
 
         public void SetPulseAdminInfo(AdminInfo info) => Update(c => c.AdminInfo = info);
 

@@ -92,10 +92,8 @@ namespace PulsePlatformService
 
         public T GetPulseAdminInfo<T>() where T : AdminInfo, new()
         {
-            // The administrator set through the configuration service (Platform Manager) comes first.
+            // The administrator the configuration service (Platform Manager) reads and saves.
             AdminInfo info = new ConfigurationService().GetPulseAdminInfo();
-            if (info == null || String.IsNullOrEmpty(info.Name) && String.IsNullOrEmpty(info.Email))
-                info = NewsfeedState.Data.Administrator;
             return info == null ? null : new T { Name = info.Name, Email = info.Email, Phone = info.Phone };
         }
 
