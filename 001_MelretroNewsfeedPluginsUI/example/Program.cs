@@ -51,7 +51,9 @@ namespace Melretro.Newsfeed.Plugins.Example
             var controller = PulseController.Default;
             controller.ViewChanged += (sender, e) =>
             {
-                _viewPanel.Controls.Clear();
+                // Disposing the replaced view takes it out of the panel and cancels its refresh.
+                while (_viewPanel.Controls.Count > 0)
+                    _viewPanel.Controls[0].Dispose();
                 _viewPanel.Controls.Add(e.View);
             };
             controller.LoggedIn += (sender, e) =>
