@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 
 namespace Melretro.Newsfeed.Plugins
 {
@@ -13,9 +12,7 @@ namespace Melretro.Newsfeed.Plugins
         /// </summary>
         public static string GetEnumDescription(Enum value)
         {
-            var field = value.GetType().GetField(value.ToString());
-            var attributes = field == null ? new DescriptionAttribute[0] : (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
-            return attributes.Length > 0 ? attributes[0].Description : value.ToString();
+            return Melretro.Newsfeed.Core.Utilities.GetEnumDescription(value);
         }
 
         /// <summary>
