@@ -77,7 +77,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public string Answer(DialogResult result)
         {
             var box = WaitForForm<ApplicationMessageBox>();
-            string message = Ui(() => box.Message + (box.Exception == null ? "" : "\n" + box.Exception));
+            string message = Ui(() => Find<Label>(box, "_messageLabel").Text);
             Ui(() => box.DialogResult = result);
             WaitFor(() => !Application.OpenForms.OfType<ApplicationMessageBox>().Contains(box), "the message box to close");
             return message;

@@ -14,9 +14,6 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
 
         private ApplicationMessageBox(string message, Exception exception, MessageBoxButtons buttons)
         {
-            Message = message;
-            Exception = exception;
-
             Text = Caption;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
@@ -24,7 +21,7 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
             BackColor = Color.White;
             Font = new Font("Arial", 9F);
             int textHeight = TextRenderer.MeasureText(message ?? "", Font, new Size(430, Int32.MaxValue), TextFormatFlags.WordBreak).Height;
-            Controls.Add(new Label { Text = message, UseMnemonic = false, Location = new Point(15, 15), Size = new Size(430, textHeight + 5) });
+            Controls.Add(new Label { Name = "_messageLabel", Text = message, UseMnemonic = false, Location = new Point(15, 15), Size = new Size(430, textHeight + 5) });
             int top = 15 + Math.Max(textHeight + 5, 30) + 15;
             if (exception != null)
             {
@@ -53,12 +50,6 @@ namespace Melretro.Newsfeed.PlatformManager.Dialogs
             }
             ActiveControl = (Control)AcceptButton;
         }
-
-        /// <summary>The message shown.</summary>
-        public string Message { get; private set; }
-
-        /// <summary>The exception whose details are shown, if any.</summary>
-        public Exception Exception { get; private set; }
 
         private static DialogResult Show(IWin32Window owner, string message, Exception exception, MessageBoxButtons buttons)
         {
