@@ -1,7 +1,8 @@
-// The focus-hiding draw filter is the Platform Manager's own, compiled in here too (see the project
-// file). ActivityFeedActionRequiredView imports Melretro.Newsfeed.Plugins.UI.Objects for it, so that
-// namespace is declared below and the name is aliased for every file.
+// The focus-hiding draw filter and the message box are the Platform Manager's own, compiled in here too
+// (see the project file). ActivityFeedActionRequiredView imports Melretro.Newsfeed.Plugins.UI.Objects for
+// the filter, so that namespace is declared below, and both names are aliased for every file.
 global using HideFocusRectangleDrawFilter = Melretro.Newsfeed.PlatformManager.Objects.HideFocusRectangleDrawFilter;
+global using ApplicationMessageBox = Melretro.Newsfeed.PlatformManager.Dialogs.ApplicationMessageBox;
 
 // Namespaces that NotificationSettings imports but whose types it does not use; declared so that its
 // using directives resolve.

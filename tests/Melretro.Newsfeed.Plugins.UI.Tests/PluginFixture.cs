@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Melretro.Newsfeed.Plugins.UI.Dialogs;
+using Melretro.Newsfeed.PlatformManager.Dialogs;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -105,7 +105,7 @@ namespace Melretro.Newsfeed.Plugins.Tests
         {
             ApplicationMessageBox box = null;
             WaitFor(() => (box = Application.OpenForms.OfType<ApplicationMessageBox>().FirstOrDefault(f => f.Visible)) != null, "a message box");
-            string message = Ui(() => box.Message);
+            string message = Ui(() => box.Controls["_messageLabel"].Text);
             Ui(() => box.DialogResult = DialogResult.OK);
             WaitFor(() => !Application.OpenForms.OfType<ApplicationMessageBox>().Contains(box), "the message box to close");
             return message;
