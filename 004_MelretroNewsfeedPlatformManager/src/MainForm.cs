@@ -29,12 +29,6 @@ namespace Melretro.Newsfeed.PlatformManager
 
             _tabControl = new TabControl { Dock = DockStyle.Fill };
             var statusTab = new TabPage("Status") { BackColor = Color.White };
-            RepositoryTab = new TabPage("Repository") { BackColor = Color.White };
-            AuthenticationProviderTab = new TabPage("Authentication Provider") { BackColor = Color.White };
-            NotificationServerTab = new TabPage("Notification Server") { BackColor = Color.White };
-            AdministratorTab = new TabPage("Administrator") { BackColor = Color.White };
-            GroomingTab = new TabPage("Grooming") { BackColor = Color.White };
-            ApplicationsUsersTab = new TabPage("Applications and Users") { BackColor = Color.White };
 
             _statusPanel = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 3, Padding = new Padding(15), AutoScroll = true };
             _statusPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 190F));
@@ -48,21 +42,14 @@ namespace Melretro.Newsfeed.PlatformManager
             _statusPanel.Controls.Add(_countsLabel, 0, 4);
             _statusPanel.SetColumnSpan(_countsLabel, 3);
             statusTab.Controls.Add(_statusPanel);
+            _tabControl.TabPages.Add(statusTab);
 
-            RepositoryPage = new RepositoryPage { Dock = DockStyle.Fill };
-            RepositoryTab.Controls.Add(RepositoryPage);
-            AuthenticationProviderPage = new AuthenticationProviderPage { Dock = DockStyle.Fill };
-            AuthenticationProviderTab.Controls.Add(AuthenticationProviderPage);
-            NotificationsProviderPage = new NotificationsProviderPage { Dock = DockStyle.Fill };
-            NotificationServerTab.Controls.Add(NotificationsProviderPage);
-            AdministratorPage = new AdministratorPage { Dock = DockStyle.Fill };
-            AdministratorTab.Controls.Add(AdministratorPage);
-            GroomingPage = new GroomingPage { Dock = DockStyle.Fill };
-            GroomingTab.Controls.Add(GroomingPage);
-            ApplicationsUsersPage = new ApplicationsUsersPage { Dock = DockStyle.Fill };
-            ApplicationsUsersTab.Controls.Add(ApplicationsUsersPage);
-
-            _tabControl.TabPages.AddRange(new[] { statusTab, RepositoryTab, AuthenticationProviderTab, NotificationServerTab, AdministratorTab, GroomingTab, ApplicationsUsersTab });
+            AddTab("Repository", new RepositoryPage { Name = "RepositoryPage" });
+            AddTab("Authentication Provider", new AuthenticationProviderPage());
+            AddTab("Notification Server", new NotificationsProviderPage());
+            AddTab("Administrator", new AdministratorPage { Name = "AdministratorPage" });
+            AddTab("Grooming", new GroomingPage { Name = "GroomingPage" });
+            AddTab("Applications and Users", new ApplicationsUsersPage { Name = "ApplicationsUsersPage" });
             Controls.Add(_tabControl);
 
             var model = ApplicationModel.Default;
@@ -78,25 +65,20 @@ namespace Melretro.Newsfeed.PlatformManager
             ShowCounts();
         }
 
-        public TabPage RepositoryTab { get; private set; }
-        public TabPage AuthenticationProviderTab { get; private set; }
-        public TabPage NotificationServerTab { get; private set; }
-        public AuthenticationProviderPage AuthenticationProviderPage { get; private set; }
-        public NotificationsProviderPage NotificationsProviderPage { get; private set; }
-        public TabPage AdministratorTab { get; private set; }
-        public TabPage GroomingTab { get; private set; }
-        public TabPage ApplicationsUsersTab { get; private set; }
-        public RepositoryPage RepositoryPage { get; private set; }
-        public AdministratorPage AdministratorPage { get; private set; }
-        public GroomingPage GroomingPage { get; private set; }
-        public ApplicationsUsersPage ApplicationsUsersPage { get; private set; }
-
         /// <summary>
         /// Navigates to a given tab page.
         /// </summary>
         public void SelectTab(TabPage page)
         {
             _tabControl.SelectedTab = page;
+        }
+
+        private void AddTab(string text, Control page)
+        {
+            var tab = new TabPage(text) { BackColor = Color.White };
+            page.Dock = DockStyle.Fill;
+            tab.Controls.Add(page);
+            _tabControl.TabPages.Add(tab);
         }
 
         private void AddStatusRow(string component, string name, out Label status, out Label message)

@@ -26,9 +26,8 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public void M4_RepositoryPage_TestsListsSaves_AndRemovesTheRegistration()
         {
             ConfigureRepository();
-            var page = _pm.Form.RepositoryPage;
+            var page = ShowPage("RepositoryPage");
             var database = _pm.Find<ComboBox>(page, "_databaseComboBox");
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.RepositoryTab));
             _pm.Ui(() => { _pm.Find<TextBox>(page, "_serverTextBox").Text = "127.0.0.1"; database.Text = "NewsfeedM4"; });
             Click(page, "_testButton");
             Assert.Equal("The Newsfeed Repository connection test was successful (version 1.0.0).", _pm.Answer(DialogResult.OK));
@@ -51,8 +50,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         {
             ConfigureRepository();
             _pm.Ui(() => Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "555" }, false));
-            var page = _pm.Form.AdministratorPage;
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.AdministratorTab));
+            var page = ShowPage("AdministratorPage");
             ReloadPages();
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled && _pm.Find<TextBox>(page, "_emailTextBox").Text == "ann@example.com", "the stored contact");
 
@@ -69,9 +67,8 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         {
             ConfigureRepository();
             _pm.Ui(() => Controller.SetPulseGroomingInfo(new GroomingInfo { RetentionDays = 30 }));
-            var page = _pm.Form.GroomingPage;
+            var page = ShowPage("GroomingPage");
             var editor = _pm.Find<UltraNumericEditor>(page, "_retentionEditor");
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.GroomingTab));
             ReloadPages();
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled && 30.Equals(editor.Value), "the stored retention");
 
@@ -95,10 +92,9 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             Func<byte[]> password = () => ClientEncryption.EncryptString(web.GetServicePublicKey(), "secret");
             web.SignUpUser(new User { Name = "dee@example.com", ShortName = "dee" }, null, password());
 
-            var page = _pm.Form.ApplicationsUsersPage;
+            var page = ShowPage("ApplicationsUsersPage");
             var applications = _pm.Find<ListView>(page, "_applicationsList");
             var users = _pm.Find<ListView>(page, "_usersList");
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.ApplicationsUsersTab));
             Func<ListView, string, string> enabled = (list, name) => _pm.Ui(() =>
                 list.Items.Cast<ListViewItem>().Where(i => i.Text == name).Select(i => i.SubItems[i.SubItems.Count - 1].Text).SingleOrDefault());
             Action<ListView, string, string> change = (list, name, button) =>

@@ -26,6 +26,14 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
 
         private void Click(Control page, string button) => _pm.Post(() => _pm.Find<Button>(page, button).PerformClick());
 
+        /// <summary>Finds a page by name and shows its tab.</summary>
+        private Control ShowPage(string name)
+        {
+            var page = _pm.Find<Control>(_pm.Form, name);
+            _pm.Ui(() => _pm.Form.SelectTab((TabPage)page.Parent));
+            return page;
+        }
+
         private void ConfigureRepository()
         {
             _pm.Ui(() => Controller.SetPulseRepositoryConnection(new PulseConnectionString { DataSource = "127.0.0.1", InitialCatalog = "NewsfeedRepository" }));
@@ -108,8 +116,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public void M2_AuthenticationProviderPage_TestsAndSaves_AndReportsAClosedPort()
         {
             ConfigureRepository();
-            var page = _pm.Form.AuthenticationProviderPage;
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.AuthenticationProviderTab));
+            var page = ShowPage("AuthenticationProviderPage");
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
             var provider = new TcpListener(IPAddress.Loopback, 15121);
             provider.Start();
@@ -138,8 +145,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public void M3_NotificationServerPage_SendsATestEmailAndSaves_AndRefusesAnEmptyServer()
         {
             ConfigureRepository();
-            var page = _pm.Form.NotificationsProviderPage;
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.NotificationServerTab));
+            var page = ShowPage("NotificationsProviderPage");
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
             var sink = new SmtpSink(15130);
             _pm.Ui(() =>
