@@ -27,6 +27,9 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         {
             ConfigureRepository();
             var page = ShowPage("RepositoryPage");
+            // The fields' table ends where its last box does.
+            var password = _pm.Find<TextBox>(page, "_passwordTextBox");
+            Assert.Equal(_pm.Ui(() => password.Parent.Height), _pm.Ui(() => password.Bottom + password.Margin.Bottom));
             var database = _pm.Find<ComboBox>(page, "_databaseComboBox");
             _pm.Ui(() => { _pm.Find<TextBox>(page, "_serverTextBox").Text = "127.0.0.1"; database.Text = "NewsfeedM4"; });
             Click(page, "_testButton");
@@ -51,10 +54,13 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             ConfigureRepository();
             _pm.Ui(() => Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "555" }, false));
             var page = ShowPage("AdministratorPage");
+            // The fields' table ends where its last box does.
+            var phone = _pm.Find<TextBox>(page, "_phoneTextBox");
+            Assert.Equal(_pm.Ui(() => phone.Parent.Height), _pm.Ui(() => phone.Bottom + phone.Margin.Bottom));
             ReloadPages();
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled && _pm.Find<TextBox>(page, "_emailTextBox").Text == "ann@example.com", "the stored contact");
 
-            _pm.Ui(() => { _pm.Find<TextBox>(page, "_nameTextBox").Text = "Dana"; _pm.Find<TextBox>(page, "_phoneTextBox").Text = ""; });
+            _pm.Ui(() => { _pm.Find<TextBox>(page, "_nameTextBox").Text = "Dana"; phone.Text = ""; });
             Click(page, "_saveButton");
             Assert.Equal("The administrator contact information has been saved.", _pm.Answer(DialogResult.OK));
             var saved = Controller.GetPulseAdminInfo();

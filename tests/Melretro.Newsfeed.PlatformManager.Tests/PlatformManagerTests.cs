@@ -69,6 +69,12 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
                 _pm.WaitFor(() => Array.TrueForAll(labels, l => _pm.Find<Label>(_pm.Form, l).Text == "Good"), "four good statuses");
                 _pm.WaitFor(() => _pm.Find<Label>(_pm.Form, "_countsLabel").Text == "Applications: 2     Users: 3", "the counts");
                 Assert.Equal("Administrator contact information is complete.", _pm.Ui(() => _pm.Find<Label>(_pm.Form, "_adminInfoMessage").Text));
+
+                // An unreachable provider is Critical, and its row shows only the message's first line.
+                provider.Stop();
+                _pm.Ui(() => Controller.UpdateComponentStatus());
+                _pm.WaitFor(() => _pm.Find<Label>(_pm.Form, "_authenticationStatus").Text == "Critical", "a critical provider");
+                Assert.Equal("The Authentication Provider status is critical.", _pm.Ui(() => _pm.Find<Label>(_pm.Form, "_authenticationMessage").Text));
             }
             finally { provider.Stop(); }
         }

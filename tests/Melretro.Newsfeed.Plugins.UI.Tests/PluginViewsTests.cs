@@ -69,6 +69,8 @@ namespace Melretro.Newsfeed.Plugins.Tests
             _host.Ui(() => PulseController.Default.ShowView(PulseViewType.MyNotificationSettings));
             _host.WaitFor(() => _host.Find<Control>("_mainTableLayoutPanel").Enabled, "the settings to load");
             _host.WaitFor(() => Text("emailSeperatorLabel").Contains("cannot be sent yet"), "the mail server warning");
+            // The grown warning row grows the page with its table, so the view scrolls to all of it, Save included.
+            Assert.Equal(_host.Ui(() => _host.Find<Control>("_mainTableLayoutPanel").Bottom), _host.Ui(() => _host.Find<Control>("NotificationSettings").Height));
 
             var likes = _host.Find<CheckBox>("_likesCheckBox");
             var save = _host.Find<Button>("_changeSettingsButton");
