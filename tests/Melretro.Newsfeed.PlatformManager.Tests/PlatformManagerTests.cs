@@ -26,6 +26,14 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
 
         private void Click(Control page, string button) => _pm.Post(() => _pm.Find<Button>(page, button).PerformClick());
 
+        /// <summary>Finds a page by name and shows its tab.</summary>
+        private Control ShowPage(string name)
+        {
+            var page = _pm.Find<Control>(_pm.Form, name);
+            _pm.Ui(() => _pm.Form.SelectTab((TabPage)page.Parent));
+            return page;
+        }
+
         private void ConfigureRepository()
         {
             _pm.Ui(() => Controller.SetPulseRepositoryConnection(new PulseConnectionString { DataSource = "127.0.0.1", InitialCatalog = "NewsfeedRepository" }));
@@ -61,6 +69,12 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
                 _pm.WaitFor(() => Array.TrueForAll(labels, l => _pm.Find<Label>(_pm.Form, l).Text == "Good"), "four good statuses");
                 _pm.WaitFor(() => _pm.Find<Label>(_pm.Form, "_countsLabel").Text == "Applications: 2     Users: 3", "the counts");
                 Assert.Equal("Administrator contact information is complete.", _pm.Ui(() => _pm.Find<Label>(_pm.Form, "_adminInfoMessage").Text));
+
+                // An unreachable provider is Critical, and its row shows only the message's first line.
+                provider.Stop();
+                _pm.Ui(() => Controller.UpdateComponentStatus());
+                _pm.WaitFor(() => _pm.Find<Label>(_pm.Form, "_authenticationStatus").Text == "Critical", "a critical provider");
+                Assert.Equal("The Authentication Provider status is critical.", _pm.Ui(() => _pm.Find<Label>(_pm.Form, "_authenticationMessage").Text));
             }
             finally { provider.Stop(); }
         }
@@ -108,8 +122,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public void M2_AuthenticationProviderPage_TestsAndSaves_AndReportsAClosedPort()
         {
             ConfigureRepository();
-            var page = _pm.Form.AuthenticationProviderPage;
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.AuthenticationProviderTab));
+            var page = ShowPage("AuthenticationProviderPage");
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
             var provider = new TcpListener(IPAddress.Loopback, 15121);
             provider.Start();
@@ -138,8 +151,7 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
         public void M3_NotificationServerPage_SendsATestEmailAndSaves_AndRefusesAnEmptyServer()
         {
             ConfigureRepository();
-            var page = _pm.Form.NotificationsProviderPage;
-            _pm.Ui(() => _pm.Form.SelectTab(_pm.Form.NotificationServerTab));
+            var page = ShowPage("NotificationsProviderPage");
             _pm.WaitFor(() => _pm.Find<Panel>(page, "_contentPanel").Enabled, "the page to load");
             var sink = new SmtpSink(15130);
             _pm.Ui(() =>
