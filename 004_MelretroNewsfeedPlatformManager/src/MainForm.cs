@@ -44,12 +44,12 @@ namespace Melretro.Newsfeed.PlatformManager
             statusTab.Controls.Add(_statusPanel);
             _tabControl.TabPages.Add(statusTab);
 
-            AddTab("Repository", new RepositoryPage { Name = "RepositoryPage" });
+            AddTab("Repository", new RepositoryPage());
             AddTab("Authentication Provider", new AuthenticationProviderPage());
             AddTab("Notification Server", new NotificationsProviderPage());
-            AddTab("Administrator", new AdministratorPage { Name = "AdministratorPage" });
-            AddTab("Grooming", new GroomingPage { Name = "GroomingPage" });
-            AddTab("Applications and Users", new ApplicationsUsersPage { Name = "ApplicationsUsersPage" });
+            AddTab("Administrator", new AdministratorPage());
+            AddTab("Grooming", new GroomingPage());
+            AddTab("Applications and Users", new ApplicationsUsersPage());
             Controls.Add(_tabControl);
 
             var model = ApplicationModel.Default;
@@ -76,6 +76,7 @@ namespace Melretro.Newsfeed.PlatformManager
         private void AddTab(string text, Control page)
         {
             var tab = new TabPage(text) { BackColor = Color.White };
+            page.Name = page.GetType().Name;
             page.Dock = DockStyle.Fill;
             tab.Controls.Add(page);
             _tabControl.TabPages.Add(tab);
