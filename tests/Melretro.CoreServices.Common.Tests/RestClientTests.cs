@@ -37,7 +37,42 @@ namespace Melretro.CoreServices.Common.Tests
             }
         }
 
-        static string Answer(HttpListener listener, string reply)
+        /// <summary>
+        /// A JSON body with letters outside Latin-1 reaches the listener as written, in UTF-8.
+        /// </summary>
+        [Fact]
+        public async Task PostBodyKeepsLettersOutsideLatin1()
+        {
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(Prefix);
+                listener.Start();
+
+                var post = Task.Run(() => new RestClient(Prefix + "Tags", HttpVerb.POST, "[\"Ελληνικά\"]").MakeRequest());
+                var seen = Answer(listener, "{}");
+                Assert.Equal("{}", await post);
+                Assert.Equal("POST /rest/Tags application/json  [\"Ελληνικά\"]", seen);
+            }
+        }
+
+        /// <summary>
+        /// A reply sent chunked, whose length isn't known beforehand, comes back whole.
+        /// </summary>
+        [Fact]
+        public async Task ChunkedReplyComesBack()
+        {
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(Prefix);
+                listener.Start();
+
+                var get = Task.Run(() => new RestClient(Prefix + "Tags").MakeRequest());
+                Answer(listener, "[\"x\"]", true);
+                Assert.Equal("[\"x\"]", await get);
+            }
+        }
+
+        static string Answer(HttpListener listener, string reply, bool chunked = false)
         {
             var context = listener.GetContext();
             var request = context.Request;
@@ -47,7 +82,10 @@ namespace Melretro.CoreServices.Common.Tests
             var seen = string.Format("{0} {1} {2} {3}", request.HttpMethod, request.RawUrl,
                 request.HttpMethod == "GET" ? "" : request.ContentType + " " + request.Headers["Authorization"], body);
             var bytes = Encoding.UTF8.GetBytes(reply);
-            context.Response.ContentLength64 = bytes.Length;
+            if (chunked)
+                context.Response.SendChunked = true;
+            else
+                context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
             return seen;

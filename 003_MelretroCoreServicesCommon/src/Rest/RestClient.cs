@@ -109,9 +109,9 @@ namespace Melretro.CoreServices.Common.Rest
                 if (Method == HttpVerb.POST || Method == HttpVerb.PUT || Method == HttpVerb.DELETE)
                 {
                     var encoding = new UTF8Encoding();
-                    // The body is encoded as ISO-8859-1, not UTF-8, so characters outside Latin-1
-                    // become "?" and ContentLength counts single-byte characters.
-                    byte[] bytes = Encoding.GetEncoding("iso-8859-1").GetBytes(PostData);
+                    // The body is encoded as UTF-8 (without a byte order mark), and ContentLength
+                    // counts its bytes.
+                    byte[] bytes = encoding.GetBytes(PostData);
                     request.ContentLength = bytes.Length;
                     try
                     {
@@ -123,9 +123,10 @@ namespace Melretro.CoreServices.Common.Rest
                     }
                     catch (Exception ex)
                     {
-                        // A failure writing the body is only printed; execution continues to
-                        // GetResponse, which then reports its own error.
+                        // A failure writing the body is printed and passed on to the caller, so the
+                        // request stops here with its real cause.
                         Console.Write(ex.Message);
+                        throw;
                     }
 
                 }
@@ -145,8 +146,8 @@ namespace Melretro.CoreServices.Common.Rest
                     throw new ApplicationException(message);
                 }
 
-                // grab the response
-                if (response.ContentLength > 0)
+                // grab the response (ContentLength is -1 when not known, e.g. for a chunked body)
+                if (response.ContentLength != 0)
                 {
                     using (var responseStream = response.GetResponseStream())
                     {
