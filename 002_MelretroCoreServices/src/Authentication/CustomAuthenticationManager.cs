@@ -139,6 +139,10 @@ namespace Melretro.CoreServices.Authentication
             {
                 iudaUser = RepositoryHelper.GetUser(iderauserid);
             }
+            if (iudaUser == null)
+            {
+                throw new SecurityTokenValidationException("Authentication token is invalid (user)");
+            }
             string account = iudaUser.Account;
             List<string> roles = iudaUser.UserType == "M" || iudaUser.UserType == "A" ? new List<string> { "admin" } : new List<string>();
             List<string> groups = new List<string>();
@@ -153,7 +157,7 @@ namespace Melretro.CoreServices.Authentication
 
             CachedCredential cachedCred = null;
 
-            if (cache.TryGetValue(account.ToLower(), out cachedCred) && cachedCred.Expires <= DateTime.UtcNow)
+            if (!string.IsNullOrEmpty(account) && cache.TryGetValue(account.ToLower(), out cachedCred) && cachedCred.Expires <= DateTime.UtcNow)
             {
                 cache.Remove(account.ToLower());
                 cachedCred = null;
@@ -194,6 +198,8 @@ namespace Melretro.CoreServices.Authentication
         private ReadOnlyCollection<IAuthorizationPolicy> BasicAuthentication(string header, ReadOnlyCollection<IAuthorizationPolicy> authPolicy, Uri listenUri, ref Message message)
         {
             string[] headers = getUsernamePasswordFromHeader(header);
+            if (headers == null)
+                return null;
             CachedCredential cachedCred = null;
             string cacheKey = headers[0].ToLower();
             if (cache.TryGetValue(cacheKey, out cachedCred))
@@ -217,6 +223,8 @@ namespace Melretro.CoreServices.Authentication
                     return null;
                 }
                 IPrincipal principal = Validate(headers[0], headers[1]);
+                if (principal == null)
+                    return null;
 
                 if (user.Permissions.Count == 0)
                 {
@@ -255,6 +263,8 @@ namespace Melretro.CoreServices.Authentication
         public IPrincipal BasicAuthentication(string header)
         {
             string[] headers = getUsernamePasswordFromHeader(header);
+            if (headers == null)
+                return null;
 
 
             User user = getUser(headers[0]);
@@ -268,6 +278,8 @@ namespace Melretro.CoreServices.Authentication
 
 
             IPrincipal ipr = Validate(headers[0], headers[1]);
+            if (ipr == null)
+                return null;
 
             string[] roles = null;
             switch (user.UserType)
@@ -331,6 +343,10 @@ namespace Melretro.CoreServices.Authentication
             else
             {
                 iudaUser = RepositoryHelper.GetUser(iderauserid);
+            }
+            if (iudaUser == null)
+            {
+                throw new SecurityTokenValidationException("Authentication token is invalid (user)");
             }
             string account = iudaUser.Account;
             List<string> roles = iudaUser.UserType == "M" || iudaUser.UserType == "A" ? new List<string> { "admin" } : new List<string>();
