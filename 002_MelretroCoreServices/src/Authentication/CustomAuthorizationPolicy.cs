@@ -96,7 +96,7 @@ namespace Melretro.CoreServices.Authentication
             roleClaims.Add(new Claim(ClaimTypes.PPID, user.Id, Rights.PossessProperty));
             if (!string.IsNullOrEmpty(user.SID))
             {
-                roleClaims.Add(new Claim(ClaimTypes.Email, user.SID, Rights.PossessProperty));
+                roleClaims.Add(new Claim(ClaimTypes.Sid, user.SID, Rights.PossessProperty));
             }
             roleClaims.Add(new Claim(CLAIMTYPE_ROLE, "user", Rights.PossessProperty));
             if (principal.IsInRole("admin"))
