@@ -132,7 +132,7 @@ namespace Melretro.CoreServices.Authentication
         public void RunAs(Run runnable)
 		{
             var userIdent = identity;
-            var origIdent = WindowsIdentity.GetCurrent(false);
+            using var origIdent = WindowsIdentity.GetCurrent(false);
             if (userIdent == null) userIdent = origIdent; // to prevent a null reference exception.
             // Requirement: if the userIdent is the same as the current process user ident, then we need to
             // add half a kludge. We need to avoid the infinite nested lockups whill will otherwise happen.
