@@ -285,6 +285,10 @@ namespace Melretro.CoreServices.Bus
             }
             int id = Convert.ToInt32(productId);
             Product cwfProduct = RepositoryHelper.GetProduct(id);
+            if (cwfProduct == null)
+            {
+                throw new WebFaultException(System.Net.HttpStatusCode.BadRequest);
+            }
 
             if (product.ConnectionPassword == null)
             {
@@ -678,10 +682,16 @@ namespace Melretro.CoreServices.Bus
             }
             // Create a stream and write the uploaded file data into it        
             FileStream stream = new FileStream(filePath, FileMode.Create);
-            stream.Write(myBytes, 0, myBytes.Length);
-            // close the stream    
-            stream.Close();
-            stream.Dispose();
+            try
+            {
+                stream.Write(myBytes, 0, myBytes.Length);
+            }
+            finally
+            {
+                // close the stream    
+                stream.Close();
+                stream.Dispose();
+            }
 
             DirectoryOperations.ProductExtracter(fileName);
         }
@@ -728,9 +738,10 @@ namespace Melretro.CoreServices.Bus
 
         public void RestartWebApplicationService()
         {
+            ServiceController serviceController = null;
             try
             {
-                ServiceController serviceController = new ServiceController("MelretroDashboardWebAppService");
+                serviceController = new ServiceController("MelretroDashboardWebAppService");
 
                 if (serviceController.Status.Equals(ServiceControllerStatus.Running))
                 {
@@ -779,6 +790,11 @@ namespace Melretro.CoreServices.Bus
             catch (Exception ex)
             {
                 LogX.Error("Failed to restart the Windows web app service, ex: " + ex.ToString());
+            }
+            finally
+            {
+                if (serviceController != null)
+                    serviceController.Dispose();
             }
         }
 
@@ -1149,7 +1165,8 @@ namespace Melretro.CoreServices.Bus
             bool bIsEnabled = user.IsEnabled;
             if (!string.IsNullOrEmpty(isenabled))
             {
-                bool.TryParse(isenabled, out bIsEnabled);
+                if (!bool.TryParse(isenabled, out bIsEnabled))
+                    bIsEnabled = user.IsEnabled;
             }
 
             string newAccount = user.Account.Trim();
