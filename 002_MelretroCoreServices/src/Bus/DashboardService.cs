@@ -66,6 +66,7 @@ namespace Melretro.CoreServices.Bus
         LogX.ErrorFormat("Error Updating View Configuration. Exception {0} ", ex);
         UpdateView(viewname, PreviousViewConfig.Columns);
 
+        throw;
       }
     }
 
