@@ -45,7 +45,8 @@ namespace Melretro.CoreServices.Helpers
             }
             catch (Exception x)
             {
-                LogX.ErrorFormat("Error in Product Extracter", x);
+                LogX.ErrorFormat("Error in Product Extracter: {0}", x);
+                throw;
             }
             
             string folderName = ProductFolderName(fileName);
@@ -130,7 +131,7 @@ namespace Melretro.CoreServices.Helpers
                 {
                     file.CopyTo(temppath, false);
                 }
-                catch (IOException)
+                catch (IOException) when (File.Exists(temppath))
                 {
                     LogX.InfoFormat("{0} File alreddy exists",temppath);
                 }
