@@ -157,10 +157,8 @@ namespace Melretro.CoreServices
 
             // A separate work-thread will continue the Initialization while we wait.
             var initTask = Task.Factory.StartNew(Initialize, ct);
-            using (_workTask = initTask)
-            {
-              initTask.Wait(ct);
-            }
+            _workTask = initTask;
+            initTask.Wait(ct);
 
             var waitHandle = ct.WaitHandle;
             // Keep doing work until OnStop is called.
@@ -352,6 +350,7 @@ namespace Melretro.CoreServices
         catch (Exception ex)
         {
             LogX.Error(ex);
+            throw;
         }
       }//using
     }//StartWebServices
@@ -373,6 +372,12 @@ namespace Melretro.CoreServices
           {
             LogX.Info("Stopping the Bus REST Service...");
             _busHost.Close();
+          }
+          if (_dashboardHost != null &&
+              (_dashboardHost.State == CommunicationState.Opened || _dashboardHost.State == CommunicationState.Opening))
+          {
+            LogX.Info("Stopping the Dashboard REST Service...");
+            _dashboardHost.Close();
           }
         }
         catch (Exception e)
