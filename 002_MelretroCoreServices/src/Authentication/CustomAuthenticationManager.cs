@@ -223,8 +223,6 @@ namespace Melretro.CoreServices.Authentication
                     return null;
                 }
                 IPrincipal principal = Validate(headers[0], headers[1]);
-                if (principal == null)
-                    return null;
 
                 if (user.Permissions.Count == 0)
                 {
@@ -240,6 +238,8 @@ namespace Melretro.CoreServices.Authentication
                         roles = new string[] { "admin" };
                         break;
                 }
+                if (principal == null)
+                    return null;
                 var userPrincipal = principal as PluginCommon.Authentication.SimplePrincipal;
                 user.Permissions.AddRange(addGroupPermissions(user, userPrincipal.groupUsers));
                 var iudaPrincipal = new UserPrincipal(user, principal, roles);
