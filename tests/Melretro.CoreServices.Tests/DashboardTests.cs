@@ -146,8 +146,8 @@ namespace Melretro.CoreServices.Tests
             int id = fixture.Rest<DashboardWidgets>(HttpVerb.POST, "/Products/1/Widgets", new Widgets { new Widget { Name = "log", DefaultColumn = 2 } }).Single(w => w.Name == "log").Id;
             string before = fixture.Rest(HttpVerb.GET, "/Views/" + view[0]);
 
-            fixture.Rest(HttpVerb.PUT, "/Views/" + view[0], new Columns {
-                new Column { Id = view[1], Widgets = { new DashboardWidget { Id = id } } }, new Column { Id = -1 } });
+            Assert.Throws<WebException>(() => fixture.Rest(HttpVerb.PUT, "/Views/" + view[0], new Columns {
+                new Column { Id = view[1], Widgets = { new DashboardWidget { Id = id } } }, new Column { Id = -1 } }));
             Assert.Equal(before, fixture.Rest(HttpVerb.GET, "/Views/" + view[0]));
             Assert.Equal(HttpStatusCode.BadRequest, fixture.Service.Send("GET", "/Dashboard/Views/Dashboard", null, fixture.Basic).Status);
         }
