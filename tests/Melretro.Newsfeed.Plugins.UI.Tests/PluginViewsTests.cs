@@ -120,6 +120,18 @@ namespace Melretro.Newsfeed.Plugins.Tests
             Assert.Equal(new[] { "SQLdm Mobile Requirements.htm", "Install SQLdm Mobile.htm" }, _host.Actions.Select(a => a.Argument));
         }
 
+        [Fact]
+        public void LogIn_ClickedAgainWhileSigningIn_LogsInOnce()
+        {
+            _host.Start("anna@example.com");
+            var button = _host.Find<Button>("_actionButton");
+            // The second click comes before the first sign-in can finish; the first one is cancelled.
+            _host.Post(() => { button.PerformClick(); button.PerformClick(); });
+            _host.WaitFor(() => _host.LogIns.Count > 0, "the log in");
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal(new[] { "anna@example.com" }, _host.Ui(() => _host.LogIns.ToArray()));
+        }
+
         [Theory]
         [InlineData("not an address", "The specified email address is invalid.")]
         [InlineData("nobody@example.com", "A Newsfeed account could not be found")]

@@ -137,6 +137,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
             if (!PulseModel.Default.TestPulsePlatformConnection(out reason))
             {
                 e.Result = SignInResult.TestConnectionFailed;
+                e.Cancel = ((System.ComponentModel.BackgroundWorker)sender).CancellationPending;
                 return;
             }
 
@@ -156,6 +157,8 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
                 User applicationUser = PulseModel.Default.GetApplicationUser(email);
                 e.Result = applicationUser == null ? SignInResult.NoApplicationUser : SignInResult.Success;
             }
+            // A newer Log In cancels this sign-in, so its outcome is reported as cancelled and not shown.
+            e.Cancel = ((System.ComponentModel.BackgroundWorker)sender).CancellationPending;
         }
 
         /// <summary>
