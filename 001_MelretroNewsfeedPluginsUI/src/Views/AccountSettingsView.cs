@@ -49,6 +49,9 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
             // container lays out once.
             _settingsContainer.SuspendLayout();
             _settingsContainer.Controls.Clear();
+            // Clear does not dispose the removed page, so it is disposed here to release its handles.
+            _accountSettings?.Dispose();
+            _notificationSettings?.Dispose();
 
             AccountSettingsViewType viewType = (AccountSettingsViewType)argument;
             switch (viewType)
