@@ -364,7 +364,7 @@ namespace Infragistics.Controls.Timelines
         #region ScrollToNextPosition
         
 		/// <summary>
-		/// Without alignment, forward moves down by one interval and backward moves up. With
+		/// Without alignment, forward moves up by one interval and backward moves down. With
 		/// alignment, current 23 and interval 10 give 30 forward and 20 backward; a value already
 		/// on a multiple stays put.
 		/// </summary>
@@ -374,7 +374,7 @@ namespace Infragistics.Controls.Timelines
 
 			if ( alignToInterval == false )
 			{
-				double sign = forward ? -1 : 1;
+				double sign = forward ? 1 : -1;
 
 				result = TimelineAxis.RemoveNoiseFromDoubleMath( current 
 					+ TimelineAxis.RemoveNoiseFromDoubleMath( sign * interval ) );
