@@ -748,7 +748,7 @@ namespace Infragistics.Controls
 			Rect rect = WorldToCanvas(World);
 			// Presses outside the drawn world are still marked handled above but do not start a
 			// pan.
-			if (rect.Contains(e.GetPosition(this)))
+			if (rect.Contains(e.GetPosition(RootCanvas)))
 			{
 				Rect viewport, world, window;
 				viewport = Viewport;
