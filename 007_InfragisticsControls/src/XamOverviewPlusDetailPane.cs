@@ -860,8 +860,9 @@ namespace Infragistics.Controls
 			switch (e.PropertyName)
 			{
 				case WorldPropertyName:
-					// A new world changes the aspect ratio used by MeasureOverride, so layout is
-					// updated before redrawing.
+					// A new world changes the aspect ratio used by MeasureOverride, so measure is
+					// invalidated and layout updated before redrawing.
+					this.InvalidateMeasure();
 					this.UpdateLayout();
 					Refresh();
 					break;
