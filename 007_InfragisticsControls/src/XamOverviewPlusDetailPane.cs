@@ -748,7 +748,7 @@ namespace Infragistics.Controls
 			Rect rect = WorldToCanvas(World);
 			// Presses outside the drawn world are still marked handled above but do not start a
 			// pan.
-			if (rect.Contains(e.GetPosition(this)))
+			if (rect.Contains(e.GetPosition(RootCanvas)))
 			{
 				Rect viewport, world, window;
 				viewport = Viewport;
@@ -860,8 +860,9 @@ namespace Infragistics.Controls
 			switch (e.PropertyName)
 			{
 				case WorldPropertyName:
-					// A new world changes the aspect ratio used by MeasureOverride, so layout is
-					// updated before redrawing.
+					// A new world changes the aspect ratio used by MeasureOverride, so measure is
+					// invalidated and layout updated before redrawing.
+					this.InvalidateMeasure();
 					this.UpdateLayout();
 					Refresh();
 					break;
