@@ -72,6 +72,11 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 return "You do not have permission to view this SQL Server.";
             }
 
+            if (!UIProcess.IsUserAuthorizedForAsset(appId, assetId, true))
+            {
+                return "You do not have permission to start or stop the SQL Server Agent on this SQL Server.";
+            }
+
             if (Properties.Settings.Default.IsInDemoMode)
             {
                 return "The product is in currently in demo mode. Services cannot be started or stopped in demo mode.";
@@ -158,6 +163,11 @@ namespace Melretro.SQLdm.Mobile.Controllers
             if (!UIProcess.IsUserAuthorizedForAsset(appId, assetId, false))
             {
                 return "You do not have permission to view this SQL Server.";
+            }
+
+            if (!UIProcess.IsUserAuthorizedForAsset(appId, assetId, true))
+            {
+                return "You do not have permission to start or stop jobs on this SQL Server.";
             }
 
             if (Properties.Settings.Default.IsInDemoMode)
