@@ -185,10 +185,14 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 else
                 {
                     IPrincipal principal = null;
-                    // A null principal is allowed through and stored as is. Only a non-null
-                    // principal of the wrong type is rejected.
+                    // No principal means the name and password were not accepted. A principal of
+                    // the wrong type is rejected.
                     principal = service.AuthenticateUser(model.Name, Encrypt(ApplicationType.NewsService, model.Password));
-                    if (principal != null && !(principal is PulsePrincipal))
+                    if (principal == null)
+                    {
+                        return ValidateUserResult.NoNewsServiceAccount;
+                    }
+                    if (!(principal is PulsePrincipal))
                     {
                         throw new ArgumentOutOfRangeException("'CurrentPrincipal' must be of type 'PulsePrincipal'.");
                     }
