@@ -120,7 +120,8 @@ namespace Melretro.SQLdm.Mobile.Models
 				{
 					return String.Empty;
 				}
-				var lastCommand = LastCommand.Replace("\r\n", "<br/>");  // if we didn't do this, breaks in the middle of string
+				// The text is HTML-encoded first, so only the line breaks added here are markup.
+				var lastCommand = System.Web.HttpUtility.HtmlEncode(LastCommand).Replace("\r\n", "<br/>");  // if we didn't do this, breaks in the middle of string
 				// Order matters: "\r\n" is replaced first so one line ending gives one break;
 				// replacing "\r" first would turn "a\r\nb" into "a<br/><br/>b" instead of
 				// "a<br/>b".
