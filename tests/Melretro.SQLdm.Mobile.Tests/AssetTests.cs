@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Melretro.Newsfeed.Shared.DataModel;
+using Melretro.Newsfeed.Shared.Security;
 using Xunit;
 
 namespace Melretro.SQLdm.Mobile.Tests
@@ -69,6 +70,28 @@ namespace Melretro.SQLdm.Mobile.Tests
             Assert.Contains("<td>Orders</td>", Get($"/Asset/PanelDatabaseListAjax/{app}/{prod}/111"));
             Assert.Contains("SQL Used", Get($"/Asset/{app}/{prod}/ResourcesSummary/60"));
             Assert.StartsWith("Alerts are being refreshed.", Get($"/Feed/RefreshAlertsAjax/{app}/{prod}"));
+        }
+
+        [Fact]
+        public void AChartPanelIsShownOnlyToWhoMaySeeTheServer()
+        {
+            // servers.json gives guest Disabled rights on SQLPROD01: the server is not theirs to see.
+            var service = host.Service;
+            service.SignUpUser(new User { Name = "guest@example.com", ShortName = "guest" }, "guest", ClientEncryption.EncryptString(service.GetServicePublicKey(), "secret7"));
+            var guest = new Browser();
+            Assert.Equal("/", WebHost.Post(guest, "/Account/LogIn", ("Name", "guest@example.com"), ("Password", "secret7")).Location);
+
+            Assert.Contains($"/Asset/PanelSampling/{app}/{prod}/Network/", Get($"/Feed/ChartPanelAjax/{app}/{prod}/Network"));
+            Assert.Equal("", WebHost.Get(guest, $"/Feed/ChartPanelAjax/{app}/{prod}/Network").Body);
+            Assert.Equal("", WebHost.Get(guest, $"/Feed/ChartPanelAjax/{app}/{prod}/Disk").Body);
+            Assert.Contains($"/Asset/PanelSampling/{app}/{prod}/Disk/", Get($"/Feed/ChartPanelAjax/{app}/{prod}/Disk"));
+        }
+
+        [Fact]
+        public void ChartPanelsOfTwoServersAreNotMixedUp()
+        {
+            Assert.Contains($"/Asset/PanelSampling/{app}/{prod}/Memory/", Get($"/Feed/ChartPanelAjax?appId={app}&assetId={prod}&grouping=Memory"));
+            Assert.Contains($"/Asset/PanelSampling/{app}/{dev}/Memory/", Get($"/Feed/ChartPanelAjax?appId={app}&assetId={dev}&grouping=Memory"));
         }
 
         [Fact]

@@ -266,12 +266,17 @@ namespace Melretro.SQLdm.Mobile.Controllers
         }
 
         /// <summary>
-        /// Cached for ten seconds per grouping only; appId and assetId are not listed in
-        /// VaryByParam.
+        /// Cached for ten seconds per application, asset and grouping, and per browser session
+        /// (its cookies), since what may be shown depends on the user.
         /// </summary>
-        [OutputCache(Duration = 10, VaryByParam = "grouping")]
+        [OutputCache(Duration = 10, VaryByParam = "appId;assetId;grouping", VaryByHeader = "Cookie")]
         public PartialViewResult ChartPanelAjax(int appId, int assetId, ChartGrouping grouping)
         {
+            if (!UIProcess.IsUserAuthorizedForAsset(appId, assetId))
+            {
+                return null;
+            }
+
             return PartialView("_ChartPanel", new ChartPanelModel
             {
                 ApplicationId = appId,
