@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Melretro.Newsfeed.Shared.DataModel;
 using Melretro.Newsfeed.Shared.Security;
@@ -70,6 +71,16 @@ namespace Melretro.SQLdm.Mobile.Tests
             Assert.Contains("<td>Orders</td>", Get($"/Asset/PanelDatabaseListAjax/{app}/{prod}/111"));
             Assert.Contains("SQL Used", Get($"/Asset/{app}/{prod}/ResourcesSummary/60"));
             Assert.StartsWith("Alerts are being refreshed.", Get($"/Feed/RefreshAlertsAjax/{app}/{prod}"));
+        }
+
+        [Fact]
+        public void ResourcesShownAgainInAnotherGroupingKeepTheirBackLink()
+        {
+            string Back(string page) => Regex.Match(page, "<header>\\s*<a href=\"([^\"]*)\"").Groups[1].Value;
+            Get("/");
+            var back = Back(Get($"/Asset/{app}/{prod}/ResourcesSummary/60"));
+            Assert.NotEqual("", back);
+            Assert.Equal(back, Back(Get($"/Asset/Resources?appId={app}&assetId={prod}&grouping=ResourcesCPU&interval=60")));
         }
 
         [Fact]

@@ -119,7 +119,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
             // When the breadcrumb on top of the stack already belongs to this controller and
             // action, the page is being reloaded, for example with another metric. The stack is
             // updated in place, and the entry below the top becomes the back link.
-            if (_breadCrumb.Values["controller"] == currenturldata["controller"] && _breadCrumb.Values["action"] == currenturldata["action"])
+            if (Equals(_breadCrumb.Values["controller"], currenturldata["controller"]) && Equals(_breadCrumb.Values["action"], currenturldata["action"]))
             {
                 if (!selectedMetric.HasValue)
                 {
