@@ -63,7 +63,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 {
                     IsEasterEgg = true,
                     UTCCollectionDateTime = time,
-                    Spid = -1000,
+                    Spid = -1001,
                     Type = "User",
                     Status = "Jamming",
                     User = "RoXstar",
