@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading;
 using Melretro.Newsfeed.Core.Interface;
 using Melretro.Newsfeed.Core.Remoting;
@@ -159,6 +160,17 @@ namespace Melretro.SQLdm.Mobile.Tests
             var disabled = WebHost.Post(new Browser(), "/Account/LogIn", ("Name", user.Name), ("Password", "secret3"));
             Assert.Contains("has been disabled", disabled.Body);
             Assert.Contains("dana@example.com", disabled.Body);
+        }
+
+        [Fact]
+        public void AJsonCallBeforeLogOnIsToldWhereToLogOnEvenWithoutAReferrer()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:15200/Feed/FeedAjax/1/1") { Content = new StringContent("{}") };
+            request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            request.Headers.Add("X-Requested-With", "XMLHttpRequest");
+            var response = new Browser().Client.SendAsync(request).Result;
+            Assert.Equal(530, (int)response.StatusCode);
+            Assert.Equal("{\"Url\":\"/Account/LogIn?returnUrl=\"}", response.Content.ReadAsStringAsync().Result);
         }
 
         [Fact]

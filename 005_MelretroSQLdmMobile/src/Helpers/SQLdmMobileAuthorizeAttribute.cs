@@ -16,11 +16,11 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 filterContext.Result.GetType() != typeof(HttpUnauthorizedResult) ||
                 !filterContext.HttpContext.Request.IsAjaxRequest() ||
                 (filterContext.HttpContext.Request.IsAjaxRequest() &&
-                 filterContext.HttpContext.Request.ContentType != "application/json"))
+                 !filterContext.HttpContext.Request.ContentType.StartsWith("application/json", System.StringComparison.OrdinalIgnoreCase)))
                 return;
             // The referrer is the page that made the call, so after login the user returns to that
-            // page rather than to the AJAX endpoint.
-            var url = "/Account/LogIn?returnUrl=" + filterContext.HttpContext.Request.UrlReferrer.PathAndQuery;
+            // page rather than to the AJAX endpoint. Without a referrer no return URL is given.
+            var url = "/Account/LogIn?returnUrl=" + HttpUtility.UrlEncode(filterContext.HttpContext.Request.UrlReferrer?.PathAndQuery);
 	    filterContext.Result = new JsonResult { Data = new {  Url = url },
 			ContentEncoding = Encoding.UTF8, ContentType = "application/json", JsonRequestBehavior = JsonRequestBehavior.DenyGet
         };
