@@ -147,6 +147,14 @@ namespace Melretro.SQLdm.Mobile.Tests
         }
 
         [Fact]
+        public void W2_AnAddressNamingNoPageShowsTheErrorPage()
+        {
+            var page = WebHost.Get(new Browser(), "/Nope/Index");
+            Assert.Equal(HttpStatusCode.NotFound, page.Status);
+            Assert.Contains("Sorry, an error occurred while processing your request.", page.Body);
+        }
+
+        [Fact]
         public void LogOnRefusesWrongPasswordUnknownAndDisabledUsersAndEmptyEmail()
         {
             var user = host.AddUser("secret3");

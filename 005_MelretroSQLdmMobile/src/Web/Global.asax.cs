@@ -153,7 +153,7 @@ namespace Web
                         // was lost. The current user is stored and the browser is sent to login
                         // with a return URL. Response.Redirect ends the response here.
                         SessionHandler.CurrentPrincipal = HttpContext.Current.User;
-                        Response.Redirect(string.Format("~/Account/Login/?returnUrl={0}", HttpContext.Current.Request.Url.PathAndQuery));
+                        Response.Redirect(string.Format("~/Account/Login/?returnUrl={0}", HttpUtility.UrlEncode(HttpContext.Current.Request.Url.PathAndQuery)));
                     }
                 }
             }
@@ -176,17 +176,22 @@ namespace Web
             // page.
             context.Response.Clear();
 
-            // With no handler, nothing is rendered. The error is still cleared and the response
-            // stays empty.
-            if (context.CurrentHandler != null)
+            // The response keeps the error's status: an HttpException's own code (404 for a
+            // controller or file that does not exist), any other error 500.
+            var httpException = context.Server.GetLastError() as HttpException;
+            context.Response.StatusCode = httpException != null ? httpException.GetHttpCode() : 500;
+
+            // With no MVC handler (none, or another handler such as images.ashx or a static file),
+            // nothing is rendered. The error is still cleared and the response stays empty.
+            if (context.CurrentHandler is MvcHandler)
             {
                 // Create a view result which puts our view data onto our \Views\Shared\Error.cshtml view
                 var viewResult = new ViewResult { ViewName = "Error" };
                 viewResult.ViewData.Add(view);
-                // Instantiate a new ControllerContext which we will need to use when rendering the view result
-                var controllerName = ((MvcHandler)context.CurrentHandler).RequestContext.RouteData.GetRequiredString("controller");
+                // Instantiate a new ControllerContext which we will need to use when rendering the view result.
+                // The Home controller renders it: the request's own controller may be one that does not exist.
                 var factory = ControllerBuilder.Current.GetControllerFactory();
-                var controller = factory.CreateController(((MvcHandler)context.CurrentHandler).RequestContext, controllerName);
+                var controller = factory.CreateController(((MvcHandler)context.CurrentHandler).RequestContext, "Home");
                 var controllerContext = new ControllerContext(((MvcHandler)context.CurrentHandler).RequestContext, (Melretro.SQLdm.Mobile.Controllers.ControllerBase)controller);
                 viewResult.ExecuteResult(controllerContext);
             }
