@@ -2368,7 +2368,9 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     List<IDirectoryObject> applications = service.GetDirectory<DefaultDirectoryObjectFactoryEx>(null, DirectoryType.Applications, null, null, null, out more);
                     // Templates from all applications are loaded in parallel into a concurrent
                     // bag. An application that fails is logged and left out, so the list can be
-                    // partial.
+                    // partial. The workers have no HttpContext, so the error log's application is
+                    // taken here.
+                    HttpApplication httpApplication = HttpContext.Current.ApplicationInstance;
                     Parallel.ForEach(
                         applications, 
                         application =>
@@ -2391,7 +2393,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                             } 
                             catch(Exception e)
                             {
-                                ErrorSignal.Get(HttpContext.Current.ApplicationInstance).Raise(e);
+                                ErrorSignal.Get(httpApplication).Raise(e);
                             }
                        });
                     
