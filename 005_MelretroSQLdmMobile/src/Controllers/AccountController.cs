@@ -32,7 +32,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 string email = null;
 
                 if (Request.Cookies[EMAILCOOKIE] != null) 
-                    email = Server.HtmlEncode(Request.Cookies[EMAILCOOKIE].Value);
+                    email = Request.Cookies[EMAILCOOKIE].Value;
 
                 if (!string.IsNullOrEmpty(Properties.Settings.Default.DemoUserName))
                 {

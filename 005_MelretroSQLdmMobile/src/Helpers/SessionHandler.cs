@@ -141,7 +141,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             // Response.Redirect ends the response by default, so a null is not normally handed on
             // to the caller.
             if (info == null)
-                HttpContext.Current.Response.Redirect(HttpContext.Current.Request.ApplicationPath + "/");
+                HttpContext.Current.Response.Redirect(VirtualPathUtility.AppendTrailingSlash(HttpContext.Current.Request.ApplicationPath));
 
             return info;
         }

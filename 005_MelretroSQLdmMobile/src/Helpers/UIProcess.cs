@@ -2184,7 +2184,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             if (string.IsNullOrEmpty(searchTerm))
             {
-                databaseSubset = databases;
+                databaseSubset = databases.ToList();
             }
             else
             {
@@ -2198,8 +2198,8 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             totalDatabaseCount = databaseSubset.Count;
             int maxSize = Settings.Default.AssetDatabasesPageSize;
-            // Sort works in place on the list it is given. With no search term that list is the
-            // cached one, so the cache itself ends up sorted by name.
+            // Sort works in place on the list it is given, which is always a copy: the cached list
+            // is shared by all requests.
             databaseSubset.Sort((a, b) => (a.Name.CompareTo(b.Name)));
             var page1 = databaseSubset.Skip((page - 1) * maxSize).Take(maxSize + 1).ToList();
 
@@ -2461,9 +2461,8 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             if (queryTemplates != null)
             {
-                // Only the query text is updated in memory. The name passed in is saved on the
-                // server but is not changed here.
-                queryTemplates.Where(t => t.ApplicationId == appId && t.TemplateId == templateId).ToList().ForEach(t => t.QueryText = query);
+                // The name and query text are updated in memory as they are saved on the server.
+                queryTemplates.Where(t => t.ApplicationId == appId && t.TemplateId == templateId).ToList().ForEach(t => { t.Name = name; t.QueryText = query; });
                 HttpContext.Current.Cache.Insert(QUERYTEMPLATESKEY, queryTemplates, null, DateTime.Now.AddSeconds(Settings.Default.QueryTemplateCacheSeconds), Cache.NoSlidingExpiration);
             }
         }
@@ -3462,7 +3461,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             if (!syncObjects.ContainsKey(syncname))
             {
                 Object syncObject = new Object();
-                syncObjects.AddOrUpdate(syncname, syncObject, (k, v) => v = syncObject);
+                syncObjects.TryAdd(syncname, syncObject);
             }    
             // This reads back from the dictionary instead of returning the local object, so that
             // callers share whatever instance ended up stored under this name.

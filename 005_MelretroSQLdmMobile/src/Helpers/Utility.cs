@@ -1200,11 +1200,9 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     // forced in to let the text wrap onto a second line.
                     if (MeasureWidth(tempString) > 75)
                     {
-                        // The insert index is the length of the visible prefix, which equals a
-                        // position in value only while no '-' or ' ' has been skipped. Once
-                        // specialCharCounter is non-zero the space lands earlier than the
-                        // character that first overflowed the measured width.
-                        value = value.Insert(tempString.Length - (specialCharCounter == 0 ? 1 : 0), " ");
+                        // The overflowing character's position in value counts the plain
+                        // characters before it and the skipped '-' and ' '; the space goes there.
+                        value = value.Insert(tempString.Length - 1 + specialCharCounter, " ");
                         break;
                     }
                 }
