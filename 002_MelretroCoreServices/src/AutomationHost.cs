@@ -384,6 +384,9 @@ namespace Melretro.CoreServices
         /// <returns>Added Widgets</returns>
         public override DashboardWidgets AddWidgets(string productID, Widgets widgets, IPrincipal principal)
         {
+            if (principal == null)
+                return null;
+
             DashboardWidgets instanceWidgets = _dashboard.GetWidgetsByProduct( productID );
             if (instanceWidgets.Count >= widgets.Count)
                 return null;
