@@ -173,6 +173,11 @@ namespace Melretro.CoreServices
 
             foreach (AddInToken token in tokens)
             {
+                // Only the new product's add-in is activated here
+                if(token.Name!=installedProduct.Name || token.Version!=installedProduct.Version)
+                {
+                    continue;
+                }
 
                 // Activate the Addins into our 'Host' plugin
 
