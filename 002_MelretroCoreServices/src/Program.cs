@@ -66,6 +66,9 @@ namespace Melretro.CoreServices
                             return;
                         }
                     }
+                    // The mutex is ours from here: released however Main ends, so that a waiting instance gets it
+                    try
+                    {
            
                     AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
                     TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
@@ -146,6 +149,11 @@ namespace Melretro.CoreServices
                         Log.Info( "ServiceBase.Run(servicesToRun) request..." );
                         ServiceBase.Run( servicesToRun );
                         Log.Info( "ServiceBase.Run(servicesToRun) exit." );
+                    }
+                    }
+                    finally
+                    {
+                        mutex.ReleaseMutex();
                     }
                 }
             }
