@@ -180,7 +180,8 @@ namespace Melretro.CoreServices
           }
           catch (AggregateException ae) // TPL Task based processing likes to wrap exceptions
           {
-            throw ae.InnerException;
+            LogX.Error("Run cancelled due to exception: ", ae.InnerException);
+            return;
           }
           catch (Exception ex)
           {
