@@ -64,7 +64,12 @@ namespace Melretro.CoreServices.Bus
       catch (Exception ex)
       {
         LogX.ErrorFormat("Error Updating View Configuration. Exception {0} ", ex);
-        UpdateView(viewname, PreviousViewConfig.Columns);
+        // Put the previous layout back once; should that fail too, its error reaches the caller
+        RepositoryHelper.deleteViewConfigurationOfView(viewname);
+        foreach (Column col in PreviousViewConfig.Columns)
+        {
+          RepositoryHelper.updateViewConfiguration(viewname, col);
+        }
 
       }
     }
