@@ -78,6 +78,7 @@ namespace Melretro.CoreServices.Bus
             catch (Exception ex)
             {
                 LogX.ErrorFormat("Exception Raised In Alerts Synchronization API: {0} ", ex.Message);
+                throw;
             }
         }
 
