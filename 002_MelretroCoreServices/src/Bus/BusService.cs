@@ -509,6 +509,7 @@ namespace Melretro.CoreServices.Bus
             catch (Exception ex)
             {
                 LogX.ErrorFormat("Error while Upgrading the Product: {0}", ex.Message.ToString());
+                throw;
             }
             return null;
         }
