@@ -218,11 +218,6 @@ namespace Melretro.CoreServices.Authentication
                 }
                 IPrincipal principal = Validate(headers[0], headers[1]);
 
-                if (user.Permissions.Count == 0)
-                {
-                    throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest, "User has no permissions in any product");
-                }
-
 
                 string[] roles = null;
                 switch (user.UserType)
@@ -234,6 +229,10 @@ namespace Melretro.CoreServices.Authentication
                 }
                 var userPrincipal = principal as PluginCommon.Authentication.SimplePrincipal;
                 user.Permissions.AddRange(addGroupPermissions(user, userPrincipal.groupUsers));
+                if (user.Permissions.Count == 0)
+                {
+                    throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest, "User has no permissions in any product");
+                }
                 var iudaPrincipal = new UserPrincipal(user, principal, roles);
                 cachedCred = new CachedCredential { Expires = DateTime.UtcNow, Principal = iudaPrincipal };
                 cache.Add(cacheKey, cachedCred);
