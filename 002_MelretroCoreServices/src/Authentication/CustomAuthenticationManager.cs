@@ -184,13 +184,14 @@ namespace Melretro.CoreServices.Authentication
                 cachedCred = new CachedCredential { Expires = DateTime.UtcNow, Principal = pluginPrincipal };
                 if (!cache.ContainsKey(account.ToLower()))
                 {
-                    cache.Add(account.ToLower(), cachedCred);
+                    cache[account.ToLower()] = cachedCred;
                 }
             }
             message.Properties["Principal"] = cachedCred.Principal;
             return authPolicy;
         }
-        Dictionary<string, CachedCredential> cache = new Dictionary<string, CachedCredential>();
+        // One manager serves all the requests of its host at once
+        IDictionary<string, CachedCredential> cache = new System.Collections.Concurrent.ConcurrentDictionary<string, CachedCredential>();
         private ReadOnlyCollection<IAuthorizationPolicy> BasicAuthentication(string header, ReadOnlyCollection<IAuthorizationPolicy> authPolicy, Uri listenUri, ref Message message)
         {
             string[] headers = getUsernamePasswordFromHeader(header);
@@ -235,7 +236,7 @@ namespace Melretro.CoreServices.Authentication
                 }
                 var iudaPrincipal = new UserPrincipal(user, principal, roles);
                 cachedCred = new CachedCredential { Expires = DateTime.UtcNow, Principal = iudaPrincipal };
-                cache.Add(cacheKey, cachedCred);
+                cache[cacheKey] = cachedCred;
             }
             message.Properties["Principal"] = cachedCred.Principal;
             
