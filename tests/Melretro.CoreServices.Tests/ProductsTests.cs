@@ -28,14 +28,20 @@ namespace Melretro.CoreServices.Tests
         public readonly CoreServicesHost Service;
         readonly string work = Path.Combine(Path.GetTempPath(), "melretro_h13_addins_" + Guid.NewGuid().ToString("N"));
 
-        /// <summary>Answers a call to its REST address through the host's callbacks: raises an alert, counts alerts and widgets.</summary>
+        /// <summary>
+        /// Answers a call to its REST address through the host's callbacks: raises an alert, counts alerts, widgets and its
+        /// own running objects; at ".../sync/" it synchronizes its alerts instead. An unauthenticated caller's call is
+        /// refused, though the add-in passes it on to the host's AddWidgets.
+        /// </summary>
         const string AddInSource = @"
 using System; using System.Collections.Generic; using System.IO; using System.Net; using PluginCommon;
 [System.AddIn.AddIn(""PRODUCT"", Version = ""VERSION"")]
 public class TestAddIn : PluginHVA.IPlugin, IDisposable
 {
     readonly Dictionary<string, HttpListener> listeners = new Dictionary<string, HttpListener>();
+    static int running;
     PluginHVA.PipelineSegments.HostObject Host;
+    public TestAddIn() { running++; }
     public void Initialize(PluginHVA.PipelineSegments.HostObject host) { Host = host; }
     public void StartREST(string productId, string url)
     {
@@ -47,7 +53,7 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
         listener.BeginGetContext(Serve, Tuple.Create(listener, productId));
     }
     public void StopREST(string productId) { HttpListener listener; if (listeners.TryGetValue(productId, out listener)) { listener.Close(); listeners.Remove(productId); } }
-    public void Dispose() { foreach (var productId in new List<string>(listeners.Keys)) StopREST(productId); }
+    public void Dispose() { running--; foreach (var productId in new List<string>(listeners.Keys)) StopREST(productId); }
     void Serve(IAsyncResult result)
     {
         var state = (Tuple<HttpListener, string>)result.AsyncState;
@@ -57,10 +63,18 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
         int id = int.Parse(state.Item2);
         var principal = Host.GetPrincipal(context.Request.Headers[""Authorization""] ?? """");
         string reply = ""refused"";
-        if (principal != null)
+        if (principal == null)
+            Host.AddWidgets(state.Item2, new Widgets { new Widget { Name = ""anonymous"" } }, principal);
+        else if (context.Request.Url.AbsolutePath.EndsWith(""/sync/""))
+        {
+            reply = ""synchronized"";
+            try { Host.SynchronizeAlerts(state.Item2, new Alerts { new Alert { InstanceName = ""addin"", Summary = ""unstorable"" } }, principal); }
+            catch (Exception) { reply = ""not synchronized""; }
+        }
+        else
         {
             Host.CreateAlerts(state.Item2, new Alerts { new Alert { ProductId = id, InstanceName = ""addin"", Summary = ""raised by VERSION"" } }, principal);
-            reply = ""VERSION: "" + Host.GetFilteredAlerts(id, ""addin"", principal).Count + "" alerts, "" + Host.GetWidgets(principal).Count + "" widgets"";
+            reply = ""VERSION: "" + Host.GetFilteredAlerts(id, ""addin"", principal).Count + "" alerts, "" + Host.GetWidgets(principal).Count + "" widgets, "" + running + "" running"";
         }
         using (var writer = new StreamWriter(context.Response.OutputStream)) writer.Write(reply);
     }
@@ -121,14 +135,14 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
         T Get<T>(string path) => JsonConvert.DeserializeObject<T>(service.Get(path, ProductsFixture.Basic));
 
         /// <summary>Posts a multipart upload with 003's RestClient, as products register themselves.</summary>
-        (HttpStatusCode Status, string Body) Upload(string path, string product, string version, Dictionary<string, object> fields)
+        (HttpStatusCode Status, string Body) Upload(string path, string product, string version, Dictionary<string, object> fields, string file = null)
         {
             fields["name"] = product;
             fields["shortname"] = product;
             fields["version"] = version;
             fields["jarfile"] = product + ".jar";
             fields["description"] = fields["defaultpage"] = fields["restfile"] = "";
-            fields["product"] = new RestClient.FileParameter(fixture.Zip(product, version), product + "-" + version + ".zip", "application/zip");
+            fields["product"] = new RestClient.FileParameter(fixture.Zip(product, version), file ?? product + "-" + version + ".zip", "application/zip");
             HttpWebResponse response;
             try
             {
@@ -163,6 +177,16 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
             JsonConvert.SerializeObject(new UpdateProduct { ConnectionUser = ProductsFixture.User, ConnectionPassword = password, Location = location });
 
         int CoreProductId => Get<Products>("/Products?loadable=false").Single(p => p.Name == "MelretroCWF").Id;
+
+        /// <summary>Runs SQL on the service's repository.</summary>
+        void Sql(string sql)
+        {
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + service.Database))
+            {
+                db.Open();
+                new NpgsqlCommand(sql, db).ExecuteNonQuery();
+            }
+        }
 
         [Fact]
         public void C5_AProductIsRegisteredFromAnUploadQueriedUpdatedAndUnregistered()
@@ -226,6 +250,55 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
 
             Send("DELETE", "/Products/" + product.Id);
             Assert.DoesNotContain("alerts", AddIn("C10Product/c10"));
+        }
+
+        [Fact]
+        public void AnAddInsUnauthenticatedCallerAddsNoWidgets()
+        {
+            var product = Registered("AnonProduct", "anon");
+            Assert.Equal("refused", AddIn("AnonProduct/anon", false));
+            Assert.Equal("[]", service.Get("/Dashboard/Products/" + product.Id + "/Widgets", ProductsFixture.Basic));
+        }
+
+        [Fact]
+        public void EachProductsAddInRunsOnceWhicheverWasRegisteredFirst()
+        {
+            var first = Registered("OnceA", "once-a");
+            Registered("OnceB", "once-b");
+            Assert.EndsWith(" 1 running", AddIn("OnceA/once-a"));
+            Assert.EndsWith(" 1 running", AddIn("OnceB/once-b"));
+
+            Send("DELETE", "/Products/" + first.Id);
+            Registered("OnceA", "once-a");
+            Assert.EndsWith(" 1 running", AddIn("OnceA/once-a"));
+            Assert.EndsWith(" 1 running", AddIn("OnceB/once-b"));
+        }
+
+        [Fact]
+        public void AnAlertSynchronizationThatCantBeStoredIsReportedToTheAddIn()
+        {
+            Registered("SyncProduct", "sync");
+            Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
+                "CREATE TRIGGER h16_refuse BEFORE INSERT ON alerts FOR EACH ROW WHEN (NEW.summary = 'unstorable') EXECUTE FUNCTION h16_refuse()");
+            try
+            {
+                Assert.Equal("not synchronized", AddIn("SyncProduct/sync/sync"));
+            }
+            finally
+            {
+                Sql("DROP TRIGGER h16_refuse ON alerts; DROP FUNCTION h16_refuse()");
+            }
+        }
+
+        [Fact]
+        public void AnUpgradeWhoseUploadHoldsNoFolderOfItsNameFailsAndKeepsTheProduct()
+        {
+            var product = Registered("KeptProduct", "kept");
+            // Saved under another name than the folder it holds, as a second download is.
+            var upgraded = Upload("/Upgrade/" + product.Id, "KeptProduct", "2.0", new Dictionary<string, object>(), "KeptProduct-2.0-copy.zip");
+            Assert.Equal(HttpStatusCode.InternalServerError, upgraded.Status);
+            Assert.Equal(new[] { "kept" }, Get<Products>("/Products/KeptProduct?version=1.0").Select(p => p.InstanceName));
+            Assert.StartsWith("1.0:", AddIn("KeptProduct/kept"));
         }
 
         [Fact]
