@@ -153,6 +153,24 @@ namespace Melretro.CoreServices.Tests
         }
 
         [Fact]
+        public void ALayoutUpdateTheRepositoryRefusesFailsAndTheServiceGoesOn()
+        {
+            int[] view = fixture.NewView();
+            fixture.Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
+                        "CREATE TRIGGER h16_refuse BEFORE INSERT OR UPDATE OR DELETE ON column_widgets EXECUTE FUNCTION h16_refuse()");
+            try
+            {
+                var reply = fixture.Service.Send("PUT", "/Dashboard/Views/" + view[0], "[{\"Id\":" + view[1] + "}]", fixture.Basic);
+                Assert.NotEqual(HttpStatusCode.OK, reply.Status);
+            }
+            finally
+            {
+                fixture.Sql("DROP TRIGGER h16_refuse ON column_widgets; DROP FUNCTION h16_refuse()");
+            }
+            Assert.Equal(HttpStatusCode.OK, fixture.Service.Send("GET", "/Dashboard/Views/" + view[0], null, fixture.Basic).Status);
+        }
+
+        [Fact]
         public void VisibilityAndTabOrderAreKeptAndABodilessResetClearsTheTabOrder()
         {
             fixture.Rest(HttpVerb.PUT, "/Views/DbaDashboardVisibility", 3);
