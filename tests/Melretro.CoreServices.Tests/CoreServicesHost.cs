@@ -19,7 +19,7 @@ namespace Melretro.CoreServices.Tests
     {
         static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
 
-        readonly Process process;
+        Process process;
         public readonly int Port;
         public readonly string Database;
         public readonly string Dir;
@@ -52,9 +52,17 @@ namespace Melretro.CoreServices.Tests
                 text = Regex.Replace(text, "(<setting name=\"" + setting.Key + "\" serializeAs=\"String\">\\s*)<value(?: />|>[^<]*</value>)",
                     m => m.Groups[1].Value + "<value>" + WebUtility.HtmlEncode(setting.Value) + "</value>");
             File.WriteAllText(config, text);
+            Start();
+            // Should the runner exit without disposing the fixture that holds this host, the service still stops.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Stop();
+            WaitUntilStarted();
+        }
 
+        void Start()
+        {
             var info = new ProcessStartInfo("mono-service",
-                string.Format("--no-daemon -l:{0}/service.lock -d:{0} Melretro.CoreServices.exe DATABASE:{1}", Dir, database))
+                string.Format("--no-daemon -l:{0}/service.lock -d:{0} Melretro.CoreServices.exe DATABASE:{1}", Dir, Database))
             {
                 UseShellExecute = false,
                 WorkingDirectory = Dir,
@@ -66,10 +74,30 @@ namespace Melretro.CoreServices.Tests
             process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
-            // Should the runner exit without disposing the fixture that holds this host, the service still stops.
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
-            AppDomain.CurrentDomain.DomainUnload += (s, e) => Stop();
-            WaitUntilStarted();
+        }
+
+        /// <summary>
+        /// Stops the service as its users do (SIGTERM: mono-service runs OnStop) and starts it again on the same
+        /// database; waits until the new run's log holds the given text.
+        /// </summary>
+        public void Restart(string logged)
+        {
+            Terminate();
+            process.Dispose();
+            int start = Log.Length;
+            Start();
+            for (var until = DateTime.UtcNow.AddSeconds(90); !Log.Substring(start).Contains(logged); Thread.Sleep(500))
+                if (process.HasExited || DateTime.UtcNow >= until)
+                    throw new TimeoutException("Core Services did not log \"" + logged + "\": " + Log.Substring(start));
+        }
+
+        /// <summary>Stops the service as its users do (SIGTERM) and waits until it has exited.</summary>
+        public void Terminate()
+        {
+            using (var kill = Process.Start("kill", "-TERM " + process.Id))
+                kill.WaitForExit();
+            if (!process.WaitForExit(60000))
+                throw new TimeoutException("Core Services did not stop: " + Log);
         }
 
         public string BaseUrl

@@ -39,6 +39,21 @@ namespace Melretro.CoreServices.Tests
             }
         }
 
+        [Fact]
+        public void AStartWhoseInitializationFailsLogsWhyAndStopsCleanly()
+        {
+            using (var service = new CoreServicesHost(15322, "melretro_h16_c1init", new Dictionary<string, string> { { "EnableSecurity", "False" } }))
+            {
+                // Without the ServiceUser (a user like the others) the next start can't register the core product.
+                Assert.Equal(HttpStatusCode.OK, service.Send("DELETE", "/Users/2").Status);
+                int start = service.Log.Length;
+                service.Restart("Leaving Run");
+                Assert.Contains("Run cancelled due to exception: ", service.Log.Substring(start));
+                service.Terminate();
+                Assert.DoesNotContain("Failed to start service!", service.Log.Substring(start));
+            }
+        }
+
         /// <summary>Relays TCP connections from one local port to another until disposed, then drops them all.</summary>
         sealed class Relay : IDisposable
         {
