@@ -18,9 +18,10 @@ namespace Melretro.CoreServices.Tests
     public sealed class SecuredService : IDisposable
     {
         public const int SmtpPort = 15357;
-        public const string AdminName = "melretro_h12a", PlainName = "melretro_h12u";
+        public const string AdminName = "melretro_h12a", PlainName = "melretro_h12u", StrangerName = "melretro_h12n";
         public static readonly string Admin = Environment.MachineName + "\\" + AdminName;
         public static readonly string Plain = Environment.MachineName + "\\" + PlainName;
+        public static readonly string Stranger = Environment.MachineName + "\\" + StrangerName;
         public readonly CoreServicesHost Host;
         public readonly int AdminId, PlainId, ViewerRole;
 
@@ -28,6 +29,7 @@ namespace Melretro.CoreServices.Tests
         {
             LocalAccount.Add(AdminName, "Pw-" + AdminName.Substring(AdminName.Length - 5));
             LocalAccount.Add(PlainName, "Pw-" + PlainName.Substring(PlainName.Length - 5));
+            LocalAccount.Add(StrangerName, "Pw-" + StrangerName.Substring(StrangerName.Length - 5));
             Host = new CoreServicesHost(15355, "melretro_h12_security", new Dictionary<string, string>
             {
                 { "EnableSecurity", "True" }, { "InitialUsers", Admin }, { "SmtpServerPort", SmtpPort.ToString() }
@@ -68,6 +70,7 @@ namespace Melretro.CoreServices.Tests
             Host.Dispose();
             LocalAccount.Remove(AdminName);
             LocalAccount.Remove(PlainName);
+            LocalAccount.Remove(StrangerName);
         }
     }
 
@@ -234,10 +237,13 @@ namespace Melretro.CoreServices.Tests
             // With security on, the code's authorization policy refuses a call without credentials, even /Version.
             Assert.Equal(HttpStatusCode.Forbidden, Call("GET", "/Version", null).Status);
             Assert.Equal(HttpStatusCode.Unauthorized, Call("GET", "/Version", SecuredService.Basic(Admin, "wrong")).Status);
-            // Without its domain the account is not the registered one, and has no permissions anywhere.
+            // Without its domain the account's name is refused; an account of this machine holding no permissions is refused too.
             var unknown = Call("GET", "/Version", SecuredService.Basic(SecuredService.AdminName));
-            Assert.Equal(HttpStatusCode.BadRequest, unknown.Status);
-            Assert.Contains("no permissions", unknown.Body);
+            Assert.Equal(HttpStatusCode.Unauthorized, unknown.Status);
+            Assert.Contains("in the form domain", unknown.Body);
+            var stranger = Call("GET", "/Version", SecuredService.Stranger);
+            Assert.Equal(HttpStatusCode.BadRequest, stranger.Status);
+            Assert.Contains("no permissions", stranger.Body);
 
             string[] token = Token(Admin).Split(':');
             string claims = Encoding.UTF8.GetString(Convert.FromBase64String(token[0].Substring("ICSToken ".Length)));
