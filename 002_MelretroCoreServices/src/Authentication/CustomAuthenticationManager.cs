@@ -188,13 +188,14 @@ namespace Melretro.CoreServices.Authentication
                 cachedCred = new CachedCredential { Expires = DateTime.UtcNow, Principal = pluginPrincipal };
                 if (!cache.ContainsKey(account.ToLower()))
                 {
-                    cache.Add(account.ToLower(), cachedCred);
+                    cache[account.ToLower()] = cachedCred;
                 }
             }
             message.Properties["Principal"] = cachedCred.Principal;
             return authPolicy;
         }
-        Dictionary<string, CachedCredential> cache = new Dictionary<string, CachedCredential>();
+        // One manager serves all the requests of its host at once
+        IDictionary<string, CachedCredential> cache = new System.Collections.Concurrent.ConcurrentDictionary<string, CachedCredential>();
         private ReadOnlyCollection<IAuthorizationPolicy> BasicAuthentication(string header, ReadOnlyCollection<IAuthorizationPolicy> authPolicy, Uri listenUri, ref Message message)
         {
             string[] headers = getUsernamePasswordFromHeader(header);
@@ -224,11 +225,6 @@ namespace Melretro.CoreServices.Authentication
                 }
                 IPrincipal principal = Validate(headers[0], headers[1]);
 
-                if (user.Permissions.Count == 0)
-                {
-                    throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest, "User has no permissions in any product");
-                }
-
 
                 string[] roles = null;
                 switch (user.UserType)
@@ -242,9 +238,13 @@ namespace Melretro.CoreServices.Authentication
                     return null;
                 var userPrincipal = principal as PluginCommon.Authentication.SimplePrincipal;
                 user.Permissions.AddRange(addGroupPermissions(user, userPrincipal.groupUsers));
+                if (user.Permissions.Count == 0)
+                {
+                    throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest, "User has no permissions in any product");
+                }
                 var iudaPrincipal = new UserPrincipal(user, principal, roles);
                 cachedCred = new CachedCredential { Expires = DateTime.UtcNow, Principal = iudaPrincipal };
-                cache.Add(cacheKey, cachedCred);
+                cache[cacheKey] = cachedCred;
             }
             message.Properties["Principal"] = cachedCred.Principal;
             
