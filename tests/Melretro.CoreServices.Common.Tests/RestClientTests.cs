@@ -38,10 +38,11 @@ namespace Melretro.CoreServices.Common.Tests
         }
 
         /// <summary>
-        /// A JSON body with letters outside Latin-1 reaches the listener as written, in UTF-8.
+        /// A JSON body with letters outside Latin-1 reaches the listener as written, in UTF-8, and a reply sent
+        /// chunked, whose length isn't known beforehand, comes back whole.
         /// </summary>
         [Fact]
-        public async Task PostBodyKeepsLettersOutsideLatin1()
+        public async Task BodiesComeThroughWhole()
         {
             using (var listener = new HttpListener())
             {
@@ -52,19 +53,6 @@ namespace Melretro.CoreServices.Common.Tests
                 var seen = Answer(listener, "{}");
                 Assert.Equal("{}", await post);
                 Assert.Equal("POST /rest/Tags application/json  [\"Ελληνικά\"]", seen);
-            }
-        }
-
-        /// <summary>
-        /// A reply sent chunked, whose length isn't known beforehand, comes back whole.
-        /// </summary>
-        [Fact]
-        public async Task ChunkedReplyComesBack()
-        {
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add(Prefix);
-                listener.Start();
 
                 var get = Task.Run(() => new RestClient(Prefix + "Tags").MakeRequest());
                 Answer(listener, "[\"x\"]", true);
