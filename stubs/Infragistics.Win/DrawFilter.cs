@@ -1,5 +1,6 @@
 // Stand-in for Infragistics.Win's draw-filter contract: a filter names the drawing phases it
-// handles and may take over each of them.
+// handles and may take over each of them. A "before" phase taken over skips that drawing; an "after"
+// phase comes once it is done, so taking it over skips nothing.
 using System;
 
 namespace Infragistics.Win
@@ -7,6 +8,7 @@ namespace Infragistics.Win
     [Flags]
     public enum DrawPhase
     {
+        BeforeDrawFocus = 16,
         AfterDrawFocus = 32
     }
 

@@ -38,7 +38,7 @@ namespace Infragistics.Win.Misc
             BackgroundImageLayout = ImageLayout.Stretch;
         }
 
-        /// <summary>A filter that may take over drawing phases; one that handles AfterDrawFocus hides the focus rectangle.</summary>
+        /// <summary>A filter that may take over drawing phases; one that takes over BeforeDrawFocus hides the focus rectangle.</summary>
         public IUIElementDrawFilter DrawFilter { get; set; }
 
         public UIElementButtonStyle ButtonStyle { get; set; }
@@ -63,8 +63,8 @@ namespace Infragistics.Win.Misc
         {
             if (DrawFilter == null) return false;
             var drawParams = new UIElementDrawParams();
-            return (DrawFilter.GetPhasesToFilter(ref drawParams) & DrawPhase.AfterDrawFocus) != 0
-                && DrawFilter.DrawElement(DrawPhase.AfterDrawFocus, ref drawParams);
+            return (DrawFilter.GetPhasesToFilter(ref drawParams) & DrawPhase.BeforeDrawFocus) != 0
+                && DrawFilter.DrawElement(DrawPhase.BeforeDrawFocus, ref drawParams);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Melretro.Newsfeed.PlatformManager.Objects
 
         public bool DrawElement(DrawPhase drawPhase, ref UIElementDrawParams drawParams)
         {
-            if (drawPhase == DrawPhase.AfterDrawFocus)
+            if (drawPhase == DrawPhase.BeforeDrawFocus)
             {
                 // This phase is handled here and is never passed to the previous filter, so that
                 // filter cannot bring the focus drawing back.
@@ -48,7 +48,7 @@ namespace Melretro.Newsfeed.PlatformManager.Objects
 
         public DrawPhase GetPhasesToFilter(ref UIElementDrawParams drawParams)
         {
-            var drawPhase = DrawPhase.AfterDrawFocus;
+            var drawPhase = DrawPhase.BeforeDrawFocus;
             if (_previousFilter != null)
             {
                 // The previous filter's phases are joined to ours so it is still called for every
