@@ -125,8 +125,9 @@ namespace Melretro.Newsfeed.PlatformManager
          }
          finally
          {
-            // Set in finally so that even a run that throws is marked cancelled once it has been
-            // superseded, and its completion handler then ignores both its result and its error.
+            // Set in finally so that a run superseded during its call reports Cancelled. A run that
+            // throws reports its error with Cancelled false, so the completion handler also drops
+            // any run that is no longer the current worker.
             e.Cancel = ((BackgroundWorker)sender).CancellationPending;
          }
       }
@@ -137,10 +138,10 @@ namespace Melretro.Newsfeed.PlatformManager
       /// </summary>
       private void _updateRepositoryStatusWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
-         // A worker that was replaced by a newer run sees CancellationPending and reports
-         // Cancelled, so only the most recent run updates the model; an older run finishing late
+         // A worker that was replaced by a newer run is dropped, whether it reports Cancelled or
+         // an error, so only the most recent run updates the model; an older run finishing late
          // never overwrites a newer status.
-         if (e.Cancelled)
+         if (e.Cancelled || sender != _updateRepositoryStatusWorker)
             return;
 
          if (e.Error == null)
@@ -271,7 +272,7 @@ namespace Melretro.Newsfeed.PlatformManager
 
       void _updatePulseCountsStatusWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
-         if (e.Cancelled)
+         if (e.Cancelled || sender != _updatePulseCountsStatusWorker)
          {
             return;
          }
@@ -357,7 +358,7 @@ namespace Melretro.Newsfeed.PlatformManager
       /// </summary>
       private void _updateNotificationInfoStatusWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
-         if (e.Cancelled)
+         if (e.Cancelled || sender != _updateNotificationProviderStatusWorker)
             return;
 
          if (e.Error == null)
@@ -432,7 +433,7 @@ namespace Melretro.Newsfeed.PlatformManager
       /// </summary>
       private void _updateAdministratorInfoStatusWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
-         if (e.Cancelled)
+         if (e.Cancelled || sender != _updateAdministratorInfoStatusWorker)
             return;
 
          if (e.Error == null)
@@ -509,7 +510,7 @@ namespace Melretro.Newsfeed.PlatformManager
       /// </summary>
       private void _updateAuthenticationProviderStatusWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
-         if (e.Cancelled)
+         if (e.Cancelled || sender != _updateAuthenticationProviderStatusWorker)
             return;
 
          if (e.Error == null)
@@ -672,9 +673,6 @@ namespace Melretro.Newsfeed.PlatformManager
          {
             var service = GetPulseService();
             var pulseApplications = service.GetApplicationStatus(null);
-            // Besides returning the count, this also writes it into the model, here from whichever
-            // thread calls it.
-            ApplicationModel.Default.SetPulseApplicationCount(pulseApplications.Count);
             return pulseApplications.Count;
          }
          return 0;
@@ -690,7 +688,6 @@ namespace Melretro.Newsfeed.PlatformManager
          {
             var service = GetPulseService();
             var pulseUsers = service.GetUserStatus(null);
-            ApplicationModel.Default.SetPulseUserCount(pulseUsers.Count);
             return pulseUsers.Count;
          }
          return 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -6,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Infragistics.Win;
 using Infragistics.Win.UltraWinEditors;
 using Melretro.Newsfeed.Core.Configuration;
 using Melretro.Newsfeed.Core.Database;
@@ -96,6 +98,29 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             _pm.WaitFor(() => Model.PulseApplicationCount == 0 && Model.PulseUserCount == 0, "zero counts");
         }
 
+        [Fact]
+        public void ARepositoryCheckThatFailsAfterANewerSave_LeavesTheNewerStatus()
+        {
+            _pm.Ui(() => Controller.SetPulseRepositoryConnection(null));
+            _pm.WaitFor(() => Model.PulseRepositoryStatus == ComponentStatus.Warning, "a repository needing configuration");
+            var statuses = new List<ComponentStatus>();
+            EventHandler record = (s, e) => statuses.Add(Model.PulseRepositoryStatus);
+            _pm.Ui(() =>
+            {
+                Model.PulseRepositoryStatusChanged += record;
+                // The first server name resolves nowhere; its check fails before the second save replaces it.
+                Controller.SetPulseRepositoryConnection(new PulseConnectionString { DataSource = "nosuchserver.invalid", InitialCatalog = "NewsfeedRepository" });
+                Thread.Sleep(2000);
+                Controller.SetPulseRepositoryConnection(new PulseConnectionString { DataSource = "127.0.0.1", InitialCatalog = "NewsfeedRepository" });
+            });
+            try
+            {
+                _pm.WaitFor(() => Model.PulseRepositoryStatus == ComponentStatus.Good, "a good repository");
+                Assert.Equal(new[] { ComponentStatus.Good }, _pm.Ui(() => statuses.ToArray()));
+            }
+            finally { _pm.Ui(() => Model.PulseRepositoryStatusChanged -= record); }
+        }
+
         private void AssertOthersUnknown()
         {
             Assert.Equal(ComponentStatus.Unknown, Model.PulseAuthenticationProviderStatus);
@@ -112,9 +137,9 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             _pm.Ui(() => Controller.SetPulseAdminInfo(new AdminInfo { Name = "Ann", Email = "ann@example.com", Phone = "555" }));
             _pm.WaitFor(() => Model.PulseAdminInfoStatus == ComponentStatus.Good, "good admin info");
 
-            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "", SmtpServerPort = 25 }));
+            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "", SmtpServerPort = 25, LoginTimeout = 90 }));
             _pm.WaitFor(() => Model.PulseNotificationProviderStatus == ComponentStatus.Warning, "a notification server warning");
-            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "mail", SmtpServerPort = 25 }));
+            _pm.Ui(() => Controller.SetPulseNotificationProvider(new SmtpConfiguration { SmtpServer = "mail", SmtpServerPort = 25, LoginTimeout = 90 }));
             _pm.WaitFor(() => Model.PulseNotificationProviderStatus == ComponentStatus.Good, "a good notification server");
         }
 
@@ -184,6 +209,15 @@ namespace Melretro.Newsfeed.PlatformManager.Tests
             Click(page, "_saveButton");
             Assert.Equal("Please specify a server address for the Notification Server.", _pm.Answer(DialogResult.OK));
             Assert.Equal("127.0.0.1", Controller.GetPulseNotificationProvider().SmtpServer);
+        }
+
+        [Fact]
+        public void TheFocusRectangleFilter_TakesOverTheFocusRectanglesDrawing()
+        {
+            var filter = new Objects.HideFocusRectangleDrawFilter();
+            var drawParams = new UIElementDrawParams();
+            Assert.Equal(DrawPhase.BeforeDrawFocus, filter.GetPhasesToFilter(ref drawParams) & DrawPhase.BeforeDrawFocus);
+            Assert.True(filter.DrawElement(DrawPhase.BeforeDrawFocus, ref drawParams));
         }
 
         /// <summary>A one-message SMTP server on 127.0.0.1 that records the conversation.</summary>
