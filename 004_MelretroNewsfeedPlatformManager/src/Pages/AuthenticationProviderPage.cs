@@ -193,14 +193,15 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             finally
             {
                 // Reports cancellation when a later Initialize call requested it, even though the
-                // call has already finished.
+                // call has already finished. A call that throws reports its error instead, so the
+                // completion handler also drops any run that is no longer the current worker.
                 e.Cancel = ((BackgroundWorker)sender).CancellationPending;
             }
         }
 
         private void _initializeWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if(e.Cancelled)
+            if(e.Cancelled || sender != _initializeWorker)
             {
                 return;
             }
@@ -234,6 +235,9 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             else
             {
                 Log.Error("An error occurred while initializing the Authentication Provider configuration.", e.Error);
+                // The panel is disabled again, so the values the fields already held cannot be saved
+                // over the stored configuration.
+                _contentPanel.Enabled = false;
             }
         }
 
@@ -311,7 +315,9 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             }
 
             _testProgressControl.Active = _testProgressControl.Visible = false;
-            _contentPanel.Enabled = true;
+            // During a save the panel stays disabled until the save worker completes, so no edit
+            // is made that the save would not write.
+            _contentPanel.Enabled = !_saving;
 
             if(e.Error == null)
             {
@@ -476,6 +482,10 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             if(disposing && components != null)
             {
                 components.Dispose();
+            }
+            if(disposing)
+            {
+                ApplicationModel.Default.PulseRepositoryStatusChanged -= ApplicationModel_PulseRepositoryStatusChanged;
             }
             base.Dispose(disposing);
         }

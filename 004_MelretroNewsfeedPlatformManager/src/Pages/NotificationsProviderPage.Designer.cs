@@ -10,6 +10,10 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                ApplicationModel.Default.PulseRepositoryStatusChanged -= ApplicationModel_PulseRepositoryStatusChanged;
+            }
             base.Dispose(disposing);
         }
 

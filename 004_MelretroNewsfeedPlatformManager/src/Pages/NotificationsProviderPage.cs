@@ -66,9 +66,9 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             SmtpConfiguration config = new SmtpConfiguration();
             config.SmtpServer = _serverTextBox.Text;
             config.SmtpServerPort = (int)_serverPortEditor.Value;
-            // An empty timeout falls back to 90 seconds; ChangeType converts whatever numeric type
-            // the editor holds before the cast.
-            config.LoginTimeout = (int)(_timeoutEditor.Value == null ? 90 : Convert.ChangeType(_timeoutEditor.Value, typeof(int)));
+            // An empty timeout (null, or DBNull once the editor is cleared) falls back to 90
+            // seconds; ChangeType converts whatever numeric type the editor holds before the cast.
+            config.LoginTimeout = (int)(_timeoutEditor.Value == null || _timeoutEditor.Value == DBNull.Value ? 90 : Convert.ChangeType(_timeoutEditor.Value, typeof(int)));
             config.RequiresAuthentication = _requiresAuthentication.Checked;
             // Credentials are copied only when authentication is on, so text left in the disabled
             // boxes is never saved.
@@ -187,15 +187,16 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             }
             finally
             {
-                // A run superseded by a newer Initialize reports itself cancelled, so its
-                // completion handler drops the stale result instead of overwriting the fields.
+                // A run superseded by a newer Initialize during its call reports itself cancelled;
+                // one that throws does not, so its completion handler also drops any run that is
+                // no longer the current worker instead of overwriting the fields.
                 e.Cancel = ((BackgroundWorker)sender).CancellationPending;
             }
         }
 
         private void _initializeWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled) return;
+            if (e.Cancelled || sender != _initializeWorker) return;
 
             _contentPanel.Enabled = true;
             if (e.Error == null)
@@ -205,14 +206,13 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
                 {
 
                     // With no stored configuration, the fields show port 25 and a 90 second
-                    // timeout, and the panel stays disabled.
+                    // timeout, and the panel is enabled so that a first configuration can be saved.
                     _smtpConfiguration = new SmtpConfiguration
                     {
                         SmtpServerPort = 25, 
                         LoginTimeout = 90
 
                     };
-                    _contentPanel.Enabled = false;
                 }
                 else
                 {
@@ -226,9 +226,10 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             }
             else
             {
-                // The error is only logged; the panel is enabled again with whatever values the
-                // fields already held.
+                // The error is only logged; the panel is disabled again, so the values the fields
+                // already held cannot be saved over the stored configuration.
                 Log.Error("An error occurred while initializing the Notification Server configuration.", e.Error);
+                _contentPanel.Enabled = false;
             }
         }
 
