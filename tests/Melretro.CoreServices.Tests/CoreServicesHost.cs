@@ -105,6 +105,23 @@ namespace Melretro.CoreServices.Tests
             get { return "http://127.0.0.1:" + Port; }
         }
 
+        /// <summary>Runs SQL on the service's repository, with the values as @p0, @p1...; the first column of its rows.</summary>
+        public int[] Sql(string sql, params object[] values)
+        {
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + Database))
+            using (var command = new NpgsqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("p" + i, values[i]);
+                connection.Open();
+                var ids = new List<int>();
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read())
+                        ids.Add(reader.IsDBNull(0) ? 0 : Convert.ToInt32(reader.GetValue(0)));
+                return ids.ToArray();
+            }
+        }
+
         public string Log
         {
             get

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using Melretro.CoreServices.Common.Rest;
 using Newtonsoft.Json;
-using Npgsql;
 using PluginCommon;
 using Xunit;
 
@@ -40,28 +39,11 @@ namespace Melretro.CoreServices.Tests
             return JsonConvert.DeserializeObject<T>(Rest(verb, path, body));
         }
 
-        /// <summary>Runs SQL on the service's repository, with the values as @p0, @p1...; the first column of its rows.</summary>
-        public int[] Sql(string sql, params object[] values)
-        {
-            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + Service.Database))
-            using (var command = new NpgsqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                    command.Parameters.AddWithValue("p" + i, values[i]);
-                connection.Open();
-                var ids = new List<int>();
-                using (var reader = command.ExecuteReader())
-                    while (reader.Read())
-                        ids.Add(reader.IsDBNull(0) ? 0 : Convert.ToInt32(reader.GetValue(0)));
-                return ids.ToArray();
-            }
-        }
-
         /// <summary>A view of its own (the schema holds one, "Dashboard") with two columns: its id and theirs.</summary>
         public int[] NewView()
         {
-            int view = Sql("INSERT INTO views (name) VALUES ('h14') RETURNING id")[0];
-            return new[] { view }.Concat(Sql("INSERT INTO view_columns (view_id, column_number) VALUES (@p0, 1), (@p0, 2) RETURNING id", view)).ToArray();
+            int view = Service.Sql("INSERT INTO views (name) VALUES ('h14') RETURNING id")[0];
+            return new[] { view }.Concat(Service.Sql("INSERT INTO view_columns (view_id, column_number) VALUES (@p0, 1), (@p0, 2) RETURNING id", view)).ToArray();
         }
 
         public void Dispose()
@@ -109,7 +91,7 @@ namespace Melretro.CoreServices.Tests
         [Fact]
         public void AWidgetIsReconfiguredOnlyThroughItsOwnProduct()
         {
-            int other = fixture.Sql("INSERT INTO products (name, version, instance_name) VALUES ('other', '1', 'a') RETURNING id")[0];
+            int other = fixture.Service.Sql("INSERT INTO products (name, version, instance_name) VALUES ('other', '1', 'a') RETURNING id")[0];
             int id = fixture.Rest<DashboardWidgets>(HttpVerb.POST, "/Products/1/Widgets", new Widgets { new Widget { Name = "mem", DataURI = "/mem" } }).Single(w => w.Name == "mem").Id;
 
             Assert.Equal("null", fixture.Rest(HttpVerb.PUT, "/Products/" + other + "/Widgets/" + id, new UpdateWidget { Name = "stolen" }));
@@ -122,7 +104,7 @@ namespace Melretro.CoreServices.Tests
         public void ResetLaysTheViewOutByDefaultColumnsAndTheViewShowsOnlyTheUsersProducts()
         {
             int[] view = fixture.NewView();
-            int other = fixture.Sql("INSERT INTO products (name, version, instance_name) VALUES ('hidden', '1', 'a') RETURNING id")[0];
+            int other = fixture.Service.Sql("INSERT INTO products (name, version, instance_name) VALUES ('hidden', '1', 'a') RETURNING id")[0];
             fixture.Rest(HttpVerb.POST, "/Products/" + other + "/Widgets", new Widgets { new Widget { Name = "secret", DefaultColumn = 1 } });
             var added = fixture.Rest<DashboardWidgets>(HttpVerb.POST, "/Products/1/Widgets", new Widgets {
                 new Widget { Name = "net", DefaultColumn = 1 }, new Widget { Name = "io", DefaultColumn = 7 }, new Widget { Name = "spare" } });
@@ -132,7 +114,7 @@ namespace Melretro.CoreServices.Tests
             var reset = fixture.Rest<View>(HttpVerb.GET, "/Views/ResetToDefault/" + view[0]);
             Func<View, string[][]> mine = v => v.Columns.Select(c => c.Widgets.Where(w => w.ProductId == 1 && added.Any(a => a.Id == w.Id)).Select(Show).ToArray()).ToArray();
             Assert.Equal(new[] { new[] { "net  " }, new[] { "io  " } }, mine(reset));
-            Assert.Equal(new[] { 1 }, fixture.Sql("SELECT count(*) FROM column_widgets c JOIN widgets w ON w.id = c.widget_id WHERE w.name = 'secret' AND c.column_id = @p0", view[1]));
+            Assert.Equal(new[] { 1 }, fixture.Service.Sql("SELECT count(*) FROM column_widgets c JOIN widgets w ON w.id = c.widget_id WHERE w.name = 'secret' AND c.column_id = @p0", view[1]));
             var shown = fixture.Rest<View>(HttpVerb.GET, "/Views/" + view[0]);
             Assert.Equal(mine(reset), mine(shown));
             Assert.DoesNotContain(shown.Columns.SelectMany(c => c.Widgets), w => w.ProductId != 1);
@@ -156,7 +138,7 @@ namespace Melretro.CoreServices.Tests
         public void ALayoutUpdateTheRepositoryRefusesFailsAndTheServiceGoesOn()
         {
             int[] view = fixture.NewView();
-            fixture.Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
+            fixture.Service.Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
                         "CREATE TRIGGER h16_refuse BEFORE INSERT OR UPDATE OR DELETE ON column_widgets EXECUTE FUNCTION h16_refuse()");
             try
             {
@@ -165,7 +147,7 @@ namespace Melretro.CoreServices.Tests
             }
             finally
             {
-                fixture.Sql("DROP TRIGGER h16_refuse ON column_widgets; DROP FUNCTION h16_refuse()");
+                fixture.Service.Sql("DROP TRIGGER h16_refuse ON column_widgets; DROP FUNCTION h16_refuse()");
             }
             Assert.Equal(HttpStatusCode.OK, fixture.Service.Send("GET", "/Dashboard/Views/" + view[0], null, fixture.Basic).Status);
         }
@@ -178,9 +160,9 @@ namespace Melretro.CoreServices.Tests
 
             fixture.Rest(HttpVerb.PUT, "/TabOrder", new Dictionary<string, string> { { "a", "1" } }.ToList());
             fixture.Rest(HttpVerb.PUT, "/TabOrder", new Dictionary<string, string> { { "b", "2" }, { "c", "1" } }.ToList());
-            Assert.Equal(new[] { 2, 1 }, fixture.Sql("SELECT value::int FROM tab_order ORDER BY name"));
+            Assert.Equal(new[] { 2, 1 }, fixture.Service.Sql("SELECT value::int FROM tab_order ORDER BY name"));
             fixture.Rest(HttpVerb.PUT, "/TabOrder/Reset");
-            Assert.Empty(fixture.Sql("SELECT 1 FROM tab_order"));
+            Assert.Empty(fixture.Service.Sql("SELECT 1 FROM tab_order"));
             Assert.Equal("3", fixture.Rest(HttpVerb.GET, "/Views/DbaDashboardVisibility"));
         }
     }

@@ -178,16 +178,6 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
 
         int CoreProductId => Get<Products>("/Products?loadable=false").Single(p => p.Name == "MelretroCWF").Id;
 
-        /// <summary>Runs SQL on the service's repository.</summary>
-        void Sql(string sql)
-        {
-            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Password=postgres;Pooling=false;Database=" + service.Database))
-            {
-                db.Open();
-                new NpgsqlCommand(sql, db).ExecuteNonQuery();
-            }
-        }
-
         [Fact]
         public void C5_AProductIsRegisteredFromAnUploadQueriedUpdatedAndUnregistered()
         {
@@ -278,7 +268,7 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
         public void AnAlertSynchronizationThatCantBeStoredIsReportedToTheAddIn()
         {
             Registered("SyncProduct", "sync");
-            Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
+            service.Sql("CREATE FUNCTION h16_refuse() RETURNS trigger LANGUAGE plpgsql AS $$BEGIN RAISE EXCEPTION 'refused'; END$$; " +
                 "CREATE TRIGGER h16_refuse BEFORE INSERT ON alerts FOR EACH ROW WHEN (NEW.summary = 'unstorable') EXECUTE FUNCTION h16_refuse()");
             try
             {
@@ -286,7 +276,7 @@ public class TestAddIn : PluginHVA.IPlugin, IDisposable
             }
             finally
             {
-                Sql("DROP TRIGGER h16_refuse ON alerts; DROP FUNCTION h16_refuse()");
+                service.Sql("DROP TRIGGER h16_refuse ON alerts; DROP FUNCTION h16_refuse()");
             }
         }
 
