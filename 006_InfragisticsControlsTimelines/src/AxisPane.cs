@@ -30,7 +30,7 @@ namespace Infragistics.Controls.Timelines
         #region Private Members
         private RangeAxis _axis;
 		private bool _isPreviewAxis;
-		private TickMarksPanel _tickMarskPanel;
+		private TickMarksPanel _tickMarksPanel;
         private Mark _pane;
         private LabelsPanel _labelsPanel;
         private AxisEventsPanel _axisEventsPanel;
@@ -80,8 +80,8 @@ namespace Infragistics.Controls.Timelines
 
         internal TickMarksPanel TickMarksPanel 
         {
-			get { return _tickMarskPanel; }
-			set { _tickMarskPanel = value; }
+			get { return _tickMarksPanel; }
+			set { _tickMarksPanel = value; }
         }
 
         internal Mark Pane
