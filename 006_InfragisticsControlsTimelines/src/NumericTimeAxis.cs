@@ -46,9 +46,9 @@ namespace Infragistics.Controls.Timelines
 
         private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {            
-            NumericTimeAxis field = d as NumericTimeAxis;
+            NumericTimeAxis axis = d as NumericTimeAxis;
             // The cast relies on this callback being registered only for NumericTimeAxis.
-            field.OnSelectedTimeChanged((double)e.NewValue);            
+            axis.OnSelectedTimeChanged((double)e.NewValue);            
         }
 
         private void OnSelectedTimeChanged(double newTime)
