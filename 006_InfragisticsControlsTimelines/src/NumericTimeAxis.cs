@@ -255,16 +255,16 @@ namespace Infragistics.Controls.Timelines
         protected override double DetermineAutoInterval(double minimum, double maximum)
         {
             // Steps down from the next power of ten through 10, 5, 2, 1 multiples until one more
-            // step would exceed MinHeight intervals across the range. Example: a range of 100 at
-            // width 400 gives MinHeight 12.8. Candidates 100, 50 and 20 are accepted; 10 gives 10
+            // step would exceed MaxIntervals across the range. Example: a range of 100 at
+            // width 400 gives MaxIntervals 12.8. Candidates 100, 50 and 20 are accepted; 10 gives 10
             // intervals and is accepted; 5 would give 20 intervals, so the result is 10.
             Func<double, double> Exponent = x => { return Math.Ceiling(Math.Log(x, 10)); };
             Func<double, double> GetDigit = x => { return x / Math.Pow(10, Exponent(x) - 1); };
-            double Height = 6.4d;
+            double IntervalsPer200Pixels = 6.4d;
             // The width is clamped to at least 1, so an unmeasured axis still yields a finite
-            // MinHeight.
-            double val = Math.Max(1, this.ActualWidth);
-            double MinHeight = (val / 200d) * Height;
+            // MaxIntervals.
+            double width = Math.Max(1, this.ActualWidth);
+            double MaxIntervals = (width / 200d) * IntervalsPer200Pixels;
             double Delta = Math.Abs(minimum - maximum);
             double UnitValue = Math.Pow(10, Exponent(Delta));
             double Current = UnitValue;
@@ -279,7 +279,7 @@ namespace Infragistics.Controls.Timelines
                 else { break; }
                 // The candidate that crossed the limit is discarded; UnitValue keeps the last one
                 // that did not.
-                if (Delta / Current > MinHeight) { break; }
+                if (Delta / Current > MaxIntervals) { break; }
                 UnitValue = Current;
             }
 
