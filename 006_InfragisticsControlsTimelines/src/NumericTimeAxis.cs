@@ -361,7 +361,7 @@ namespace Infragistics.Controls.Timelines
         }
         #endregion //GetIntervals
 
-        #region ScrollToNextPosition
+        #region GetNextPosition
         
 		/// <summary>
 		/// Without alignment, forward moves up by one interval and backward moves down. With
@@ -391,7 +391,7 @@ namespace Infragistics.Controls.Timelines
 
 			return result;
 		}       
-		#endregion //ScrollToNextPosition        
+		#endregion //GetNextPosition        
         
         #region DataType
         internal override Infragistics.Controls.Timelines.DataType DataType
