@@ -445,12 +445,12 @@ namespace Infragistics.Controls.Timelines
 			element.SetBinding(ToolTipService.ToolTipProperty, new Binding("ToolTip") { Source = eventEntry });
 		}
 
-		private static void ClearTooltip(object obj)
+		private static void ClearTooltip(object toolTipContent)
 		{
-			FrameworkElement fe = obj as FrameworkElement;
-			if (fe != null && fe.Parent != null)
+			FrameworkElement element = toolTipContent as FrameworkElement;
+			if (element != null && element.Parent != null)
 			{
-				ToolTip toolTip = fe.Parent as ToolTip;
+				ToolTip toolTip = element.Parent as ToolTip;
 				if (toolTip != null)
 				{
 					toolTip.Content = null;
