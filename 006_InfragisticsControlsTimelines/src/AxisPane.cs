@@ -30,7 +30,7 @@ namespace Infragistics.Controls.Timelines
         #region Private Members
         private RangeAxis _axis;
 		private bool _isPreviewAxis;
-		private TickMarksPanel _tickMarskPanel;
+		private TickMarksPanel _tickMarksPanel;
         private Mark _pane;
         private LabelsPanel _labelsPanel;
         private AxisEventsPanel _axisEventsPanel;
@@ -80,8 +80,8 @@ namespace Infragistics.Controls.Timelines
 
         internal TickMarksPanel TickMarksPanel 
         {
-			get { return _tickMarskPanel; }
-			set { _tickMarskPanel = value; }
+			get { return _tickMarksPanel; }
+			set { _tickMarksPanel = value; }
         }
 
         internal Mark Pane
@@ -445,12 +445,12 @@ namespace Infragistics.Controls.Timelines
 			element.SetBinding(ToolTipService.ToolTipProperty, new Binding("ToolTip") { Source = eventEntry });
 		}
 
-		private static void ClearTooltip(object obj)
+		private static void ClearTooltip(object toolTipContent)
 		{
-			FrameworkElement fe = obj as FrameworkElement;
-			if (fe != null && fe.Parent != null)
+			FrameworkElement element = toolTipContent as FrameworkElement;
+			if (element != null && element.Parent != null)
 			{
-				ToolTip toolTip = fe.Parent as ToolTip;
+				ToolTip toolTip = element.Parent as ToolTip;
 				if (toolTip != null)
 				{
 					toolTip.Content = null;
