@@ -368,7 +368,7 @@ namespace Infragistics.Controls
 		private SurfaceViewer _surfaceViewer;
 
 		/// <summary>
-		/// Gets or sets the <see cref="ISurfaceViewer"/> which is responsible to view (a subset of) the world and on which the the preview will be displayed.
+		/// Gets or sets the <see cref="SurfaceViewer"/> which is responsible to view (a subset of) the world and on which the preview will be displayed.
 		/// </summary>
 		public SurfaceViewer SurfaceViewer
 		{
