@@ -145,8 +145,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Controls
 			}
 			else if (e.Error == null)
 			{
-				var notificationConfig = e.Result as NotificationConfig;
-				updateSettings(notificationConfig);
+				updateSettings(e.Result as NotificationConfig);
 			}
 			else
 			{
@@ -370,8 +369,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Controls
 			// Works on a local copy of the reference, and the field is replaced only when the
 			// dialog reports a change.
 			var ignoredAssets = _ignoredApplications;
-			var changed = ApplicationNotificationsDialog.GetApplicationNotificationsInto(this.ParentForm, ref ignoredAssets);
-			if (changed)
+			if (ApplicationNotificationsDialog.GetApplicationNotificationsInto(this.ParentForm, ref ignoredAssets))
 			{
 				_ignoredApplications = ignoredAssets;
 			}

@@ -175,8 +175,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
             // that exception.
             if (e.Error == null)
             {
-                SignInResult result = (SignInResult)e.Result;
-                switch (result)
+                switch ((SignInResult)e.Result)
                 {
                     case SignInResult.TestConnectionFailed:
                         PulseController.Default.ShowView(PulseViewType.PulseUnavailable);
