@@ -184,7 +184,7 @@ namespace Melretro.Newsfeed.Plugins.UI.Views
                         ApplicationMessageBox.ShowInfo(this, "A Newsfeed account could not be found for the specified email address. Please make sure the email address is correct or sign up for the Newsfeed to get started.");
                         break;
                     case SignInResult.PulseAccountDisabled:
-                        ApplicationMessageBox.ShowInfo(this, string.Format("The specified Newsfeed account has been disabled. Please contact the Newsfeed Administrator for further assistance."));
+                        ApplicationMessageBox.ShowInfo(this, "The specified Newsfeed account has been disabled. Please contact the Newsfeed Administrator for further assistance.");
                         break;
                     case SignInResult.NoApplicationUser:
                         ApplicationMessageBox.ShowInfo(this, "The specified Newsfeed account has not been linked to this application.");
