@@ -504,7 +504,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             label4 = new System.Windows.Forms.Label();
             _machineTextBox = new Infragistics.Win.UltraWinEditors.UltraTextEditor();
             _portEditor = new Infragistics.Win.UltraWinEditors.UltraNumericEditor();
-            _pulseRepositoryImage = new System.Windows.Forms.PictureBox();
+            _authenticationProviderImage = new System.Windows.Forms.PictureBox();
             label2 = new System.Windows.Forms.Label();
             label1 = new System.Windows.Forms.Label();
             _initializeWorker = new System.ComponentModel.BackgroundWorker();
@@ -514,7 +514,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             _optionsPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(_machineTextBox)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(_portEditor)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(_pulseRepositoryImage)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(_authenticationProviderImage)).BeginInit();
             this.SuspendLayout();
             // 
             // _contentPanel
@@ -664,15 +664,15 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             _portEditor.UseOsThemes = Infragistics.Win.DefaultableBoolean.False;
             _portEditor.ValueChanged += ValueChanged;
             // 
-            // _pulseRepositoryImage
+            // _authenticationProviderImage
             //
-            _pulseRepositoryImage.Image = global::Melretro.Newsfeed.PlatformManager.Properties.Resources.AuthProvider48;
-            _pulseRepositoryImage.Location = new System.Drawing.Point(15, 15);
-            _pulseRepositoryImage.Name = "_pulseRepositoryImage";
-            _pulseRepositoryImage.Size = new System.Drawing.Size(48, 48);
-            _pulseRepositoryImage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
-            _pulseRepositoryImage.TabIndex = 16;
-            _pulseRepositoryImage.TabStop = false;
+            _authenticationProviderImage.Image = global::Melretro.Newsfeed.PlatformManager.Properties.Resources.AuthProvider48;
+            _authenticationProviderImage.Location = new System.Drawing.Point(15, 15);
+            _authenticationProviderImage.Name = "_authenticationProviderImage";
+            _authenticationProviderImage.Size = new System.Drawing.Size(48, 48);
+            _authenticationProviderImage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
+            _authenticationProviderImage.TabIndex = 16;
+            _authenticationProviderImage.TabStop = false;
             // 
             // label2
             // 
@@ -717,7 +717,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
             this.Controls.Add(_contentPanel);
-            this.Controls.Add(_pulseRepositoryImage);
+            this.Controls.Add(_authenticationProviderImage);
             this.Controls.Add(label2);
             this.Controls.Add(label1);
             this.Name = "AuthenticationProviderPage";
@@ -727,7 +727,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             _optionsPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(_machineTextBox)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(_portEditor)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(_pulseRepositoryImage)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(_authenticationProviderImage)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -736,7 +736,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
         private System.Windows.Forms.Panel _contentPanel;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label2;
-        private System.Windows.Forms.PictureBox _pulseRepositoryImage;
+        private System.Windows.Forms.PictureBox _authenticationProviderImage;
         private Infragistics.Win.UltraWinEditors.UltraTextEditor _machineTextBox;
         private System.Windows.Forms.Label label4;
         private Infragistics.Win.Misc.UltraButton _saveButton;

@@ -26,7 +26,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             Infragistics.Win.Appearance appearance5 = new Infragistics.Win.Appearance();
             Infragistics.Win.Appearance appearance6 = new Infragistics.Win.Appearance();
             Infragistics.Win.Appearance appearance7 = new Infragistics.Win.Appearance();
-            this._pulseRepositoryImage = new System.Windows.Forms.PictureBox();
+            this._notificationServerImage = new System.Windows.Forms.PictureBox();
             this.label2 = new System.Windows.Forms.Label();
             this.label1 = new System.Windows.Forms.Label();
             this._contentPanel = new System.Windows.Forms.Panel();
@@ -53,7 +53,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             this.label9 = new System.Windows.Forms.Label();
             this._initializeWorker = new System.ComponentModel.BackgroundWorker();
             this._testConnectionWorker = new System.ComponentModel.BackgroundWorker();
-            ((System.ComponentModel.ISupportInitialize)(this._pulseRepositoryImage)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this._notificationServerImage)).BeginInit();
             this._contentPanel.SuspendLayout();
             this._optionsPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this._serverTextBox)).BeginInit();
@@ -66,15 +66,15 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             ((System.ComponentModel.ISupportInitialize)(this._senderEmailTextbox)).BeginInit();
             this.SuspendLayout();
             // 
-            // _pulseRepositoryImage
+            // _notificationServerImage
             // 
-            this._pulseRepositoryImage.Image = global::Melretro.Newsfeed.PlatformManager.Properties.Resources.NotificationServer48;
-            this._pulseRepositoryImage.Location = new System.Drawing.Point(15, 15);
-            this._pulseRepositoryImage.Name = "_pulseRepositoryImage";
-            this._pulseRepositoryImage.Size = new System.Drawing.Size(48, 48);
-            this._pulseRepositoryImage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
-            this._pulseRepositoryImage.TabIndex = 19;
-            this._pulseRepositoryImage.TabStop = false;
+            this._notificationServerImage.Image = global::Melretro.Newsfeed.PlatformManager.Properties.Resources.NotificationServer48;
+            this._notificationServerImage.Location = new System.Drawing.Point(15, 15);
+            this._notificationServerImage.Name = "_notificationServerImage";
+            this._notificationServerImage.Size = new System.Drawing.Size(48, 48);
+            this._notificationServerImage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
+            this._notificationServerImage.TabIndex = 19;
+            this._notificationServerImage.TabStop = false;
             // 
             // label2
             // 
@@ -484,12 +484,12 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
             this.Controls.Add(this._contentPanel);
-            this.Controls.Add(this._pulseRepositoryImage);
+            this.Controls.Add(this._notificationServerImage);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.label1);
             this.Name = "NotificationsProviderPage";
             this.Size = new System.Drawing.Size(725, 455);
-            ((System.ComponentModel.ISupportInitialize)(this._pulseRepositoryImage)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this._notificationServerImage)).EndInit();
             this._contentPanel.ResumeLayout(false);
             this._optionsPanel.ResumeLayout(false);
             this._optionsPanel.PerformLayout();
@@ -506,7 +506,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
 
         }
 
-        private System.Windows.Forms.PictureBox _pulseRepositoryImage;
+        private System.Windows.Forms.PictureBox _notificationServerImage;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Panel _contentPanel;
