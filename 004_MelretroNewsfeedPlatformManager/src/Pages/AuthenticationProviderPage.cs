@@ -375,7 +375,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
                     var socketException = e.Error as SocketException;
                     // These two error codes get specific messages. Any other SocketException falls
                     // through to the generic error.
-                    if (socketException.ErrorCode == 10061)
+                    if (socketException.ErrorCode == (int)SocketError.ConnectionRefused)
                     {
                         ApplicationMessageBox.ShowError(this.ParentForm,
                             string.Format(_msg_SQLdmNotFound,
@@ -384,7 +384,7 @@ namespace Melretro.Newsfeed.PlatformManager.Pages
                         _saveUri = null;
                     }
 
-                    if (socketException.ErrorCode == 11001)
+                    if (socketException.ErrorCode == (int)SocketError.HostNotFound)
                     {
                         ApplicationMessageBox.ShowError(this.ParentForm,
                             string.Format(_msg_hostNotFound,
