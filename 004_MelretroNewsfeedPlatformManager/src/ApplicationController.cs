@@ -646,8 +646,7 @@ namespace Melretro.Newsfeed.PlatformManager
       public GroomingInfo GetPulseGroomingInfo()
       {
          var service = GetPulseService();
-         var config = service.GetGroomingInfo();
-         return config;
+         return service.GetGroomingInfo();
 
       }
 
@@ -706,8 +705,7 @@ namespace Melretro.Newsfeed.PlatformManager
             return null;
 
          var service = GetPulseService();
-         var info = service.GetPulseAdminInfo();
-         return info;
+         return service.GetPulseAdminInfo();
       }
 
 
