@@ -89,27 +89,27 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             // These aliases are whole phrases with a single space. Input must equal one of them
             // exactly after lowercasing.
-            const string creditsAliasAll = "dm credits";
-            const string creditsAliasPulse = "melretro credits";
-            const string creditsAliasShort = "dm crew";
-            const string creditsAliasLongDashes = "melretro crew";
+            const string creditsAliasDm = "dm credits";
+            const string creditsAliasMelretro = "melretro credits";
+            const string crewAliasDm = "dm crew";
+            const string crewAliasMelretro = "melretro crew";
             const string creditsAliasMobile = "mobile credits";
             const string creditsAliasWeb = "web credits";
             const string creditsAliasNewsfeed = "newsfeed credits";
 
             // Every credits entry except one uses this full list, so those entries appear under
             // any of the seven aliases.
-            var for21Patch3CreditsAliases = new[] { creditsAliasAll, creditsAliasPulse, creditsAliasShort, creditsAliasLongDashes, creditsAliasMobile, creditsAliasWeb, creditsAliasNewsfeed };
+            var creditsAliases = new[] { creditsAliasDm, creditsAliasMelretro, crewAliasDm, crewAliasMelretro, creditsAliasMobile, creditsAliasWeb, creditsAliasNewsfeed };
             // This is the first list without the mobile, web and newsfeed aliases. The single
             // entry that uses it appears only for the four general phrases.
-            var for21Patch3GeneralCreditsAliases = new[] { creditsAliasAll, creditsAliasPulse, creditsAliasShort, creditsAliasLongDashes };
+            var generalCreditsAliases = new[] { creditsAliasDm, creditsAliasMelretro, crewAliasDm, crewAliasMelretro };
 
             // ImageId runs from -1 to -17, one value per credits entry. List.FindAll keeps
             // insertion order, so the order of these Add calls is the order the credits are
             // returned in.
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Alan Porter",
@@ -121,7 +121,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Ben Carver",
@@ -133,7 +133,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Nora Lindqvist",
@@ -145,7 +145,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Grace Whitfield",
@@ -157,7 +157,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Dean Holloway",
@@ -169,7 +169,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Sam O'Farrell",
@@ -181,7 +181,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Leon Vermaak",
@@ -193,7 +193,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Owen Talbot",
@@ -205,7 +205,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Eric Van Buren",
@@ -217,7 +217,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Leila Rahimi",
@@ -229,7 +229,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Maria Fontana",
@@ -241,7 +241,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Gus Pemberton",
@@ -253,7 +253,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Kevin Cheng",
@@ -265,7 +265,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Ross Ashdown",
@@ -279,7 +279,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             // returns the other sixteen entries but not this one.
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3GeneralCreditsAliases,
+                SearchTerm = generalCreditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Ingrid Holm",
@@ -291,7 +291,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Paul Lindqvist",
@@ -303,7 +303,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
             DirectoryEggs.Add(new DirectoryObjectEgg
             {
-                SearchTerm = for21Patch3CreditsAliases,
+                SearchTerm = creditsAliases,
                 DirectoryObject = new User
                 {
                     Alias = "Dale Merritt",
