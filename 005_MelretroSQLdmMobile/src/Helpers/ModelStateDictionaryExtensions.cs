@@ -12,10 +12,10 @@ namespace Melretro.SQLdm.Mobile.Helpers
         /// Checks a field by lambda instead of a string key. The container argument only lets the
         /// compiler infer T from an instance.
         /// </summary>
-        public static bool IsValidField<T, TProperty>(this ModelStateDictionary modelSate, T container,
+        public static bool IsValidField<T, TProperty>(this ModelStateDictionary modelState, T container,
                                                       Expression<Func<T, TProperty>> property) where T : class
         {
-            return modelSate.IsValidField(Utilities.GetPropertyName(property));
+            return modelState.IsValidField(Utilities.GetPropertyName(property));
         }
     }
 }

@@ -1327,7 +1327,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
         #region MyServers
         /// <summary>
-        /// Refreshes the myservers egg process.
+        /// Starts the background task that keeps refreshing the My Servers statuses.
         /// </summary>
         /// <param name="httpApplication">The application.</param>
         internal static void MyServersRefreshProcess(HttpApplication httpApplication)
@@ -1795,8 +1795,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             }
             foreach (List<SessionDetail> sessionCache in sessionCaches)
             {
-                List<SessionDetail> test = sessionCache;
-                SessionDetail sessionDetail = test.Where(s => s.Spid == spid).SingleOrDefault();
+                SessionDetail sessionDetail = sessionCache.Where(s => s.Spid == spid).SingleOrDefault();
                 if (sessionDetail != null)
                 {
                     sessionCache.Remove(sessionDetail);
@@ -1833,18 +1832,18 @@ namespace Melretro.SQLdm.Mobile.Helpers
                     Monitor.Exit(syncObj);
             }
 
-            SessionsSummary SessionsSummary = new SessionsSummary();
+            SessionsSummary sessionsSummary = new SessionsSummary();
             if (sessions != null)
             {
                 // An active session is a "User" session that is not sleeping and has a network
                 // address. The Active filter in GetSessions uses the same test and must stay in
                 // step with it.
-                SessionsSummary.ActiveProcesses = sessions.Count(s => s.Type == "User" && NotSleepingStatus(s.Status) && ! String.IsNullOrEmpty(s.NetworkAddress)); 
+                sessionsSummary.ActiveProcesses = sessions.Count(s => s.Type == "User" && NotSleepingStatus(s.Status) && ! String.IsNullOrEmpty(s.NetworkAddress)); 
                 // Any BlockedBy value of 0 or more counts as blocked.
-                SessionsSummary.BlockedProcesses = sessions.Count(s => s.BlockedBy != null && s.BlockedBy >= 0); 
-                SessionsSummary.LeadBlockers = sessions.Count(s => s.Blocking != null && s.Blocking.Value);
+                sessionsSummary.BlockedProcesses = sessions.Count(s => s.BlockedBy != null && s.BlockedBy >= 0); 
+                sessionsSummary.LeadBlockers = sessions.Count(s => s.Blocking != null && s.Blocking.Value);
             }
-            return SessionsSummary;
+            return sessionsSummary;
         }
 
         /// <summary>
@@ -2201,15 +2200,15 @@ namespace Melretro.SQLdm.Mobile.Helpers
             // Sort works in place on the list it is given, which is always a copy: the cached list
             // is shared by all requests.
             databaseSubset.Sort((a, b) => (a.Name.CompareTo(b.Name)));
-            var page1 = databaseSubset.Skip((page - 1) * maxSize).Take(maxSize + 1).ToList();
+            var databasePage = databaseSubset.Skip((page - 1) * maxSize).Take(maxSize + 1).ToList();
 
             // There's another page to collect
-            if (page1.Count() > maxSize)
+            if (databasePage.Count() > maxSize)
             {
                 hasMore = true;
-                page1 = page1.Take(maxSize).ToList();
+                databasePage = databasePage.Take(maxSize).ToList();
             }
-            return page1;
+            return databasePage;
         }
 
         /// <summary>
@@ -2339,8 +2338,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
         /// <param name="instanceName">Name of the instance.</param>
         internal static IDictionary<String, Boolean> GetDatabaseList(Int32 appId, String instanceName)
         {
-            IDictionary<String, Boolean> databases = ExecuteApplicationCommand<IDictionary<String, Boolean>>(appId, "get-databaselist", new Object[] { instanceName, true, true} );            
-            return databases;
+            return ExecuteApplicationCommand<IDictionary<String, Boolean>>(appId, "get-databaselist", new Object[] { instanceName, true, true} );
         }
 
         /// <summary>
