@@ -113,13 +113,13 @@ namespace Melretro.SQLdm.Mobile.Controllers
             {
                 return View("PermissionDenied");
             }
-            var _breadCrumb = SessionHandler.BreadCrumbs.Peek();
+            var breadCrumb = SessionHandler.BreadCrumbs.Peek();
             var currenturldata = Url.RequestContext.RouteData.Values;
 
             // When the breadcrumb on top of the stack already belongs to this controller and
             // action, the page is being reloaded, for example with another metric. The stack is
             // updated in place, and the entry below the top becomes the back link.
-            if (Equals(_breadCrumb.Values["controller"], currenturldata["controller"]) && Equals(_breadCrumb.Values["action"], currenturldata["action"]))
+            if (Equals(breadCrumb.Values["controller"], currenturldata["controller"]) && Equals(breadCrumb.Values["action"], currenturldata["action"]))
             {
                 if (!selectedMetric.HasValue)
                 {
@@ -130,19 +130,19 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 }
                 UpdateBreadCrumb(@"Resources", @"Asset");
                 // ElementAt(1) needs at least two breadcrumbs on the stack.
-                _breadCrumb = SessionHandler.BreadCrumbs.ElementAt(1);
+                breadCrumb = SessionHandler.BreadCrumbs.ElementAt(1);
             }
             else
             {
 
 
-                _breadCrumb = new NavigationItem()
+                breadCrumb = new NavigationItem()
                 {
                     Caption = grouping.ToString(),
                     Url = HttpContext.Request.Url.ToString(),
                     Values = Url.RequestContext.RouteData.Values
                 };
-                _breadCrumb = SetupBreadCrumb(_breadCrumb);
+                breadCrumb = SetupBreadCrumb(breadCrumb);
             }
 
             var model = new ResourcesModel()
@@ -150,7 +150,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
                 ApplicationId = appId,
                 AssetId = assetId,
                  ObjectName  = UIProcess.GetObjectName( assetId).Alias,
-                BackNavigationItem = _breadCrumb,
+                BackNavigationItem = breadCrumb,
                 MetricModel = CreateMetricModel(appId, assetId, grouping, interval, selectedMetric)
             };
 

@@ -294,7 +294,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
             List<PostModel> stories = new List<PostModel>();
             bool morePosts = false;
 
-            List<Story> s = null;
+            List<Story> feedStories = null;
 
             // Later assignments win: TopNews order overrides the Bookmark or Wall source, which
             // overrides the default most-recent feed.
@@ -304,12 +304,12 @@ namespace Melretro.SQLdm.Mobile.Controllers
             if (SessionHandler.FeedType == FeedType.Wall) { selected = UIProcess.GetWall; }
             if (feedOrder == FeedView.TopNews) { selected = UIProcess.GetTopNews; }
 
-            s = UIProcess.GetStories(id, feedOrder, feedFilter, lastPostId, selected, out morePosts);
+            feedStories = UIProcess.GetStories(id, feedOrder, feedFilter, lastPostId, selected, out morePosts);
 
             // A null story list from UIProcess becomes an empty list in the model.
-            if (s != null)
+            if (feedStories != null)
             {
-                stories.AddRange(s.Select(s1 => ConvertStory(s1, ViewType.FeedView)));
+                stories.AddRange(feedStories.Select(story => ConvertStory(story, ViewType.FeedView)));
             }
 
             return new FeedModel
@@ -324,11 +324,11 @@ namespace Melretro.SQLdm.Mobile.Controllers
 
         private static List<AssetStatusGrouping> GetNextAssetStatusInfo(int id, ApplicationDashboardFilter appDashFilter, string appDashSearch, int page, out bool more)
         {
-            bool morePosts = false;
+            bool moreAssets = false;
 
-            List<AssetStatusGrouping> assetStatusGrouping = UIProcess.GetNextAssetStatusInfo(id, appDashFilter, appDashSearch, page, out morePosts);
+            List<AssetStatusGrouping> assetStatusGrouping = UIProcess.GetNextAssetStatusInfo(id, appDashFilter, appDashSearch, page, out moreAssets);
 
-            more = morePosts;
+            more = moreAssets;
             return assetStatusGrouping;
         }
     }

@@ -29,16 +29,15 @@ namespace Melretro.SQLdm.Mobile.Controllers
             return View(model);
         }
 
-        private static NotificationSummaryGroupModel ConvertNotificationSummaryGroup(NotificationSummaryGroup group)
+        private static NotificationSummaryGroupModel ConvertNotificationSummaryGroup(NotificationSummaryGroup summaryGroup)
         {
             // Each group keeps its summaries in the order of SummaryList.
-            NotificationSummaryGroupModel model = new NotificationSummaryGroupModel()
+            return new NotificationSummaryGroupModel()
             {
-                Name = group.GroupName,
-                NotificationSummaries = (from n in @group.SummaryList
+                Name = summaryGroup.GroupName,
+                NotificationSummaries = (from n in summaryGroup.SummaryList
                                          select ConvertNotificationSummary(n)).ToList()
             };
-            return model;
         }
 
         private static NotificationSummaryModel ConvertNotificationSummary(NotificationSummary summary)
@@ -116,13 +115,12 @@ namespace Melretro.SQLdm.Mobile.Controllers
                     break;
             }
 
-            NotificationSummaryModel model = new NotificationSummaryModel()
+            return new NotificationSummaryModel()
             {
                 LastUpdate = Utility.ToClientLocalTime(summary.UTCLastUpdate),
                 Text = Utility.UpdatePlaceholderTags(summary.Text, summary.ObjectList),
                 Image = img
             };
-            return model;
         }
     }
 }

@@ -22,15 +22,15 @@ namespace Melretro.SQLdm.Mobile.Controllers
             model.Templates = Settings.Default.IsInDemoMode ? GetDemoTemplates(appId) : UIProcess.GetQueryTemplates();
             model.QueryText = UIProcess.GetLastRunQuery();
 
-            var b = new NavigationItem
+            var nav = new NavigationItem
             {
                 Caption = "Run Query",
                 Url = HttpContext.Request.Url.ToString(),
                 Values = Url.RequestContext.RouteData.Values
             };
-            b = SetupBreadCrumb(b);
+            nav = SetupBreadCrumb(nav);
 
-            model.BackNavigationItem = b;
+            model.BackNavigationItem = nav;
 
             return View(model);
         }

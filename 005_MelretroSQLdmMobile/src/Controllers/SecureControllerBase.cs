@@ -15,7 +15,7 @@ namespace Melretro.SQLdm.Mobile.Controllers {
             // Follow state is offered only for received alerts from someone else. In the story
             // view it is hidden when the session's feed type is Feed. FollowHtml and IsFollowable
             // use the same condition and must be changed together.
-            PostModel model = new PostModel {
+            return new PostModel {
                 NumberOfComments = story.NumberComments,
                 NumberOfUpdates = story.NumberUpdates,
                 Posted = story.UTCPublished.ToClientLocalTime(),
@@ -48,7 +48,6 @@ namespace Melretro.SQLdm.Mobile.Controllers {
                 IsUserPost = story.ApplicationId == 0,
                 FromImageId = story.FromImageId
             };
-            return model;
         }
 
         /// <summary>
@@ -56,20 +55,20 @@ namespace Melretro.SQLdm.Mobile.Controllers {
         /// values, gets the unknown icon.
         /// </summary>
         private static string ImportanceImage(Importance importance) {
-            string impot = "StatusUnknown16x16.png";
+            string image = "StatusUnknown16x16.png";
             if(importance == Importance.Critical) {
-                impot = "StatusCritical16.png";
+                image = "StatusCritical16.png";
             }
             if (importance == Importance.Warning) {
-                impot ="StatusWarning16.png";
+                image ="StatusWarning16.png";
             }
             if (importance == Importance.Informational) {
-                impot ="StatusInformation16.png";
+                image ="StatusInformation16.png";
             }
             if (importance == Importance.OK) {
-                impot ="StatusOK16.png";
+                image ="StatusOK16.png";
             }
-            return impot;
+            return image;
         }
 
         /// <summary>
@@ -172,7 +171,7 @@ namespace Melretro.SQLdm.Mobile.Controllers {
             // Samples are fetched through the HTTP cache for the given interval. The interval is
             // also stored on the model.
             List<MetricSample> metrics = UIProcess.GetAssetMetricSamples(appId, assetId, HttpContext.Cache, interval);
-            var metricModel = new MetricModel
+            return new MetricModel
             {
                 MetricGrouping = grouping,
                 Metrics = Utility.MetricGroupings[grouping].Select(s => new MetricSampleGroup
@@ -190,7 +189,6 @@ namespace Melretro.SQLdm.Mobile.Controllers {
                 SelectedMetric = selectedMetric == null ? (int?) null : (int) selectedMetric,
                 Interval = interval
             };
-            return metricModel;
         }
     }
 }
