@@ -6,7 +6,6 @@ using System.Security.Principal;
 /// </summary>
 internal class StringSwitchTables
 {
-    // Fields
     internal static Dictionary<string, int> FirstTable;
     internal static Dictionary<string, int> SecondTable;
 }
