@@ -123,7 +123,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
             {
                 if (!selectedMetric.HasValue)
                 {
-                    // Adding a null status key makes the route values used for the breadcrumb
+                    // Adding a null selectedMetric key makes the route values used for the breadcrumb
                     // match whether or not the parameter was given. Add throws if the key is
                     // already in the dictionary.
                     currenturldata.Add("selectedMetric", null);

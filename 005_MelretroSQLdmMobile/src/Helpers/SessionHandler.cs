@@ -20,7 +20,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
         private const string CURRENTSESSIONKEY = "CurrentSessionInfo";
 
         /// <summary>
-        /// Creates a new instance of UserSession and stores it in a session variable.
+        /// Creates a new instance of SessionData and stores it in a session variable.
         /// </summary>
         public static void CreateSessionInfo()
         {
