@@ -446,7 +446,7 @@ namespace Melretro.CoreServices.Authentication
                 {
                     if (ImpCtx != null)
                     {
-                        ((IDisposable)ImpCtx).Dispose();
+                        ImpCtx.Dispose();
                     }
                 }
             }

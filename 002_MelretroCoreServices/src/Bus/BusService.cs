@@ -429,7 +429,7 @@ namespace Melretro.CoreServices.Bus
             }
             catch (Exception ex)
             {
-                LogX.ErrorFormat("Unable To Validate the Connection Credentials: {0}", ex.Message.ToString());
+                LogX.ErrorFormat("Unable To Validate the Connection Credentials: {0}", ex.Message);
                 throw;
             }
             return user;
@@ -512,7 +512,7 @@ namespace Melretro.CoreServices.Bus
             
             catch (Exception ex)
             {
-                LogX.ErrorFormat("Error while Upgrading the Product: {0}", ex.Message.ToString());
+                LogX.ErrorFormat("Error while Upgrading the Product: {0}", ex.Message);
                 throw;
             }
             return null;
@@ -569,9 +569,9 @@ namespace Melretro.CoreServices.Bus
                     }
                     catch (Exception exception)
                     {
-                        LogX.ErrorFormat("Error while Parsing Parameters: {0}", exception.Message.ToString());
+                        LogX.ErrorFormat("Error while Parsing Parameters: {0}", exception.Message);
                         throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest,
-                            string.Format("Error while Parsing Parameters: {0}", exception.Message.ToString()));
+                            string.Format("Error while Parsing Parameters: {0}", exception.Message));
                     }
                     CheckIntancesOfProductExists(createProduct.Name, createProduct.Version, createProduct.InstanceName);
                     product = CreateProduct(createProduct);
@@ -606,7 +606,7 @@ namespace Melretro.CoreServices.Bus
             
             catch (Exception exception)
             {
-                LogX.ErrorFormat("Error during registration of product: {0}", exception.Message.ToString());
+                LogX.ErrorFormat("Error during registration of product: {0}", exception.Message);
                 throw;
             }
         }
@@ -626,7 +626,7 @@ namespace Melretro.CoreServices.Bus
             }
             catch (Exception exception)
             {
-                LogX.ErrorFormat("Error during registration of product instance: {0}", exception.Message.ToString());
+                LogX.ErrorFormat("Error during registration of product instance: {0}", exception.Message);
                 throw new CoreWebFaultException(System.Net.HttpStatusCode.BadRequest, "Product Instance already Exists");
             }
 
@@ -944,7 +944,7 @@ namespace Melretro.CoreServices.Bus
             }
             catch(Exception ex)
             {
-                LogX.ErrorFormat("Error While Deleting the Product: {0}", ex.Message.ToString());
+                LogX.ErrorFormat("Error While Deleting the Product: {0}", ex.Message);
                 throw new WebFaultException(System.Net.HttpStatusCode.BadRequest);
             }
         }

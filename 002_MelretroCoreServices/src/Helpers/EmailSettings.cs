@@ -44,7 +44,7 @@ namespace Melretro.CoreServices.Helpers
         }
         catch (Exception e)
         {
-            LogX.ErrorFormat("Error While Decrypting the password : {0}", e.Message.ToString());
+            LogX.ErrorFormat("Error While Decrypting the password : {0}", e.Message);
           _plainTextPassword = _encryptedPassword;
         }
       }
@@ -73,7 +73,7 @@ namespace Melretro.CoreServices.Helpers
         }
         catch (Exception e)
         {
-            LogX.ErrorFormat("Error While Encrypting the password : {0}", e.Message.ToString());
+            LogX.ErrorFormat("Error While Encrypting the password : {0}", e.Message);
           _encryptedPassword = _plainTextPassword;
         }
       }
