@@ -291,8 +291,7 @@ namespace Melretro.CoreServices.Authentication
             }
             var userPrincipal = ipr as PluginCommon.Authentication.SimplePrincipal;
             user.Permissions.AddRange(addGroupPermissions(user, userPrincipal.groupUsers));
-            var iudaPrincipal = new UserPrincipal(user, ipr, roles);
-            return iudaPrincipal;
+            return new UserPrincipal(user, ipr, roles);
         }
 
         
@@ -380,8 +379,7 @@ namespace Melretro.CoreServices.Authentication
             ReadOnlyCollection<User> allGroupUsers = getGroupUsers(groups.ToArray());
 
             PluginCommon.Authentication.SimplePrincipal iudaPrincipal = new PluginCommon.Authentication.SimplePrincipal(identity, groups.ToArray(),allGroupUsers);
-            UserPrincipal pluginPrincipal = new UserPrincipal(iudaUser, iudaPrincipal, roles.ToArray());
-            return pluginPrincipal;
+            return new UserPrincipal(iudaUser, iudaPrincipal, roles.ToArray());
         }
 
         private List<UserPermission> addGroupPermissions(User user, ReadOnlyCollection<User> groupUsers)

@@ -39,8 +39,7 @@ namespace Melretro.CoreServices.Bus
         
         public Alerts GetAlerts()
         {
-            Alerts allalerts = RepositoryHelper.GetAlerts();
-            return allalerts;
+            return RepositoryHelper.GetAlerts();
         }
 
         public Alerts GetFilteredAlerts(int productId = 0, string instance = null)
@@ -140,8 +139,7 @@ namespace Melretro.CoreServices.Bus
             {
                 throw new WebFaultException(System.Net.HttpStatusCode.BadRequest);
             }
-            Roles roles = RepositoryHelper.GetRoles(product_id);
-            return roles;
+            return RepositoryHelper.GetRoles(product_id);
         }
 
         public Roles CreateRole(Roles createRoles, string productid)
@@ -159,8 +157,7 @@ namespace Melretro.CoreServices.Bus
             {
                 throw new WebFaultException(System.Net.HttpStatusCode.BadRequest);
             }
-            Roles roles = RepositoryHelper.CreateRole(createRoles, product_id);
-            return roles;
+            return RepositoryHelper.CreateRole(createRoles, product_id);
         }
 
 
@@ -337,8 +334,7 @@ namespace Melretro.CoreServices.Bus
        
         public Products GetProducts(bool loadableOnly, string name)
         {
-            Products products = RepositoryHelper.GetProducts(loadableOnly, name, null);
-            return products;
+            return RepositoryHelper.GetProducts(loadableOnly, name, null);
         }
 
         /// <summary>
@@ -349,8 +345,7 @@ namespace Melretro.CoreServices.Bus
         public ConnectionCredentials GetConnectionCredentialsOfProductInstance(string instanceId)
         {
             int productId = Convert.ToInt32(instanceId);
-            ConnectionCredentials credentials = RepositoryHelper.GetConnectionCredentialsOfProductInstance(productId);
-            return credentials;
+            return RepositoryHelper.GetConnectionCredentialsOfProductInstance(productId);
         }
 
         /// <summary>
@@ -391,8 +386,7 @@ namespace Melretro.CoreServices.Bus
         /// <returns>Product</returns>
         public Product GetProductInstance(string productName, string version, string instanceName)
         {
-            Product product = RepositoryHelper.GetProduct(productName, instanceName, version);
-            return product;
+            return RepositoryHelper.GetProduct(productName, instanceName, version);
         }
 
         /// <summary>
@@ -403,16 +397,14 @@ namespace Melretro.CoreServices.Bus
         /// <returns>List of products</returns>
         public Products GetProductInstances(string productName, string version)
         {
-            Products products = RepositoryHelper.GetIntancesOfProduct(productName, version);
-            return products;
+            return RepositoryHelper.GetIntancesOfProduct(productName, version);
         }
 
         
         
         public string UpdateJarFile(string jarFile)
         {
-            string jarPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "Jars", jarFile);
-            return jarPath;
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProductPlugins", "Jars", jarFile);
         }
 
         public IPrincipal ValidateConnectionCredentials(string connectionUser, string connectionPassword)
@@ -1046,8 +1038,7 @@ namespace Melretro.CoreServices.Bus
 
         public Users GetUsers()
         {
-            Users users = RepositoryHelper.GetUsers();
-            return users;
+            return RepositoryHelper.GetUsers();
         }
 
         public User GetUser(string userid)
