@@ -65,7 +65,7 @@ namespace Melretro.CoreServices.Helpers
         /// <returns>True/ false</returns>
         public static bool doesUserExistInDomain(string username, string domain, IdentityType identityType)
         {
-            bool functionReturnValue = false;
+            bool exists = false;
 
             try
             {
@@ -74,7 +74,7 @@ namespace Melretro.CoreServices.Helpers
                     using (System.DirectoryServices.AccountManagement.UserPrincipal usr = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity( context, identityType, username ))
                         if (usr != null)
                         {
-                            functionReturnValue = true;
+                            exists = true;
                         }
                 }
             }
@@ -83,7 +83,7 @@ namespace Melretro.CoreServices.Helpers
                 LogX.InfoCall( "Failed to get the User identity from the domain." + ex.Message);
             }
 
-            return functionReturnValue;
+            return exists;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Melretro.CoreServices.Helpers
         /// <returns>True false</returns>
         public static bool doesUserExistInMachine(string username)
         {
-            bool functionReturnValue = false;
+            bool exists = false;
 
             try
             {
@@ -102,7 +102,7 @@ namespace Melretro.CoreServices.Helpers
                     using(var user = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity( context, IdentityType.Name, username ))
                         if (user != null)
                         {
-                            functionReturnValue = true;
+                            exists = true;
                         }
                 }
             }
@@ -112,7 +112,7 @@ namespace Melretro.CoreServices.Helpers
             }
 
 
-            return functionReturnValue;
+            return exists;
         }
         /// <summary>
         /// Method to display whether the user exists in the machine
@@ -120,7 +120,7 @@ namespace Melretro.CoreServices.Helpers
         /// <param name="account">user</param>
         public static bool doesUserExist(string account)
         {
-            bool functionReturnValue = false;
+            bool exists = false;
             string[] tokens = account.Split( new char[]{'\\'}, 2, StringSplitOptions.RemoveEmptyEntries );
 
             if (tokens.Length != 2)
@@ -129,21 +129,21 @@ namespace Melretro.CoreServices.Helpers
             }
 
             LogX.InfoCall("Checking the user account in domain with SamAccountName details");
-            functionReturnValue = doesUserExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.SamAccountName );
+            exists = doesUserExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.SamAccountName );
             
 
-            if (functionReturnValue == false)
+            if (exists == false)
             {
                 LogX.InfoCall("Checking the user account in domain with Name details");
 
-                functionReturnValue = doesUserExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.Name );
+                exists = doesUserExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.Name );
             }
-            if (functionReturnValue == false)
+            if (exists == false)
             {
                 LogX.InfoCall("Checking the user account in machine context with Name details");
-                functionReturnValue = doesUserExistInMachine( account );
+                exists = doesUserExistInMachine( account );
             }
-            return functionReturnValue;
+            return exists;
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Melretro.CoreServices.Helpers
         /// <param name="identityType">Identity type(SamAccountname,Name)</param>
         public static bool doesGroupExistInDomain(string groupName, string domain, IdentityType identityType)
         {
-            bool functionReturnValue = false;
+            bool exists = false;
 
             try
             {
@@ -163,7 +163,7 @@ namespace Melretro.CoreServices.Helpers
                     using (GroupPrincipal grp = GroupPrincipal.FindByIdentity( context, identityType, groupName ))
                         if (grp != null)
                         {
-                            functionReturnValue = true;
+                            exists = true;
                         }
                 }
             }
@@ -172,7 +172,7 @@ namespace Melretro.CoreServices.Helpers
                 LogX.InfoCall("Failed to get the group identity from the domain." + ex.Message);
             }
 
-            return functionReturnValue;
+            return exists;
         }
 
         /// <summary>
@@ -182,16 +182,16 @@ namespace Melretro.CoreServices.Helpers
         /// <returns>True /False</returns>
         public static bool doesGroupExistInMachine( string groupName )
         {
-            bool functionReturnValue = false;
+            bool exists = false;
 
             try
             {
                 using (PrincipalContext context = new PrincipalContext(ContextType.Machine))
                 {
-                    using (var user = GroupPrincipal.FindByIdentity( context, IdentityType.Name, groupName ))
-                        if (user != null)
+                    using (var group = GroupPrincipal.FindByIdentity( context, IdentityType.Name, groupName ))
+                        if (group != null)
                         {
-                            functionReturnValue = true;
+                            exists = true;
                         }
                 }
             }
@@ -201,7 +201,7 @@ namespace Melretro.CoreServices.Helpers
             }
 
 
-            return functionReturnValue;
+            return exists;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace Melretro.CoreServices.Helpers
         /// <returns>True/ False</returns>
         public static bool doesGroupExist(string account)
         {
-            bool functionReturnValue = false;
+            bool exists = false;
             string[] tokens = account.Split( new char[] {'\\'}, 2, StringSplitOptions.RemoveEmptyEntries );
 
             if (tokens.Length != 2)
@@ -220,21 +220,21 @@ namespace Melretro.CoreServices.Helpers
             }
 
             LogX.InfoCall("Checking the group account in domain with SamAccountName details");
-            functionReturnValue = doesGroupExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.SamAccountName );
+            exists = doesGroupExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.SamAccountName );
 
-            if (functionReturnValue == false)
+            if (exists == false)
             {
                 LogX.InfoCall("Checking the group account in domain with Name details");
-                functionReturnValue = doesGroupExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.Name );
+                exists = doesGroupExistInDomain( tokens[ 1 ], tokens[ 0 ], IdentityType.Name );
             }
-            if (functionReturnValue == false)
+            if (exists == false)
             {
                 {
                     LogX.InfoCall("Checking the user account in machine context with Name details");
-                    functionReturnValue = doesGroupExistInMachine( account );
+                    exists = doesGroupExistInMachine( account );
                 }
             }
-            return functionReturnValue;
+            return exists;
         }
 
         
