@@ -34,7 +34,7 @@ namespace Melretro.CoreServices.Authentication
         /// <returns></returns>
         public PluginCommon.AuthenticatedUser GetUserToken(string emit_token)
         {
-            bool authHeader = emit_token.ToBool();
+            bool emitAuthorizationHeader = emit_token.ToBool();
 
             AuthorizationContext authContext = OperationContext.Current.ServiceSecurityContext.AuthorizationContext;
             UserClaimSet userClaimSet = null;
@@ -57,7 +57,7 @@ namespace Melretro.CoreServices.Authentication
 
             user.HeaderSignature = user.GetSerializedClaimsSignature(Encoding.ASCII.GetBytes(key));
 
-            if (authHeader)
+            if (emitAuthorizationHeader)
             {
                 user.AuthorizationHeader = user.GetAuthorizationHeader();
             }

@@ -397,7 +397,7 @@ namespace Melretro.CoreServices.Authentication
         public IPrincipal Validate(string userName, string password)
         {
             IPrincipal ipr = null;
-            string account = null;
+            string domain = null;
 
             var parts = userName.Split('\\');
             if (parts.Length == 1)
@@ -412,9 +412,9 @@ namespace Melretro.CoreServices.Authentication
                 if (string.IsNullOrEmpty(password))
                     throw new ArgumentException("Password is not specified.");
                 userName = parts[1];
-                account = parts[0];
+                domain = parts[0];
 
-                ImpersonationContext ImpCtx = new ImpersonationContext(account, userName, password);
+                ImpersonationContext ImpCtx = new ImpersonationContext(domain, userName, password);
                 try
                 {
                     List<string> groupList = new List<string>();

@@ -994,9 +994,9 @@ namespace Melretro.CoreServices.Bus
 
         public void SetInstanceTags(string instanceid, Tags tags, string action)
         {
-            int intUserid;
+            int intInstanceid;
 
-            if (!int.TryParse(instanceid, out intUserid))
+            if (!int.TryParse(instanceid, out intInstanceid))
             {
                 throw new WebFaultException(System.Net.HttpStatusCode.NotFound);
             }
@@ -1013,7 +1013,7 @@ namespace Melretro.CoreServices.Bus
                 default: throw new WebFaultException(System.Net.HttpStatusCode.NotImplemented);
             }
 
-            RepositoryHelper.SetInstanceTags(intUserid, tags, action.ToLower());
+            RepositoryHelper.SetInstanceTags(intInstanceid, tags, action.ToLower());
         }
 
         public void SetTagInstances(string tag, SetInstances instances)
