@@ -63,11 +63,7 @@ namespace Melretro.CoreServices
                     {
                         if (instance == null)
                         {
-                            BusService service;
-                            DashboardService dashboard;
-                            service = new BusService();
-                            dashboard = new DashboardService();
-                            instance = new Productplugins( service, dashboard );
+                            instance = new Productplugins( new BusService(), new DashboardService() );
                         }
                     }
                 }
