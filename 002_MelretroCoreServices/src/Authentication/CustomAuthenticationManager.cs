@@ -291,8 +291,7 @@ namespace Melretro.CoreServices.Authentication
             }
             var userPrincipal = ipr as PluginCommon.Authentication.SimplePrincipal;
             user.Permissions.AddRange(addGroupPermissions(user, userPrincipal.groupUsers));
-            var iudaPrincipal = new UserPrincipal(user, ipr, roles);
-            return iudaPrincipal;
+            return new UserPrincipal(user, ipr, roles);
         }
 
         
@@ -380,8 +379,7 @@ namespace Melretro.CoreServices.Authentication
             ReadOnlyCollection<User> allGroupUsers = getGroupUsers(groups.ToArray());
 
             PluginCommon.Authentication.SimplePrincipal iudaPrincipal = new PluginCommon.Authentication.SimplePrincipal(identity, groups.ToArray(),allGroupUsers);
-            UserPrincipal pluginPrincipal = new UserPrincipal(iudaUser, iudaPrincipal, roles.ToArray());
-            return pluginPrincipal;
+            return new UserPrincipal(iudaUser, iudaPrincipal, roles.ToArray());
         }
 
         private List<UserPermission> addGroupPermissions(User user, ReadOnlyCollection<User> groupUsers)
@@ -399,7 +397,7 @@ namespace Melretro.CoreServices.Authentication
         public IPrincipal Validate(string userName, string password)
         {
             IPrincipal ipr = null;
-            string account = null;
+            string domain = null;
 
             var parts = userName.Split('\\');
             if (parts.Length == 1)
@@ -414,9 +412,9 @@ namespace Melretro.CoreServices.Authentication
                 if (string.IsNullOrEmpty(password))
                     throw new ArgumentException("Password is not specified.");
                 userName = parts[1];
-                account = parts[0];
+                domain = parts[0];
 
-                ImpersonationContext ImpCtx = new ImpersonationContext(account, userName, password);
+                ImpersonationContext ImpCtx = new ImpersonationContext(domain, userName, password);
                 try
                 {
                     List<string> groupList = new List<string>();
@@ -446,7 +444,7 @@ namespace Melretro.CoreServices.Authentication
                 {
                     if (ImpCtx != null)
                     {
-                        ((IDisposable)ImpCtx).Dispose();
+                        ImpCtx.Dispose();
                     }
                 }
             }
