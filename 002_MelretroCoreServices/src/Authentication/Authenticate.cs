@@ -10,12 +10,8 @@ using Melretro.CoreServices.Common.Extensions;
 using Melretro.CoreServices.Helpers;
 using Melretro.CoreServices.Properties;
 using System.IdentityModel.Selectors;
-using System.IdentityModel.Policy;
 using System.IdentityModel.Claims;
 using System.IdentityModel.Tokens;
-
-using System;
-using System.ServiceModel;
 
 using PluginCommon.Authentication;
 using System.ServiceModel.Channels;
