@@ -37,7 +37,7 @@ namespace Melretro.CoreServices.Authorization
             var isCWFAdmin = user.IsInRole(Constants.CWF_ADMIN_ROLE);
 
             // only admins allowed to change plugin settings, all other have read only access
-            var method = requestProperties.Method.ToString();
+            var method = requestProperties.Method;
             // Case-insensitive, so "get" also counts as read-only; every other verb, including
             // HEAD and OPTIONS, needs the admin role.
             var isReadOnly = String.Compare(method, "GET", true) == 0;
