@@ -237,7 +237,7 @@ namespace Melretro.CoreServices
         // Make the ServiceUser -- the only user Core Services can authenticate/authorize.
         var serviceUser = new PluginCommon.AuthenticatedUser
         {
-          User = new PluginCommon.User { Id = 2, Account = "ServiceUser", IsEnabled = true },
+          User = new PluginCommon.User { Id = RepositoryHelper.ServiceUserId, Account = "ServiceUser", IsEnabled = true },
         };
         var claims = new PluginCommon.UserApplication { ApplicationId = Constants.CoreServicesApplicationID };
         claims.Claims.Add(new PluginCommon.UserApplicationClaim { ClaimType = System.IdentityModel.Claims.ClaimTypes.NameIdentifier, Resource = serviceUser.User.Account, Right = System.IdentityModel.Claims.Rights.Identity });

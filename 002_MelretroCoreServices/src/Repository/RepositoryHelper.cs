@@ -83,7 +83,7 @@ namespace Melretro.CoreServices.Helpers
         }
 
         /// <summary>Id of the ServiceUser account that Core Services signs its own requests as (see Schema.sql).</summary>
-        private const int ServiceUserId = 2;
+        internal const int ServiceUserId = 2;
 
         /// <summary>
         /// Removes the deleted instances and the cleared alerts that have been kept longer than
