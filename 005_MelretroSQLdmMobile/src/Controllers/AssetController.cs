@@ -174,10 +174,9 @@ namespace Melretro.SQLdm.Mobile.Controllers
                                                 // "12!tempdb" gives type 12 with instance "tempdb".
                                                 // An entry without '!' makes the [1] index throw,
                                                 // and a non-numeric type makes int.Parse throw.
-                                                var intValue = int.Parse(m.Split('!')[0]);
                                                 return new
                                                     {
-                                                        type = (MetricType) intValue,
+                                                        type = (MetricType) int.Parse(m.Split('!')[0]),
                                                         instance = m.Split('!')[1]
                                                     };
                                             }).Select(m => new {type = m.type, instance = string.IsNullOrEmpty(m.instance) ? null : m.instance});

@@ -228,9 +228,8 @@ namespace Melretro.SQLdm.Mobile.Controllers
 
                 // Get Object Name
                 IDirectoryObjectEx obj = UIProcess.GetDirectoryObjectEx(assetId);
-                var alias = Utility.ResolveObjectName(obj);
 
-                model.ObjectName = alias.Alias;
+                model.ObjectName = Utility.ResolveObjectName(obj).Alias;
             }
             catch (Exception ex)
             {

@@ -44,12 +44,12 @@ namespace Melretro.SQLdm.Mobile.Controllers
         [ValidateInput(false)]
         public PartialViewResult CommentAjax(int id, string comment)
         {
-            StoryComment model = null;
+            StoryComment storyComment = null;
 
             try
             {
 
-                model = UIProcess.AddComment(id, Utility.Sanitize(comment));
+                storyComment = UIProcess.AddComment(id, Utility.Sanitize(comment));
             }
             catch (UIProcessException ex)
             {
@@ -67,7 +67,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
             var storyModel = new StoryModel()
                                  {
                                      Comments =
-                                         new List<PostModel>() { ConvertComment(model, null) }
+                                         new List<PostModel>() { ConvertComment(storyComment, null) }
                                  };
 
             return PartialView("_StoryComments", storyModel);
@@ -122,28 +122,28 @@ namespace Melretro.SQLdm.Mobile.Controllers
         private StoryModel GetStory(int id, StoryFilter filter)
         {
             var moreFeed = false;
-            var model = UIProcess.GetStory(id, filter, out moreFeed);
+            var story = UIProcess.GetStory(id, filter, out moreFeed);
 
             //map story comments to post model
             var comments = new List<PostModel>();
 
-            if (model != null)
+            if (story != null)
             {
-                if (model.Comments != null)
+                if (story.Comments != null)
                 {
                     comments =
-                        model.Comments.Select(
-                            c => ConvertComment(c, model)).ToList();
+                        story.Comments.Select(
+                            c => ConvertComment(c, story)).ToList();
                 }
             }
 
             return new StoryModel()
             {
                 Id = id,
-                Stories = model == null ? new List<PostModel>() : new List<PostModel>() { ConvertStory(model, ViewType.StoryView) },
+                Stories = story == null ? new List<PostModel>() : new List<PostModel>() { ConvertStory(story, ViewType.StoryView) },
                 Comments = comments,
                 StoryFilter = filter,
-                IsBookmarked = model != null ? model.IsBookmarked : false,
+                IsBookmarked = story != null ? story.IsBookmarked : false,
                 MoreFeed = moreFeed
             };
         }
@@ -151,11 +151,11 @@ namespace Melretro.SQLdm.Mobile.Controllers
         private StoryModel GetStoryComments(int? lastCommentId, StoryFilter filter, Story story)
         {
             var moreFeed = false;
-            var model = UIProcess.GetStoryComments(lastCommentId, filter, out moreFeed);
+            var storyComments = UIProcess.GetStoryComments(lastCommentId, filter, out moreFeed);
 
             //map story comments to post model
             var comments =
-                model.Select(
+                storyComments.Select(
                     c => ConvertComment(c, story)).ToList();
 
             return new StoryModel()
