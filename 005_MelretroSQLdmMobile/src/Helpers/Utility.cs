@@ -579,13 +579,11 @@ namespace Melretro.SQLdm.Mobile.Helpers
 
         public static Names ResolveObjectName(this IDirectoryObject directoryObject)
         {
-            var result = new Names
+            return new Names
             {
                 Alias = directoryObject.Alias,
                 Name = directoryObject.Name
             };
-
-            return result;
         }
 
         public static DateTime ToClientLocalTime(this DateTime value, TimeZoneInfo timeZone = null)
@@ -1172,8 +1170,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 return string.Empty;
             else
             {
-                FileSize s = new FileSize { Bytes = size.Value };
-                return s.AsString(CultureInfo.CurrentUICulture);
+                return new FileSize { Bytes = size.Value }.AsString(CultureInfo.CurrentUICulture);
             }
         }
 
