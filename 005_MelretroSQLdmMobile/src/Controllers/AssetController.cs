@@ -186,7 +186,7 @@ namespace Melretro.SQLdm.Mobile.Controllers
             // per type and instance is kept, giving the current value and status for each tile.
             return Json(new
             {
-                groups = Utility.MetricGroupings[grouping].SelectMany(s => s.Metrics.GroupJoin(metrics, g => g, m => m.Type, (g, m) => m).SelectMany(m => m.Select(t => t)).GroupBy(m => new { m.Type, m.Instance }).Select(m => m.LastOrDefault()).Select(m => new
+                groups = Utility.MetricGroupings[grouping].SelectMany(s => s.Metrics.GroupJoin(metrics, g => g, m => m.Type, (g, m) => m).SelectMany(m => m).GroupBy(m => new { m.Type, m.Instance }).Select(m => m.LastOrDefault()).Select(m => new
                 {
                     i = (int)m.Type,
                     instance = m.Instance,

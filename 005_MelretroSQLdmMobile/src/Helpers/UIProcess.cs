@@ -1017,7 +1017,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                                         .Select(a => new AssetStatusGrouping
                                                     {
                                                         Status = a.Key,
-                                                        AssetStatusInfos = a.Select(b => b).ToList()
+                                                        AssetStatusInfos = a.ToList()
                                                     })
                                         .ToList();
 

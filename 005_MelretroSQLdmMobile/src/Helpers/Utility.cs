@@ -811,7 +811,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
             // 9} with current user 7 gives "You and 2 others like this.".
             int currentcnt = currents.Count() - (isCurrentMemberInList ? 1 : 0);
 
-            if (isCurrentMemberInList) cntString = String.Format("You");
+            if (isCurrentMemberInList) cntString = "You";
 
             if (isCurrentMemberInList && currentcnt > 0)
                 cntString += " and ";
@@ -855,7 +855,7 @@ namespace Melretro.SQLdm.Mobile.Helpers
                 currentsList.Any(l => l == SessionHandler.CurrentUserId);
             int currentcnt = currentsList.Count() - (isCurrentMemberInList ? 1 : 0);
 
-            if (isCurrentMemberInList) cntString = String.Format("You");
+            if (isCurrentMemberInList) cntString = "You";
 
             if (isCurrentMemberInList && currentcnt > 0)
                 cntString += " and ";
